@@ -424,13 +424,13 @@ public class ButtonCommand : MonoBehaviour
 	//------
 	public float GetOrientation()
 	{
-		return (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.LEFT) ? 1.0f : -1.0f;
+		return (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT) ? 1.0f : -1.0f;
 	}
 
 	//------
 	public int GetSection()
 	{
-		return (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.LEFT) ? 0 : 7;
+		return (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT) ? 0 : 7;
 	}
 
 

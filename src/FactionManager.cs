@@ -973,7 +973,7 @@ public class FactionManager : MonoBehaviour
 					float time = float.Parse( waveNode.GetAttribute("time") );
 
 					string dependency = "none";
-					if ( timeFrame == AIWaveDefinition.TimeFrame.FROM_WAVE_SPAWN )
+					if ( timeFrame == AIWaveDefinition.TimeFrame.RELATIVE )
 					{
 						dependency = waveNode.GetAttribute("dependency");
 					}

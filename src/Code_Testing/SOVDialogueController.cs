@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using MinigamesUnity;
-using SinsOfAVictory;
 
 using System.Collections.Generic;
 using System;

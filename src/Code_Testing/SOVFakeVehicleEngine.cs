@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using MinigamesUnity;
 
 using System.Collections.Generic;
 

@@ -74,7 +74,7 @@ public class TimeEntry {
 	 */
 	public bool AllVictories() {
 		foreach (Level level in levels) {
-			if (level.currentState == Level.LevelState.LEVEL_BARE || level.currentState == Level.LevelState.LEVEL_BRONZE) {
+			if (level.currentState == Level.LevelState.LEVEL_AVAILABLE || level.currentState == Level.LevelState.LEVEL_BRONZE) {
 				return false;
 			}
 		}

@@ -358,7 +358,7 @@ public class Abilities : MonoBehaviour
                     PlayerData player = ControllerBattlefield.Instance.activePlayer;
                     PlayerData otherPlayer = ControllerBattlefield.Instance.OtherPlayer(player);
 
-                    ControllerBattlefield.Instance.interfaceController.ActivateHelpUnitSelect(player, otherPlayer);
+                    ControllerBattlefield.Instance.interfaceController.ActivateHelpUnitSelect(player, otherPlayer, null);
                 }
                 break;
             case AbilityInterface.INTERFACE_LOOK_OUT_SIR:
@@ -374,7 +374,7 @@ public class Abilities : MonoBehaviour
                     PlayerData player = ControllerBattlefield.Instance.activePlayer;
                     PlayerData otherPlayer = ControllerBattlefield.Instance.OtherPlayer(player);
 
-                    ControllerBattlefield.Instance.interfaceController.ActivateHelpUnitSelect(player, otherPlayer);
+                    ControllerBattlefield.Instance.interfaceController.ActivateHelpUnitSelect(player, otherPlayer, null);
                 }
                 break;
             case AbilityInterface.INTERFACE_INFERNO:
@@ -382,7 +382,7 @@ public class Abilities : MonoBehaviour
                     PlayerData player = ControllerBattlefield.Instance.activePlayer;
                     PlayerData otherPlayer = ControllerBattlefield.Instance.OtherPlayer(player);
 
-                    ControllerBattlefield.Instance.interfaceController.ActivateHelpUnitSelect(player, otherPlayer);
+                    ControllerBattlefield.Instance.interfaceController.ActivateHelpUnitSelect(player, otherPlayer, null);
                 }
                 break;
             case AbilityInterface.INTERFACE_GRENADE:
@@ -687,9 +687,9 @@ public class Abilities : MonoBehaviour
             int laneSection = m_pendingDeployment.m_srclaneSection;
             PlayerData player = m_pendingDeployment.m_player;
 
-            float direction = (player.battlefieldSide == PlayerData.BattlefieldSide.BLUE_SIDE) ? 1f : -1f;
+            float direction = (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT) ? 1f : -1f;
 
-            laneSection += (player.battlefieldSide == PlayerData.BattlefieldSide.BLUE_SIDE) ? 1 : -1;
+            laneSection += (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT) ? 1 : -1;
 
             if (laneSection >= 0 && laneSection < lane.sections.Length)
             {
@@ -712,7 +712,7 @@ public class Abilities : MonoBehaviour
                                                                                                                laneSectionPos,
                                                                                                                Quaternion.LookRotation(new Vector3(direction, 0, 0)),
                                                                                                                lane,
-                                                                                                               player);
+                                                                                                               player, null);
                     if (unit != null)
                     {
                         if (m_pendingDeployment.m_src != null && !m_pendingDeployment.m_src.IsDeadOrDying())

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Mp.Pvp;
-using Mp.TurnBased;
-using Abilities;
+using static Abilities;
 
 public partial class Unit : SpawnableObject
 {
@@ -495,7 +493,7 @@ public partial class Unit : SpawnableObject
     
     private void SubLaneCheck()
     {
-	if (m_bPassingTower || m_firingRotationState != FiringRotationState.FIRING_ROTATION_NONE) { return; }
+	if (m_bPassingTower || m_firingRotationState != FiringRotationState.FIRING_NONE) { return; }
         if(m_currentState == UnitState.STATE_PATROL_LOCOMOTION)
 	{
             Vector3 shootPosition = transform.position;

@@ -423,7 +423,7 @@ public class PlayerData
 	
 				for(int k = 0; k < timeEntry.levels.Count; k++)
 				{
-					if(timeEntry.levels[k].currentState != Level.LevelState.LEVEL_INACTIVE)
+					if(timeEntry.levels[k].currentState != Level.LevelState.LEVEL_AVAILABLE)
 					{
 						xmlFile.WriteStartElement("level");
 						xmlFile.WriteAttributeString("ID", timeEntry.levels[k].ID);

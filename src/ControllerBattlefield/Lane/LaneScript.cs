@@ -117,7 +117,7 @@ public class LaneScript: MonoBehaviour
             if (data.selectedObject == lane.gameObject)
             {
                 if (ControllerBattlefield.Instance.selectedCard != null && 
-                    ControllerBattlefield.Instance.selectedCard.activationMethod == Card.ActivationMethod.ActOnLane_ClickLaneAfterTouchingCard && 
+                    ControllerBattlefield.Instance.selectedCard.activationMethod == Card.ActivationMethod.ACTIVATION_LANE && 
                     ControllerBattlefield.Instance.selectedCard.TutorialAllowDeployUnit(lane, true))
                 {
                     lane.SetClickPosition(data.worldPos);

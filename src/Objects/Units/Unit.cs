@@ -19,7 +19,7 @@ public partial class Unit : SpawnableObject
       ControllerBattlefield.Instance.RegisterUnit(this);
     this.animController = this.GetComponent<Animator>();
     if (!Unit.HASHES_GENERATED)
-      this.GenerateHashes();
+      Unit.GenerateHashes();
     foreach (UnitTriggerScript triggerScript in this.GetComponentsInChildren<UnitTriggerScript>())
       this.triggerBox = triggerScript;
     if (!this.bTestObject)
@@ -136,7 +136,7 @@ public partial class Unit : SpawnableObject
       }
     }
     if ((this.m_unitDefinition.ID.Contains("Ork") || this.m_unitDefinition.ID == "Nob") && this.player.GetSkillState("O_SKILL_Resilience"))
-      this.AddStatusEffect(new StatusEffectData(StatusEffect.StatusEffectType.EFFECT_RESILIENCE, -1f));
+      this.AddStatusEffect(new StatusEffectData(StatusEffect.StatusEffectType.EFFECT_RESILIENCE, -1f, false));
     this.m_dialogueComponent = this.GetComponent<SOVDialogueComponent>();
     if (!((UnityEngine.Object) this.m_dialogueComponent == (UnityEngine.Object) null))
       return;
@@ -242,7 +242,7 @@ public partial class Unit : SpawnableObject
       this.m_rokkit.transform.parent = child;
     }
     float successChance = 1f;
-    if (this.player.battlefieldSide == Player.PlayerSide.PLAYER_BOTTOM)
+    if (this.player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
       successChance -= (float) (this.lane.GetSection(this.transform.position) + 1) * 0.03f;
     else
       successChance -= (float) (8 - this.lane.GetSection(this.transform.position)) * 0.03f;
@@ -323,7 +323,7 @@ public partial class Unit : SpawnableObject
     if ((UnityEngine.Object) this.m_weaponAnimation != (UnityEngine.Object) null)
       this.m_weaponAnimation.transform.localPosition = new Vector3(0.0f, -10f, 0.0f);
     float successChance = 1f;
-    if (this.player.battlefieldSide == Player.PlayerSide.PLAYER_BOTTOM)
+    if (this.player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
       successChance -= (float) (this.lane.GetSection(this.transform.position) + 1) * 0.03f;
     else
       successChance -= (float) (8 - this.lane.GetSection(this.transform.position)) * 0.03f;
@@ -483,9 +483,9 @@ public partial class Unit : SpawnableObject
 
   protected void SetStartingSubLane()
   {
-    List<Unit> unitList = this.ShootSubLaneRays(this.transform.position - 3f * this.transform.forward, this.transform.forward);
+    List<Unit> unitList = Unit.ShootSubLaneRays(this.transform.position - 3f * this.transform.forward, this.transform.forward);
     if (unitList.Count > 0 && unitList[0].m_unitDefinition.ID == "Wall")
-      unitList = this.ShootSubLaneRays(unitList[0].transform.position - new Vector3(Mathf.Sign(this.transform.forward.x) * 0.3f, 0.0f, 0.0f), this.transform.forward);
+      unitList = Unit.ShootSubLaneRays(unitList[0].transform.position - new Vector3(Mathf.Sign(this.transform.forward.x) * 0.3f, 0.0f, 0.0f), this.transform.forward);
     this.m_currentSubLane = Unit.SubLane.SUBLANE_MID;
     this.m_targetSubLane = Unit.SubLane.SUBLANE_MID;
     if (this.m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_LARGE)

@@ -821,7 +821,7 @@ public class AIBattlefieldComponent
 		else if(System.Array.IndexOf(stages, TutorialManager.BasicBuildingStages.BBS_CAPTURE_THREE_LANES) != -1)
 		{
 			// While this "if" segment is running, we want to prevent the enemy from deploying troops in other tutorial lanes because they can do weird things.
-			if( TutorialManager.S_Instance().AreAnyTutorialsOfTypeActive( new TutorialManager.TutorialType[]{ TutorialManager.TutorialType.TT_ADV_COMMAND_POINTS } ) )
+			if( TutorialManager.S_Instance().AreAnyTutorialsOfTypeActive( new TutorialManager.TutorialType[]{ TutorialManager.TutorialType.TT_DA_RESOLVE_BIKE } ) )
 			{
 				bDeployUnit = false;
 			}

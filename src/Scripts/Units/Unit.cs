@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Abilities;
+using static Abilities;
 
 [RequireComponent(typeof(Animator))]
 [RequireComponent(typeof(CapsuleCollider))]
@@ -302,7 +302,7 @@ public partial class Unit : SpawnableObject
         Vector3 spawnLocation;
         Vector3 rayDir;
 
-        if (player.battlefieldSide == PlayerData.BattlefieldSide.SIDE_LEFT)
+        if (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
         {
             spawnLocation = targetLane.sections[0];
             rayDir = new Vector3(1, 0, 0);

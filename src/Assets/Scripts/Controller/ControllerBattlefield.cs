@@ -485,7 +485,7 @@ public class ControllerBattlefield : MonoBehaviour
 		player2.SetGold(500);		
 		player2.SetCommand (0);		
 		
-		if (currentLevel.type == Level.Type.LEVEL_CAMPAIGN)
+		if (currentLevel.type == Level.LevelType.LEVEL_BATTLE)
 		{
 			player1.SetRemainingLanes(3);
 		}
@@ -1511,7 +1511,7 @@ public class ControllerBattlefield : MonoBehaviour
 		TutorialManager.S_Instance().CancelAllTutorials();
 		m_bMainTutorialActivated = false;
 		
-		if (currentLevel.type == Level.Type.LEVEL_CAMPAIGN)
+		if (currentLevel.type == Level.LevelType.LEVEL_BATTLE)
 		{
 			CreateWalls();
 		}

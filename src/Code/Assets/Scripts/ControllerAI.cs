@@ -34,7 +34,7 @@ public class ControllerAI
 		
 		player = _player;
 		aiDefinition = _aiDefinition;
-		if (ControllerBattlefield.Instance.currentLevel.type == Level.LevelType.LEVEL_SINGELPLAYER)
+		if (ControllerBattlefield.Instance.currentLevel.type == Level.LevelType.LEVEL_BATTLE)
 		{
 			AIBuilder = new AIConstructionComponent(this);
 			AIGovernor = new AICardComponent(this);
@@ -74,7 +74,7 @@ public class ControllerAI
 		}
 
 		//only singelplayer
-		if (ControllerBattlefield.Instance.currentLevel.type == Level.LevelType.LEVEL_SINGELPLAYER)
+		if (ControllerBattlefield.Instance.currentLevel.type == Level.LevelType.LEVEL_BATTLE)
 		{
 			AIBuilder.Update();
 			AIGovernor.Update();

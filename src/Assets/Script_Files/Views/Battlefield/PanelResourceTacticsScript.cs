@@ -1,5 +1,5 @@
 using UnityEngine;
-using SocialProfile;
+using static SocialProfile;
 
 public class PanelResourceTacticsScript : MonoBehaviour
 {

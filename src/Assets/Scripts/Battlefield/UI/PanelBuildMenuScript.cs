@@ -1,4 +1,4 @@
-using Radical;
+using static Radical;
 
 public class PanelBuildMenuScript : UnityEngine.MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Radical;
+using static Radical;
 
 public class PanelBuildMenuScriptO : PanelBuildMenuScript
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Radical;
+using static Radical;
 using System;
 
 public class PanelCommandsScript : MonoBehaviour {

@@ -15,7 +15,7 @@ public class PanelHelpBuild : MonoBehaviour {
 			{
 				Vector3 vec;
 
-				if (ControllerBattlefield.Instance.activePlayer.battlefieldSide == PlayerData.BattleFieldSide.BFS_TOP)
+				if (ControllerBattlefield.Instance.activePlayer.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
 				{
 					vec = Camera.main.WorldToScreenPoint(
 						ControllerBattlefield.Instance.lanes[laneIndex].sections[sectionIndex]);

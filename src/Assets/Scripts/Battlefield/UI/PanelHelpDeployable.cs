@@ -53,7 +53,7 @@ public class PanelHelpDeployable : MonoBehaviour
 		{
 			LaneScript lane = null;
 
-			if (Game.Instance.activePlayerProfile.battlefieldSide == PlayerData.BattleFieldSide.BFS_TOP)
+			if (Game.Instance.activePlayerProfile.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
 			{
 				lane = ControllerBattlefield.Instance.lanes[chevronIndex];
 			}

@@ -40,7 +40,7 @@ public class PanelHelpUnitSelect : MonoBehaviour
 		{
 			Unit unit = units[unitIndex];
 
-			if (unit.m_unitDefinition.unitSize == Unit.UnitDefinition.UnitSize.US_STANDARD || (unit.m_unitDefinition.ID == "Dreadnought" && ControllerBattlefield.Instance.activeCommand.CommandID == "DA_CMD_ForTheEmperor"))
+			if (unit.m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_SMALL || (unit.m_unitDefinition.ID == "Dreadnought" && ControllerBattlefield.Instance.activeCommand.CommandID == "DA_CMD_ForTheEmperor"))
             {
 				if(m_filter == null || m_filter(unit))
 				{

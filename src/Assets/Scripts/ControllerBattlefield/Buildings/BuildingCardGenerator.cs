@@ -249,7 +249,7 @@ public abstract class BuildingCardGenerator : Building
         if (TutorialManager.S_Instance().AreAnyTutorialsOfTypeActive(new TutorialManager.TutorialType[] {
             TutorialManager.TutorialType.TT_GENERAL_DECK_AND_SPEED,
             TutorialManager.TutorialType.TT_ORK_COMBINE,
-        }) && player.playerType == PlayerData.PLAYER_TYPE.PLAYER_LOCAL_HUMAN)
+        }) && player.playerType == PlayerData.PLAYER_TYPE.PLAYER_HUMAN)
         {
             TutorialManager.BasicBuildingStages[] stages = TutorialManager.S_Instance().GetTutorialStages<TutorialManager.BasicBuildingStages>();
             foreach (TutorialManager.BasicBuildingStages stage in stages)
@@ -297,7 +297,7 @@ public abstract class BuildingCardGenerator : Building
         if (TutorialManager.S_Instance().AreAnyTutorialsOfTypeActive(new TutorialManager.TutorialType[] {
             TutorialManager.TutorialType.TT_GENERAL_DECK_AND_SPEED,
             TutorialManager.TutorialType.TT_ORK_PUZZLE,
-        }) && player.playerType == PlayerData.PLAYER_TYPE.PLAYER_LOCAL_HUMAN)
+        }) && player.playerType == PlayerData.PLAYER_TYPE.PLAYER_HUMAN)
         {
             TutorialManager.BasicBuildingStages[] stages = TutorialManager.S_Instance().GetTutorialStages<TutorialManager.BasicBuildingStages>();
             foreach (TutorialManager.BasicBuildingStages stage in stages)

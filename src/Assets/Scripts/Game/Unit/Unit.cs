@@ -68,7 +68,7 @@ public partial class Unit : SpawnableObject
 		
                 if( !m_bChangingSubLane )
                 {
-                    if( Mathf.Abs(transform.rotation.eulerAngles.y - m_defaultRotation) > 1f && m_firingRotationState == FiringRotationState.DEAD_ZONE )
+                    if( Mathf.Abs(transform.rotation.eulerAngles.y - m_defaultRotation) > 1f && m_firingRotationState == FiringRotationState.FIRING_NONE )
                     {
                         ResetRotation();
                     }
@@ -142,12 +142,12 @@ public partial class Unit : SpawnableObject
                     GameObject manningTrukk;
                     if (manningUnit.m_unitDefinition.ID == "ArmouredOrk")
                     {
-                        Bundle_Prefab_Rig_OrkArmoured BPROA = ControllerBattlefield.Instance.BattlefieldPrefabsOrks(player).PrefabRigOrkArmouredRef;
+                        AssetReference BPROA = ControllerBattlefield.Instance.BattlefieldPrefabsOrks(player).PrefabRigOrkArmouredRef;
                         manningTrukk = (UnityEngine.GameObject)GameObject.Instantiate(BPROA.m_asset, Vector3.zero, Quaternion.identity);
                     }
                     else
                     {
-                        Bundle_Prefab_Rig_OrkRegular BPROR = ControllerBattlefield.Instance.BattlefieldPrefabsOrks(player).PrefabRigOrkRegularRef;
+                        AssetReference BPROR = ControllerBattlefield.Instance.BattlefieldPrefabsOrks(player).PrefabRigOrkRegularRef;
                         manningTrukk = (UnityEngine.GameObject)GameObject.Instantiate(BPROR.m_asset, Vector3.zero, Quaternion.identity);
                     }
 
@@ -818,7 +818,7 @@ public partial class Unit : SpawnableObject
                 if (IsAlive())
                 {   
                     GameObject[] buildingObjects = null;
-                    if (ControllerBattlefield.Instance.currentLevel.type == LevelData.LevelType.OFFENSIVE)
+                    if (ControllerBattlefield.Instance.currentLevel.type == Level.LevelType.LEVEL_BATTLE)
                     {
                         if (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
                         {

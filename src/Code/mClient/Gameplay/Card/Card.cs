@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using mProducts.Messages.Battlefield;
 using UnityEngine;
 using System;
 using System.Linq;
@@ -278,7 +277,7 @@ public class Card : MonoBehaviour {
 			foreach (KeyValuePair<int, CardDefinition> entry in m_cardData.m_cardUpgrades) {
 				if (entry.Value.ID == "CardRokkit" || entry.Value.ID == "CardUpgradeDeepStrike") {
 					float laneprog = lane.GetLaneProgress(Utilities.GetWorldPointFromScreenPoint(transform.localPosition));
-					if (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.LEFT_SIDE) {
+					if (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT) {
 						if (laneprog > 0.95f) {
 							Vector3 mypos= transform.localPosition;
 							mypos.x-=150;
@@ -496,7 +495,7 @@ public class Card : MonoBehaviour {
 			// Find out where spawn point on lane is
 			int index = 0;
 			float unitMoveDir = 1;
-			if (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.LEFT_SIDE) {
+			if (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT) {
 				unitMoveDir = 1.0f;
 				index = 0;
 			}

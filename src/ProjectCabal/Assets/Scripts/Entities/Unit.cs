@@ -79,7 +79,7 @@ public partial class Unit : SpawnableObject
 
 	protected void DecreaseHealth(int val)
 	{ 
-		if ( m_immune == Immune_e.PACIFIST_MODE )
+		if ( m_immune == Immune_e.IMMUNE_ALL )
 		{
 			return;
 		}
@@ -317,7 +317,7 @@ public partial class Unit : SpawnableObject
 				Unit mcUnit = col.gameObject.GetComponent<Unit>();
 				if(mcUnit.player != this.player )
 				{
-					if( mcUnit.IsAlive() && mcUnit.m_immune != Immune_e.PACIFIST_MODE ) 
+					if( mcUnit.IsAlive() && mcUnit.m_immune != Immune_e.IMMUNE_ALL ) 
 					{
 						if ( ( ControllerBattlefield.Instance.m_target == null
 							|| ControllerBattlefield.Instance.m_target == this

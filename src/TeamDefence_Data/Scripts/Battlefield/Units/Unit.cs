@@ -177,7 +177,7 @@ public partial class Unit : SpawnableObject
         {
             this.SetSpeed(2f);
         }
-        else if (!this.m_bPathClear || this.m_anim_bCombat || this.m_tower != null || this.m_FTETime > 0f || this.m_firingRotationState != Unit.RotationState.FRS_HOLD)
+        else if (!this.m_bPathClear || this.m_anim_bCombat || this.m_tower != null || this.m_FTETime > 0f || this.m_firingRotationState != Unit.FiringRotationState.FIRING_NONE)
         {
             this.SetSpeed(0f);
         }

@@ -1093,7 +1093,7 @@ public class InterfaceBattlefield : MonoBehaviour
 				if (Game.Instance.isSinglePlayer == true)
 				{
 					//First Strike is Earned if the player has not played that level before
-					if (preResultsLevelState == Level.LevelState.LEVEL_NONE)
+					if (preResultsLevelState == Level.LevelState.LEVEL_AVAILABLE)
 					{
 						totalBadgesToBeEarned++;
 						totalXPToBeEarned += 250;
@@ -1106,7 +1106,7 @@ public class InterfaceBattlefield : MonoBehaviour
 	                }
 					
 					bool bhasBeenCompleted =
-												(preResultsLevelState == Level.LevelState.LEVEL_NONE ||
+												(preResultsLevelState == Level.LevelState.LEVEL_AVAILABLE ||
 					                        	preResultsLevelState == Level.LevelState.LEVEL_BRONZE) ? true : false;
 					
 					//If Victory 

@@ -47,7 +47,7 @@ public partial class Unit : SpawnableObject
         List<Unit> armyUnits = player == ControllerBattlefield.Instance.player1 ? ControllerBattlefield.Instance.player2Units : ControllerBattlefield.Instance.player1Units;
         for (int i = 0; i < armyUnits.Count; ++i)
         {
-            if (armyUnits[i].m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_INFANTRY)
+            if (armyUnits[i].m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_SMALL)
             {
                 armyUnits[i].UpdateLane();
             }
@@ -158,7 +158,7 @@ public partial class Unit : SpawnableObject
         LaneScript newLane = ControllerBattlefield.Instance.GetLaneFromPosSafe(transform.position);
         ChangeLane( newLane );
 
-        if (m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_INFANTRY)
+        if (m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_SMALL)
         {
             if (Mathf.Abs(transform.position.z - m_subLaneZSlots[2]) < 1.0f)
             {
@@ -377,7 +377,7 @@ public partial class Unit : SpawnableObject
                 shownAbilitiesThisPress = false;
                 if (ControllerBattlefield.Instance.activeCommand != null)
                 {
-                    if (unit.m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_INFANTRY && (unit.m_immune == Immune_e.NOT_IMMUNE || unit.m_tower != null))
+                    if (unit.m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_SMALL && (unit.m_immune == Immune_e.NOT_IMMUNE || unit.m_tower != null))
                     {
                         if (ControllerBattlefield.Instance.activeCommand.player == unit.player && (ControllerBattlefield.Instance.activeCommand.CommandID == "DA_CMD_ForTheEmperor" || ControllerBattlefield.Instance.activeCommand.CommandID == "O_CMD_Warpath"))
                         {
@@ -485,7 +485,7 @@ public partial class Unit : SpawnableObject
             {
                 if (_speed == 0.0f)
                 {
-                    if (m_firingRotationState == FiringRotationState.NOT_FIRING)
+                    if (m_firingRotationState == FiringRotationState.FIRING_NONE)
                     {
                         m_anim_bStopVehicle = true;
                     }
@@ -584,7 +584,7 @@ public partial class Unit : SpawnableObject
 
         if (IsAnyMoraleTutorial())
         {
-            if (!IsFleeing() && IsMoraleBreakTutorial() && this.player.playerType == PlayerData.PLAYER_LOCAL && m_unitDefinition.ID == "Guardsman")
+            if (!IsFleeing() && IsMoraleBreakTutorial() && this.player.playerType == PlayerData.PLAYER_TYPE.PLAYER_HUMAN && m_unitDefinition.ID == "Guardsman")
             {
                 if (!m_anim_bSpecial2)
                 {

@@ -44,7 +44,7 @@ public class InterfaceCampaign : MonoBehaviour
 			if(lastLevel != null)
 			{
 				if (string.IsNullOrEmpty(lastLevel.mEndConversation)==false 
-					&& lastLevel.currentState != Level.LevelState.LEVEL_UNLOCKED 
+					&& lastLevel.currentState != Level.LevelState.LEVEL_AVAILABLE 
 					&& lastLevel.currentState != Level.LevelState.LEVEL_BRONZE)
 				{
 					Conversation conversation = Game.Instance.singlePlayerProfile.faction.GetConversation(lastLevel.mEndConversation);

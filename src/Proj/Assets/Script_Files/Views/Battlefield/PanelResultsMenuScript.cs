@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using SocialProfile;
+using static SocialProfile;
 
 public class PanelResultsMenuScript : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using RadicalBattleServerCommon;
 
 public partial class Unit : SpawnableObject                 // Server + Local
 {

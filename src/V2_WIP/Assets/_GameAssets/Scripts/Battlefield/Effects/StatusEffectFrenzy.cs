@@ -13,7 +13,7 @@ public class StatusEffectFrenzy : StatusEffect
         unit.m_rangedWeapon.SetAttackRate(unit.m_rangedWeapon.attackRate * 2);
 
         GameObject obj = unit.CreateEmitter((GameObject)ControllerBattlefield.Instance.battlefieldPrefabsShared.PrefabFrenzyRef.m_asset);
-        if (ControllerBattlefield.Instance.activePlayer.battlefieldSide == BattlefieldSide.BATTLEFIELD_SIDE_RIGHT)
+        if (ControllerBattlefield.Instance.activePlayer.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_RIGHT)
         {
             obj.transform.localPosition = new Vector3(-1.0f, 3.0f, 0.0f);
         }

@@ -220,7 +220,7 @@ public class DLCScreen : BasicScreen
 
     void PurchaseDelegate(BaseInAppPurchaseValidator.InAppPurchaseResult_e result)
     {
-        if (result == BaseInAppPurchaseValidator.InAppPurchaseResult_e.E_SUCCESS)
+        if (result == BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_SUCCESS)
         {   
             Analytics.Instance.TrackEvent(Analytics.TrackingEventCategories_e.TEC_PURCHASE, m_currentlyPurchasingItem.m_itemStoreId.ToString(), "Purchased product", 0);
 

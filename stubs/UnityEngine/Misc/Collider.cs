@@ -1,0 +1,120 @@
+// Stand-in for UnityEngine.Collider, BoxCollider, CapsuleCollider and Rigidbody (Unity engine): the shapes'
+// sizes (capsules upright), and their world bounds (the box around the shape's transformed corners) that
+// Physics tests against. Rigidbody holds its settings; nothing is simulated.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        private bool m_enabled = true;
+
+        public bool enabled
+        {
+            get { return m_enabled; }
+            set { m_enabled = value; }
+        }
+
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 half = LocalSize * 0.5f;
+                Bounds b = new Bounds(transform.TransformPoint(LocalCenter - half), Vector3.zero);
+                for (int i = 1; i < 8; i++)
+                {
+                    Vector3 corner = new Vector3((i & 1) != 0 ? half.x : -half.x, (i & 2) != 0 ? half.y : -half.y, (i & 4) != 0 ? half.z : -half.z);
+                    b.Encapsulate(transform.TransformPoint(LocalCenter + corner));
+                }
+                return b;
+            }
+        }
+
+        internal virtual Vector3 LocalCenter
+        {
+            get { return Vector3.zero; }
+        }
+
+        internal virtual Vector3 LocalSize
+        {
+            get { return Vector3.zero; }
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        private Vector3 m_center = Vector3.zero;
+        private Vector3 m_size = Vector3.one;
+
+        public Vector3 center
+        {
+            get { return m_center; }
+            set { m_center = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return m_size; }
+            set { m_size = value; }
+        }
+
+        internal override Vector3 LocalCenter
+        {
+            get { return m_center; }
+        }
+
+        internal override Vector3 LocalSize
+        {
+            get { return m_size; }
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        private Vector3 m_center = Vector3.zero;
+        private float m_radius = 0.5f;
+        private float m_height = 2f;
+
+        public Vector3 center
+        {
+            get { return m_center; }
+            set { m_center = value; }
+        }
+
+        public float radius
+        {
+            get { return m_radius; }
+            set { m_radius = value; }
+        }
+
+        public float height
+        {
+            get { return m_height; }
+            set { m_height = value; }
+        }
+
+        internal override Vector3 LocalCenter
+        {
+            get { return m_center; }
+        }
+
+        internal override Vector3 LocalSize
+        {
+            get { return new Vector3(m_radius * 2f, System.Math.Max(m_height, m_radius * 2f), m_radius * 2f); }
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        private float m_angularDrag = 0.05f;
+
+        public float angularDrag
+        {
+            get { return m_angularDrag; }
+            set { m_angularDrag = value; }
+        }
+
+        // Nothing is simulated here, so a torque turns nothing.
+        public void AddTorque(Vector3 torque)
+        {
+        }
+    }
+}
