@@ -468,7 +468,7 @@ public abstract class SpawnableObject : MonoBehaviour
 			MethodInfo method = this.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			if(method != null)
 			{
-				method.Invoke(this, new object[]{parameter});
+				method.Invoke(this, parameter as object[] ?? new object[]{parameter});
 			}
 			else
 			{

@@ -293,7 +293,7 @@ public class NetworkController : MonoBehaviour
 
     private IEnumerator CheckConnection()
     {
-        WWW www = new WWW("https://www.google.com");
+        WWW www = new WWW(System.Environment.GetEnvironmentVariable("SOV_SERVER") ?? "https://www.google.com");
         yield return www;
 
         if (www.error != null)

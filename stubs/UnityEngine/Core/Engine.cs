@@ -41,6 +41,7 @@ namespace UnityEngine
         private static Dictionary<Coroutine, int> s_steppedFrame = new Dictionary<Coroutine, int>();
         internal static List<Component> s_building;
         internal static HashSet<Component> s_noPlaceholders = new HashSet<Component>();
+        internal static Dictionary<Component, HashSet<string>> s_keepNull = new Dictionary<Component, HashSet<string>>();
         private static int s_prefabDepth;
         internal static string s_loadedLevelName = "";
 
@@ -92,6 +93,21 @@ namespace UnityEngine
             {
                 s_prefabDepth--;
             }
+        }
+
+        // Marks fields that the scene leaves empty ("None"), so no placeholder is put in them.
+        public static void KeepNull(Component component, params string[] fields)
+        {
+            HashSet<string> kept;
+            if (!s_keepNull.TryGetValue(component, out kept))
+                s_keepNull[component] = kept = new HashSet<string>();
+            kept.UnionWith(fields);
+        }
+
+        // True for the blank objects put in for missing scene content.
+        public static bool IsPlaceholder(GameObject go)
+        {
+            return go.m_isPlaceholder;
         }
 
         public static IEnumerable<GameObject> Roots()

@@ -10,6 +10,7 @@ namespace UnityEngine
         internal bool m_activeSelf = true;
         internal bool m_dontDestroyOnLoad;
         internal bool m_isAsset;
+        internal bool m_isPlaceholder;
         private Transform m_transform;
 
         public string tag = "Untagged";

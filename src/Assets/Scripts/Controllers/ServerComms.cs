@@ -34,7 +34,7 @@ public class ServerComms : MonoBehaviour
 
     
 
-    private readonly String m_databaseServerAddress = "https://ft1.gameserver.example/";
+    private readonly String m_databaseServerAddress = System.Environment.GetEnvironmentVariable("SOV_SERVER") ?? "https://ft1.gameserver.example/";
 
     private readonly String m_postFactionWinString = "ft/ft_post.php?faction_id=*faction*&score=*score*";
     private readonly String m_getFactionScoresString = "ft/ft_results.php";

@@ -138,6 +138,7 @@ public class XPBooster : MonoBehaviour
                 if (inAppPurchase == InAppPurchaseValidator.InAppPurchaseID_e.IAP_MIN) continue;
 
                 int i = (int)inAppPurchase - 1;
+                if (i < 0 || i >= m_boosters.Length) continue;
                 
                 string key = m_boosters[i].m_iapID.ToString();
                 XmlElement element = (XmlElement)boosters.SelectSingleNode(key);

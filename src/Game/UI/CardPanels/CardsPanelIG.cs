@@ -223,7 +223,7 @@ public class CardsPanelIG : CardsPanel
 			}
 		}
 		
-		queueItems = new QueueItem[3];
+		queueItems = new QueueItem[4];
 		for (int i = 0; i < queueItemGroups.Length; i++)
 		{
 			UISprite item 			= queueItemGroups[i].transform.Find("queue_item").GetComponent<UISprite>();

@@ -39,7 +39,7 @@ public abstract class BuildingCardGeneratorIG : BuildingCardGeneratorImperial
         cardPrefabAsset = ControllerBattlefield.Instance.BattlefieldPrefabsImpG(player).PrefabCardRef.m_asset;
     }
 
-    protected virtual void InitInputListener()
+    protected override void InitInputListener()
     {
         if (IsLocallyOwned())
         {

@@ -1,0 +1,184 @@
+// Player's commands: frames, click, send, tap, drag, show, quit.
+using System;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class Commands
+{
+    // Runs one command line; false on quit.
+    public static bool Run(string line)
+    {
+        string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
+            return true;
+        Console.WriteLine("> " + line.Trim());
+        switch (words[0])
+        {
+            case "frames":
+                Engine.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                break;
+            case "click":
+                Click(Arg(line, 1));
+                break;
+            case "send":
+                Send(words[1], words[2], words.Length > 3 ? string.Join(" ", words, 3, words.Length - 3) : null);
+                break;
+            case "tap":
+                Drag(words[1], null);
+                break;
+            case "drag":
+                Drag(words[1], words[2]);
+                break;
+            case "show":
+                Console.Write(Show(words.Length > 1 ? Arg(line, 1) : null));
+                break;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine("unknown command: " + words[0]);
+                break;
+        }
+        return true;
+    }
+
+    private static string Arg(string line, int index)
+    {
+        return line.Trim().Split(new char[] { ' ' }, index + 1, StringSplitOptions.RemoveEmptyEntries)[index];
+    }
+
+    private static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null)
+            Console.WriteLine("no active object named " + name);
+        return go;
+    }
+
+    // What NGUI does when a button is pressed and released over it.
+    public static void Click(string name)
+    {
+        GameObject go = Find(name);
+        if (go == null)
+            return;
+        UICamera.hoveredObject = go;
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        Engine.RunFrame();
+    }
+
+    // SendMessage, as a wired button would; the argument is converted to what the method takes.
+    public static void Send(string name, string function, string arg)
+    {
+        GameObject go = Find(name);
+        if (go == null)
+            return;
+        object value = null;
+        if (arg != null)
+        {
+            value = arg;
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            {
+                MethodInfo m = FindMethod(mb.GetType(), function);
+                if (m != null)
+                {
+                    value = Convert(arg, m.GetParameters()[0].ParameterType);
+                    break;
+                }
+            }
+        }
+        go.SendMessage(function, value, SendMessageOptions.RequireReceiver);
+        Engine.RunFrame();
+    }
+
+    private static MethodInfo FindMethod(Type type, string name)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (m.Name == name && m.GetParameters().Length == 1)
+                    return m;
+            }
+        }
+        return null;
+    }
+
+    private static object Convert(string arg, Type type)
+    {
+        if (type == typeof(GameObject))
+            return GameObject.Find(arg);
+        if (type.IsEnum)
+            return Enum.Parse(type, arg);
+        if (type == typeof(string) || type == typeof(object))
+            return arg;
+        return System.Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    // A mouse press over the object's collider, a move to the second object (for a drag), and a release,
+    // through Input, so the game's InputController sees a player's touch.
+    public static void Drag(string name, string toName)
+    {
+        GameObject from = Find(name);
+        GameObject to = toName == null ? from : Find(toName);
+        if (from == null || to == null)
+            return;
+        Input.SetMouse(ScreenPoint(from), true);
+        Engine.RunFrames(2);
+        if (to != from)
+        {
+            Input.SetMouse(Vector3.Lerp(ScreenPoint(from), ScreenPoint(to), 0.5f), true);
+            Engine.RunFrames(2);
+            Input.SetMouse(ScreenPoint(to), true);
+            Engine.RunFrames(2);
+        }
+        Input.SetMouse(ScreenPoint(to), false);
+        Engine.RunFrames(2);
+    }
+
+    private static Vector3 ScreenPoint(GameObject go)
+    {
+        Collider c = go.GetComponent<Collider>();
+        Vector3 world = c != null ? c.bounds.center : go.transform.position;
+        Vector3 screen = Camera.main.WorldToScreenPoint(world);
+        return new Vector3(screen.x, screen.y, 0f);
+    }
+
+    // The active hierarchy under the object (or every root), with the text of each label: the screen.
+    public static string Show(string name)
+    {
+        StringBuilder text = new StringBuilder();
+        if (name != null)
+        {
+            GameObject go = Find(name);
+            if (go != null)
+                Show(go.transform, 0, text);
+            return text.ToString();
+        }
+        foreach (GameObject root in Engine.Roots())
+        {
+            if (root.activeInHierarchy)
+                Show(root.transform, 0, text);
+        }
+        return text.ToString();
+    }
+
+    private static void Show(Transform t, int depth, StringBuilder text)
+    {
+        text.Append(' ', depth * 2).Append(t.name);
+        UILabel label = t.GetComponent<UILabel>();
+        if (label != null)
+            text.Append(" \"").Append(label.text).Append('"');
+        MenuButton2 button = t.GetComponent<MenuButton2>();
+        if (button != null && button.locked)
+            text.Append(" [locked]");
+        text.Append('\n');
+        foreach (Transform child in t)
+        {
+            bool blank = Engine.IsPlaceholder(child.gameObject) && child.GetComponentInChildren<UILabel>() == null;
+            if (child.gameObject.activeSelf && !blank)
+                Show(child, depth + 1, text);
+        }
+    }
+}

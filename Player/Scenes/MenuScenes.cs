@@ -1,0 +1,104 @@
+// scene_main_menu and scene_multiplayer_menus: the screens and popups they register with the front end,
+// their buttons wired as the scenes wire them.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    private static void BuildMainMenu()
+    {
+        Build.Add<ControllerMainMenu>("ControllerMainMenu", null);
+
+        InterfaceMainMenu menu = Screen<InterfaceMainMenu>("InterfaceMainMenu");
+        GameObject go = menu.gameObject;
+        Build.MenuButton("CampaignButton", go, go, "OnCampaignPressed", "S_CAMPAIGN");
+        Build.MenuButton("MultiplayerButton", go, go, "OnMultiplayerPressed", "S_MULTIPLAYER");
+        Build.MenuButton("StoreButton", go, go, "OnStorePressed", "S_STORE");
+        Build.MenuButton("CreditsButton", go, go, "OnCreditsPressed", "S_CREDITS");
+        Build.MenuButton("DebugButton", go, go, "OnDebugPressed", "S_DEBUG");
+        menu.m_creditsPanel = Credits(go);
+
+        DLCScreen store = Screen<DLCScreen>("DLCScreen");
+        store.m_dlcPanelName = "StorePanel";
+        Build.Obj("StorePanel", store.gameObject).AddComponent<UIDraggablePanel>();
+        store.m_storeItemBtnPrefab = Engine.FindPrefab("StoreItemButton");
+        store.m_restoreButton = Build.MenuButton("RestoreButton", store.gameObject, store.gameObject, "OnRestorePressed", "S_RESTORE").gameObject;
+        Build.MenuButton("MainMenuButton", store.gameObject, store.gameObject, "OnMainMenuPressed", "S_MAIN_MENU");
+
+        DebugMenu debug = Screen<DebugMenu>("DebugMenu");
+        foreach (string function in new string[] { "BackButton", "ToggleMultiplayerDebug", "TogglePackManDebug", "ToggleFPSCounter", "ToggleFinalAssets", "ShowLeaderboard", "SubmitToLeaderboard", "EnableProfiling", "ToggleAlwaysSpecialKills", "UnlockAllMissions", "UnlimitedSkill" })
+            Build.MenuButton(function, debug.gameObject, debug.gameObject, function, function);
+
+        AccountServicesScreen account = Screen<AccountServicesScreen>("AccountServicesScreen");
+        account.m_emailEntryRoot = Build.Obj("EmailEntry", account.gameObject);
+        account.m_userNameCreationRoot = Build.Obj("UserNameCreation", account.gameObject);
+        account.m_passwordEntryRoot = Build.Obj("PasswordEntry", account.gameObject);
+        Build.MenuButton("ForgottenPasswordButton", account.m_passwordEntryRoot, account.gameObject, "ForgottenPassword", "S_FORGOTTEN_PASSWORD");
+
+        Popups();
+    }
+
+    private static void BuildMultiplayerMenus()
+    {
+        FactionSelectScreen select = Screen<FactionSelectScreen>("FactionSelectScreen");
+        select.m_factionPanel = Build.Obj("FactionPanel", select.gameObject);
+        select.m_factionPanel.AddComponent<UIDraggablePanel>();
+        select.m_factionButtonPrefab = Engine.FindPrefab("FactionButton");
+        select.m_factionAtlasLoader = select.gameObject.AddComponent<FactionAtlasLoader>();
+        select.m_friendButton = Build.MenuButton("FriendButton", select.gameObject, select.gameObject, "OnFriendPressed", "S_FRIEND");
+        foreach (string function in new string[] { "OnFactionPressed", "OnSkirmishPressed", "OnSkillsPressed", "OnArchivePressed", "OnBackFromArchivePressed", "OnMainMenuPressed" })
+            Build.MenuButton(function.Substring(2).Replace("Pressed", "Button"), select.gameObject, select.gameObject, function, function);
+
+        FactionBattleScreen battle = Screen<FactionBattleScreen>("Faction Battle Screen");
+        battle.gameObject.AddComponent<NetworkView>();
+        GameObject go = battle.gameObject;
+        battle.m_fightButton = Build.MenuButton("FightButton", go, go, "OnFightPressed", "S_FIGHT").gameObject;
+        battle.m_cancelFightButton = Build.MenuButton("CancelFightButton", go, go, "OnCancelFightPressed", "S_CANCEL").gameObject;
+        battle.m_skipButton = Build.MenuButton("SkipButton", go, go, "OnSkipPressed", "S_SKIP");
+        battle.m_backButton = Build.MenuButton("BackButton", go, go, "OnBackButton", "S_BACK");
+
+        Popups();
+        Popup<RatingPopup>("RatingPopup");
+    }
+
+    // A screen: its object, named as the front end knows it, with the interface camera it looks for.
+    private static T Screen<T>(string name) where T : BasicScreen
+    {
+        T screen = Build.Add<T>(name, null);
+        Build.Add<UICamera>("Camera", screen.gameObject).gameObject.AddComponent<Camera>();
+        return screen;
+    }
+
+    private static T Popup<T>(string name) where T : BasicPopup
+    {
+        T popup = Build.Add<T>(name, null);
+        Build.Add<UICamera>("Camera", popup.gameObject);
+        return popup;
+    }
+
+    private static void Popups()
+    {
+        ConfirmPopup confirm = Popup<ConfirmPopup>("ConfirmPopup");
+        GameObject go = confirm.gameObject;
+        confirm.m_okButton = Build.MenuButton("OkButton", go, go, "Confirm", "S_OK").gameObject;
+        confirm.m_confirmButton = Build.MenuButton("ConfirmButton", go, go, "Confirm", "S_CONFIRM").gameObject;
+        confirm.m_cancelButton = Build.MenuButton("CancelButton", go, go, "Cancel", "S_CANCEL").gameObject;
+
+        AssetGatePopup gate = Popup<AssetGatePopup>("AssetGatePopup");
+        gate.m_confirmButton = Build.MenuButton("ConfirmButton", gate.gameObject, gate.gameObject, "Confirm", "S_OK").gameObject;
+    }
+
+    // The credits panel of the main menu, hidden until the credits are asked for.
+    private static CreditsController Credits(GameObject parent)
+    {
+        CreditsController credits = Build.Add<CreditsController>("Credits", parent);
+        credits.scrollSpeed = 300f;
+        credits.prefabCreditsTitle = Engine.FindPrefab("CreditsTitle");
+        credits.prefabCreditsName = Engine.FindPrefab("CreditsName");
+        credits.topSection = Build.Obj("TopSection", credits.gameObject);
+        credits.topSectionAnchor = Build.Add<UIWidget>("TopSectionAnchor", credits.topSection).gameObject;
+        credits.centerSection = Build.Obj("CenterSection", credits.topSection);
+        credits.bottomSection = Build.Add<UIAnchor>("BottomSection", credits.gameObject).gameObject;
+        credits.gameObject.SetActive(false);
+        return credits;
+    }
+}
