@@ -1,7 +1,7 @@
 // Player's prefabs, built from the game's own classes under the asset names the game and its data load.
 using UnityEngine;
 
-public static class Prefabs
+public static partial class Prefabs
 {
     public static void Register()
     {
@@ -9,7 +9,13 @@ public static class Prefabs
         Engine.RegisterPrefab("FactionButton", FactionButton);
         Engine.RegisterPrefab("CreditsTitle", CreditsLine);
         Engine.RegisterPrefab("CreditsName", CreditsLine);
+        RegisterCampaign();
+        RegisterBattlefield();
     }
+
+    static partial void RegisterCampaign();
+
+    static partial void RegisterBattlefield();
 
     private static GameObject StoreItemButton()
     {

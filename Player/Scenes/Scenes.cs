@@ -8,5 +8,11 @@ public static partial class Scenes
         Engine.RegisterScene("scene_void", BuildVoid);
         Engine.RegisterScene("scene_main_menu", BuildMainMenu);
         Engine.RegisterScene("scene_multiplayer_menus", BuildMultiplayerMenus);
+        RegisterCampaign();
+        RegisterBattlefield();
     }
+
+    static partial void RegisterCampaign();
+
+    static partial void RegisterBattlefield();
 }

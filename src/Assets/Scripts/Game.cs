@@ -229,12 +229,14 @@ public class Game : MonoBehaviour
 
     #region Private methods
     // Waits a frame so that every object of the boot scene has started (NetworkController makes ServerComms
-    // in its Start), reads the saves, then opens the main menu.
+    // in its Start), reads the saves, logs in with the stored account (which fetches the server's settings
+    // and text versions), then opens the main menu.
     private IEnumerator StartGame()
     {
         yield return null;
 
         m_fileController.InitPlayerData();
+        NetworkController.SERVERCOMMS.Login();
         LoadScene(Scene.SCENE_MAIN_MENU);
     }
 

@@ -1,0 +1,56 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the game's start (Player) with typed commands, as a player would, and returns what it prints.
+public static class PlayerRun
+{
+    public static string Root
+    {
+        get
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Player", "Player.csproj")))
+                dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+    }
+
+    public static string NewDataFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "sov-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    public static string Run(string commands, string dataFolder = null)
+    {
+        string player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + player + "\"");
+        start.RedirectStandardInput = true;
+        start.RedirectStandardOutput = true;
+        start.RedirectStandardError = true;
+        start.WorkingDirectory = AppContext.BaseDirectory;
+        start.Environment["SOV_DATA"] = dataFolder ?? NewDataFolder();
+        start.Environment.Remove("SOV_SERVER");
+        using (Process process = Process.Start(start))
+        {
+            process.StandardInput.Write(commands.Replace("; ", "\n") + "\nquit\n");
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return output;
+        }
+    }
+
+    // The part of the output after the last command that starts with the given text.
+    public static string After(string output, string command)
+    {
+        int at = output.LastIndexOf("> " + command, StringComparison.Ordinal);
+        Assert.True(at >= 0, "command not run: " + command);
+        return output.Substring(at);
+    }
+}
