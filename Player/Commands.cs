@@ -47,9 +47,28 @@ public static class Commands
         return line.Trim().Split(new char[] { ' ' }, index + 1, StringSplitOptions.RemoveEmptyEntries)[index];
     }
 
+    // The active object of that name; NAME#N is the N-th of several with the same name, in hierarchy order.
     private static GameObject Find(string name)
     {
-        GameObject go = GameObject.Find(name);
+        GameObject go = null;
+        int hash = name.LastIndexOf('#');
+        if (hash > 0)
+        {
+            int n = int.Parse(name.Substring(hash + 1));
+            name = name.Substring(0, hash);
+            foreach (GameObject root in Engine.Roots())
+            {
+                foreach (Transform t in root.GetComponentsInChildren<Transform>())
+                {
+                    if (t.name == name && --n == 0)
+                        go = t.gameObject;
+                }
+            }
+        }
+        else
+        {
+            go = GameObject.Find(name);
+        }
         if (go == null)
             Console.WriteLine("no active object named " + name);
         return go;

@@ -40,13 +40,29 @@ public static partial class Scenes
     private static void BuildMultiplayerMenus()
     {
         FactionSelectScreen select = Screen<FactionSelectScreen>("FactionSelectScreen");
-        select.m_factionPanel = Build.Obj("FactionPanel", select.gameObject);
+        GameObject screen = select.gameObject;
+        FactionTerritoryMap map = screen.AddComponent<FactionTerritoryMap>();
+        for (int i = 0; i < map.m_territorySegments.Length; i++)
+            map.m_territorySegments[i] = Build.Add<UISlicedSprite>("Territory" + i, screen);
+        select.m_factionPanel = Build.Obj("FactionPanel", screen);
         select.m_factionPanel.AddComponent<UIDraggablePanel>();
         select.m_factionButtonPrefab = Engine.FindPrefab("FactionButton");
-        select.m_factionAtlasLoader = select.gameObject.AddComponent<FactionAtlasLoader>();
-        select.m_friendButton = Build.MenuButton("FriendButton", select.gameObject, select.gameObject, "OnFriendPressed", "S_FRIEND");
-        foreach (string function in new string[] { "OnFactionPressed", "OnSkirmishPressed", "OnSkillsPressed", "OnArchivePressed", "OnBackFromArchivePressed", "OnMainMenuPressed" })
-            Build.MenuButton(function.Substring(2).Replace("Pressed", "Button"), select.gameObject, select.gameObject, function, function);
+        select.m_factionAtlasLoader = screen.AddComponent<FactionAtlasLoader>();
+        select.m_archiveFactionAtlasLoader = select.m_factionAtlasLoader;
+        select.m_friendButton = Build.MenuButton("FriendButton", screen, screen, "OnSkirmishPressed", "S_FRIENDS");
+        Build.MenuButton("FactionBattleButton", screen, screen, "OnFactionPressed", "S_MULTIPLAYER");
+        Build.MenuButton("SkillsButton", screen, screen, "OnSkillsPressed", "S_SKILLS");
+        Build.MenuButton("ArchiveButton", screen, screen, "OnArchivePressed", "S_ARCHIVE");
+        Build.MenuButton("MainMenuButton", screen, screen, "OnMainMenuPressed", "S_MAIN_MENU");
+        select.m_archivePanel = Build.Obj("ArchivePanel", screen);
+        Build.MenuButton("ArchiveBackButton", select.m_archivePanel, screen, "OnBackFromArchivePressed", "S_BACK");
+        select.m_wins = Build.Label("Wins", select.m_archivePanel);
+        select.m_losses = Build.Label("Losses", select.m_archivePanel);
+        select.m_campaigns = Build.Label("Campaigns", select.m_archivePanel);
+        select.m_rankInfo = Build.Label("RankInfo", select.m_archivePanel);
+        select.m_factionPoints = Build.Label("FactionPoints", select.m_archivePanel);
+        Build.Label("Title", select.m_titleBar = Build.Obj("TitleBar", screen));
+        Build.Label("CampaignLabel", select.m_campaignLabel = Build.Obj("Campaign", screen));
 
         FactionBattleScreen battle = Screen<FactionBattleScreen>("Faction Battle Screen");
         battle.gameObject.AddComponent<NetworkView>();
