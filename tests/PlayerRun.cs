@@ -26,7 +26,8 @@ public static class PlayerRun
         return dir;
     }
 
-    public static string Run(string commands, string dataFolder = null)
+    // A run with its own game server (Player starts one), or against the given server.
+    public static string Run(string commands, string dataFolder = null, string server = null)
     {
         string player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
         ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + player + "\"");
@@ -35,7 +36,10 @@ public static class PlayerRun
         start.RedirectStandardError = true;
         start.WorkingDirectory = AppContext.BaseDirectory;
         start.Environment["SOV_DATA"] = dataFolder ?? NewDataFolder();
-        start.Environment.Remove("SOV_SERVER");
+        if (server != null)
+            start.Environment["SOV_SERVER"] = server;
+        else
+            start.Environment.Remove("SOV_SERVER");
         using (Process process = Process.Start(start))
         {
             process.StandardInput.Write(commands.Replace("; ", "\n") + "\nquit\n");

@@ -1,0 +1,52 @@
+// The front end's jobs, driven as a player drives Player: the main menu, the faction choice, the store, the
+// debug menu and the credits.
+using Xunit;
+
+public class FrontEndTests
+{
+    private const string Register = "click MultiplayerButton; send AccountServicesScreen EmailSubmit me@example.com; click ConfirmButton; frames 3; send AccountServicesScreen UsernameSubmit Tester; frames 30";
+
+    [Fact]
+    public void StartsToTheMainMenuWithATipOnTheLoadScreen()
+    {
+        string screen = PlayerRun.After(PlayerRun.Run("show"), "show");
+        Assert.Contains("InterfaceMainMenu", screen);
+        Assert.Contains("Label \"Campaign\"", screen);
+        Assert.Matches("Hint \"[^\"S][^\"]+\"", screen);
+    }
+
+    [Fact]
+    public void ChoosingAFactionChangesItAndALockedOneLeadsToTheStore()
+    {
+        string output = PlayerRun.Run(Register + "; show TitleBar; click ImpG Button; show TitleBar; click Orks Button#1; frames 30; show DLCScreen");
+        Assert.Contains("Title \"Initiate\"", output);
+        Assert.Contains("Title \"Trooper\"", PlayerRun.After(output, "click ImpG Button"));
+        Assert.Contains("S_DEATH_SKULLS_STORE_DESC Button", PlayerRun.After(output, "show DLCScreen"));
+    }
+
+    [Fact]
+    public void TheStoreListsPricesAndRefusesAnUnpaidPurchase()
+    {
+        string output = PlayerRun.Run("click StoreButton; show DLCScreen; click S_IMP_FACTION_STORE_DESC Button; frames 5; click RestoreButton; frames 5");
+        Assert.Contains("ItemDescLabel \"Imperial Guard faction\"\n      PriceLabel \"£4.99\"", PlayerRun.After(output, "show DLCScreen"));
+        Assert.Contains("purchaseFailed", PlayerRun.After(output, "click S_IMP"));
+        Assert.DoesNotContain("DLC acquired", output);
+    }
+
+    [Fact]
+    public void TheDebugMenuTogglesAndReturns()
+    {
+        string output = PlayerRun.Run("click DebugButton; click ToggleFPSCounter; click BackButton; show");
+        Assert.Contains("Screen: DebugMenu", output);
+        Assert.Contains("\nFPSHelper\n", PlayerRun.After(output, "show"));
+        Assert.Contains("Screen: InterfaceMainMenu", PlayerRun.After(output, "click BackButton"));
+    }
+
+    [Fact]
+    public void TheCreditsScrollAndReturnToTheMainMenu()
+    {
+        string output = PlayerRun.Run("click CreditsButton; show Credits; frames 300");
+        Assert.Contains("CreditsName(Clone) \"A. Programmer\"", PlayerRun.After(output, "show Credits"));
+        Assert.Contains("Level scene_main_menu loaded.", PlayerRun.After(output, "frames 300"));
+    }
+}
