@@ -27,11 +27,6 @@ namespace UnityEngine
             get { return SystemLanguage.English; }
         }
 
-        public static string loadedLevelName
-        {
-            get { return Engine.s_loadedLevelName; }
-        }
-
         public static void LoadLevel(string name)
         {
             Engine.QueueLoad(name, false);

@@ -43,7 +43,6 @@ namespace UnityEngine
         internal static HashSet<Component> s_noPlaceholders = new HashSet<Component>();
         internal static Dictionary<Component, HashSet<string>> s_keepNull = new Dictionary<Component, HashSet<string>>();
         private static int s_prefabDepth;
-        internal static string s_loadedLevelName = "";
 
         #region Player's side
 
@@ -206,7 +205,7 @@ namespace UnityEngine
                 {
                     mb.m_onEnableCalled = false;
                     CallLifeCycle(mb, "OnDisable");
-                    StopCoroutines(mb, null);
+                    StopCoroutines(mb);
                 }
             }
         }
@@ -336,7 +335,7 @@ namespace UnityEngine
             }
             if (mb.m_awoken)
                 CallLifeCycle(mb, "OnDestroy");
-            StopCoroutines(mb, null);
+            StopCoroutines(mb);
             CancelInvoke(mb, null);
         }
 
@@ -380,7 +379,6 @@ namespace UnityEngine
                     if (!root.m_dontDestroyOnLoad)
                         DestroyNow(root);
                 }
-                s_loadedLevelName = load.m_name;
             }
             Build(() => { build(); return null; });
             if (!load.m_additive)
@@ -496,17 +494,6 @@ namespace UnityEngine
             return found;
         }
 
-        internal static Type FindType(string name)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(name);
-                if (t != null)
-                    return t;
-            }
-            return null;
-        }
-
         #endregion
 
         #region Invoke and coroutines
@@ -554,11 +541,11 @@ namespace UnityEngine
             Step(c);
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, string methodName)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_coroutines.ToArray())
             {
-                if (c.m_owner == owner && (methodName == null || c.m_routine.GetType().Name.Contains("<" + methodName + ">")))
+                if (c.m_owner == owner)
                     Finish(c);
             }
         }

@@ -81,12 +81,6 @@ namespace UnityEngine
             }
         }
 
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
-        }
-
         public void SetActive(bool value)
         {
             if (value == m_activeSelf)
@@ -94,13 +88,6 @@ namespace UnityEngine
             bool wasActive = activeInHierarchy;
             m_activeSelf = value;
             Engine.ActiveChanged(this, wasActive);
-        }
-
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform child in m_transform)
-                child.gameObject.SetActiveRecursively(state);
-            SetActive(state);
         }
 
         public bool CompareTag(string tag)
@@ -122,11 +109,6 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(string className)
-        {
-            return AddComponent(Engine.FindType(className));
-        }
-
         public Component GetComponent(Type type)
         {
             foreach (Component c in m_components)
@@ -141,16 +123,6 @@ namespace UnityEngine
         {
             object c = GetComponent(typeof(T));
             return c == null ? default(T) : (T)c;
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_components)
-            {
-                if (c.GetType().Name == type)
-                    return c;
-            }
-            return null;
         }
 
         public Component[] GetComponents(Type type)
@@ -196,11 +168,6 @@ namespace UnityEngine
             List<Component> found = new List<Component>();
             CollectInChildren(type, includeInactive, found);
             return found.ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -255,15 +222,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            if (!activeInHierarchy)
-                return;
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in m_transform)
-                child.gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
@@ -298,20 +256,5 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> found = new List<GameObject>();
-            foreach (GameObject go in Engine.LiveObjects())
-            {
-                if (go.tag == tag && go.activeInHierarchy)
-                    found.Add(go);
-            }
-            return found.ToArray();
-        }
     }
 }

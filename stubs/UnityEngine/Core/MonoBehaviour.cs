@@ -31,16 +31,6 @@ namespace UnityEngine
             return StartCoroutine(routine);
         }
 
-        public void StopCoroutine(string methodName)
-        {
-            Engine.StopCoroutines(this, methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this, null);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.AddInvoke(this, methodName, time, -1f);
@@ -66,9 +56,5 @@ namespace UnityEngine
             return Engine.IsInvoking(this, methodName);
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

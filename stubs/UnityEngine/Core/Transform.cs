@@ -31,12 +31,6 @@ namespace UnityEngine
             set { m_localScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_localRotation.eulerAngles; }
-            set { m_localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 position
         {
             get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
@@ -197,9 +191,5 @@ namespace UnityEngine
             LookAt(target.position);
         }
 
-        public void Translate(Vector3 translation)
-        {
-            position = position + rotation * translation;
-        }
     }
 }

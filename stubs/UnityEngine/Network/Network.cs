@@ -32,11 +32,6 @@ namespace UnityEngine
         public static string incomingPassword { get; set; }
         public static int minimumAllocatableViewIDs { get; set; }
 
-        public static NetworkPeerType peerType
-        {
-            get { return s_peerType; }
-        }
-
         public static bool isServer
         {
             get { return s_peerType == NetworkPeerType.Server; }
