@@ -230,13 +230,14 @@ public class Game : MonoBehaviour
     #region Private methods
     // Waits a frame so that every object of the boot scene has started (NetworkController makes ServerComms
     // in its Start), reads the saves, logs in with the stored account (which fetches the server's settings
-    // and text versions), then opens the main menu.
+    // and text versions), starts the online services (invites, the Facebook name), then opens the main menu.
     private IEnumerator StartGame()
     {
         yield return null;
 
         m_fileController.InitPlayerData();
         NetworkController.SERVERCOMMS.Login();
+        OnlineServices.Instance.Init(null);
         LoadScene(Scene.SCENE_MAIN_MENU);
     }
 
