@@ -189,6 +189,9 @@ public static class Commands
         UILabel label = t.GetComponent<UILabel>();
         if (label != null)
             text.Append(" \"").Append(label.text).Append('"');
+        UISprite sprite = t.GetComponent<UISprite>();
+        if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+            text.Append(" <").Append(sprite.spriteName).Append('>');
         MenuButton2 button = t.GetComponent<MenuButton2>();
         if (button != null && button.locked)
             text.Append(" [locked]");

@@ -9,8 +9,8 @@ public class CampaignTests
 
     // A new account on the game server stand-in (the multiplayer menus need one), then the multiplayer skill
     // tree: a new multiplayer profile has one skill point (MultiplayerPlayerData), a new single player one none.
-    private const string Register = "send AccountServicesScreen EmailSubmit commander@example.com; frames 5; click ConfirmButton; frames 30; "
-        + "send AccountServicesScreen UsernameSubmit Commander; frames 60; ";
+    private const string Register = "send AccountServicesScreen EmailSubmit commander@example.com; frames 5; "
+        + "click ConfirmButton; frames 30; send AccountServicesScreen UsernameSubmit Commander; frames 60; ";
     private const string ToMultiplayerSkills = "click MultiplayerButton; frames 5; " + Register
         + "click SkillsButton; frames 40; click HeroSkillsButton; ";
 
@@ -47,8 +47,9 @@ public class CampaignTests
     [Fact]
     public void TheChosenFactionsSkillTreeRefusesToLearnWithoutASkillPointAndReturnsToTheCampaign()
     {
-        string output = PlayerRun.Run("click MultiplayerButton; frames 5; " + Register + "frames 10; click ImpG Button; frames 5; "
-            + "click MainMenuButton; frames 40; " + ToCampaign + "click SkillsButton; frames 40; show SkillsWindow; "
+        string output = PlayerRun.Run("click MultiplayerButton; frames 5; " + Register
+            + "frames 10; click ImpG Button; frames 5; click MainMenuButton; frames 40; " + ToCampaign
+            + "click SkillsButton; frames 40; show SkillsWindow; "
             + "click SkillButtonIG_SKILL_Aegis; show SkillDescriptionCamera; click LearnButton; show BattleSkillsPanel; "
             + "click ReturnButton; frames 40; show CampaignInterface");
 

@@ -12,7 +12,7 @@ public static partial class Scenes
 
     private static void BuildCampaign()
     {
-        GameObject root = UIRoot();
+        GameObject root = InterfaceRoot();
         InterfaceCampaign campaign = Build.Add<InterfaceCampaign>("CampaignInterface", root);
         GameObject go = campaign.gameObject;
         campaign.prefabButtonTimeEntry = Engine.FindPrefab("TimeEntryButton");
@@ -70,13 +70,13 @@ public static partial class Scenes
 
     private static void BuildSkillTree()
     {
-        GameObject root = UIRoot();
+        GameObject root = InterfaceRoot();
         InterfaceSkillTree tree = Build.Add<InterfaceSkillTree>("SkillsWindow", root);
         GameObject go = tree.gameObject;
-        UIButton battleTab = Build.MenuButton("BattleSkillsButton", go, go, "OpenBattleSkillsWindow", "S_BATTLE_SKILLS").gameObject.AddComponent<UIButton>();
-        UIButton heroTab = Build.MenuButton("HeroSkillsButton", go, go, "OpenHeroSkillsWindow", "S_HERO_SKILLS").gameObject.AddComponent<UIButton>();
-        tree.battleSkillsButton = new UIButton[] { battleTab };
-        tree.heroSkillsButton = new UIButton[] { heroTab };
+        DefaultButton battleTab = Build.MenuButton("BattleSkillsButton", go, go, "OpenBattleSkillsWindow", "S_BATTLE_SKILLS");
+        DefaultButton heroTab = Build.MenuButton("HeroSkillsButton", go, go, "OpenHeroSkillsWindow", "S_HERO_SKILLS");
+        tree.battleSkillsButton = new UIButton[] { battleTab.gameObject.AddComponent<UIButton>() };
+        tree.heroSkillsButton = new UIButton[] { heroTab.gameObject.AddComponent<UIButton>() };
         tree.BattleSkillsCamera = Build.Obj("BattleSkillsCamera", go);
         tree.BattleSkillsPanel = Build.Obj("BattleSkillsPanel", tree.BattleSkillsCamera);
         tree.HeroSkillsCamera = Build.Obj("HeroSkillsCamera", go);
@@ -111,7 +111,7 @@ public static partial class Scenes
     }
 
     // The root of a scene's interface, with its camera.
-    private static GameObject UIRoot()
+    private static GameObject InterfaceRoot()
     {
         GameObject root = Build.Add<UIRoot>("UIRoot", null).gameObject;
         Build.Add<UICamera>("Camera", root).gameObject.AddComponent<Camera>();

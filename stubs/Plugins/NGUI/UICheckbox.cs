@@ -1,5 +1,6 @@
 // Stand-in for UICheckbox (NGUI 2.x): a checkbox or radio button. A click toggles it; a change of state
-// unchecks the other boxes under the same radio root and sends functionName(bool) to eventReceiver.
+// unchecks the other boxes under the same radio root and sends functionName(bool) to eventReceiver; its start
+// sets its initial state that way.
 using UnityEngine;
 
 public class UICheckbox : MonoBehaviour
@@ -29,8 +30,9 @@ public class UICheckbox : MonoBehaviour
     {
         if (!m_started)
         {
-            m_checked = startsChecked;
+            m_checked = !startsChecked;
             m_started = true;
+            Set(startsChecked);
         }
     }
 
