@@ -74,10 +74,31 @@ public static class Commands
         return go;
     }
 
+    // The active object of that name that NGUI would take a press on: when the one Find gives is on a layer
+    // that no interface camera takes events from (NGUI never sees it), the first one on such a layer.
+    private static GameObject FindPressable(string name)
+    {
+        GameObject go = Find(name);
+        int mask = 0;
+        foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(UICamera)))
+            mask |= ((UICamera)o).eventReceiverMask;
+        if (go == null || name.IndexOf('#') >= 0 || (mask & (1 << go.layer)) != 0)
+            return go;
+        foreach (GameObject root in Engine.Roots())
+        {
+            foreach (Transform t in root.GetComponentsInChildren<Transform>())
+            {
+                if (t.name == name && (mask & (1 << t.gameObject.layer)) != 0)
+                    return t.gameObject;
+            }
+        }
+        return go;
+    }
+
     // What NGUI does when a button is pressed and released over it.
     public static void Click(string name)
     {
-        GameObject go = Find(name);
+        GameObject go = FindPressable(name);
         if (go == null)
             return;
         UICamera.hoveredObject = go;
@@ -139,10 +160,16 @@ public static class Commands
     // through Input, so the game's InputController sees a player's touch.
     public static void Drag(string name, string toName)
     {
-        GameObject from = Find(name);
+        GameObject from = FindPressable(name);
         GameObject to = toName == null ? from : Find(toName);
         if (from == null || to == null)
             return;
+        if (IsInterface(from))
+        {
+            DragInterface(from, to);
+            return;
+        }
+        UICamera.hoveredObject = null;
         Input.SetMouse(ScreenPoint(from), true);
         Engine.RunFrames(2);
         if (to != from)
@@ -153,6 +180,38 @@ public static class Commands
             Engine.RunFrames(2);
         }
         Input.SetMouse(ScreenPoint(to), false);
+        Engine.RunFrames(2);
+    }
+
+    // An interface object (an NGUI widget or button): NGUI, not Input, takes its touches.
+    private static bool IsInterface(GameObject go)
+    {
+        return go.GetComponent<UIWidget>() != null || go.GetComponent<UIButtonMessage>() != null || go.GetComponent<MenuButton2>() != null;
+    }
+
+    // What NGUI does when an interface object is pressed, dragged to the other object's point on the screen
+    // and released: OnPress(true), OnDrag with the pointer's moves, OnPress(false) (and OnClick when it did
+    // not move). The interface is laid out in screen pixels: an interface object's point is its x and y.
+    private static void DragInterface(GameObject from, GameObject to)
+    {
+        Vector3 start = new Vector3(from.transform.position.x, from.transform.position.y, 0f);
+        Vector3 end = IsInterface(to) ? new Vector3(to.transform.position.x, to.transform.position.y, 0f) : ScreenPoint(to);
+        UICamera.hoveredObject = from;
+        from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        Engine.RunFrames(2);
+        if (to != from)
+        {
+            Vector3 half = (end - start) * 0.5f;
+            for (int i = 0; i < 2; i++)
+            {
+                from.SendMessage("OnDrag", new Vector2(half.x, half.y), SendMessageOptions.DontRequireReceiver);
+                Engine.RunFrames(2);
+            }
+        }
+        from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        if (to == from)
+            from.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        UICamera.hoveredObject = null;
         Engine.RunFrames(2);
     }
 

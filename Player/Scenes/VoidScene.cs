@@ -38,7 +38,8 @@ public static partial class Scenes
         Build.Add<FrontEndController>("FrontEndController", root);
         ControllerLoadScreen loadScreen = Build.Add<ControllerLoadScreen>("ControllerLoadScreen", root);
         loadScreen.m_factionAtlasLoader = loadScreen.gameObject.AddComponent<FactionAtlasLoader>();
-        loadScreen.continueButton = Build.Button("ContinueButton", loadScreen.gameObject, loadScreen.gameObject, "ActivateNewScene");
+        loadScreen.inputLoadPanelRef = Build.Obj("InputLoadPanel", loadScreen.gameObject);
+        loadScreen.continueButton = Build.Button("ContinueButton", loadScreen.inputLoadPanelRef, loadScreen.gameObject, "ActivateNewScene");
         loadScreen.hintTextbox = Build.Label("Hint", loadScreen.gameObject);
     }
 
