@@ -11,11 +11,17 @@ public static partial class Prefabs
         Engine.RegisterPrefab("CreditsName", CreditsLine);
         RegisterCampaign();
         RegisterBattlefield();
+        RegisterBattleTactics();
+        RegisterBattleFlow();
     }
 
     static partial void RegisterCampaign();
 
     static partial void RegisterBattlefield();
+
+    static partial void RegisterBattleTactics();
+
+    static partial void RegisterBattleFlow();
 
     private static GameObject StoreItemButton()
     {

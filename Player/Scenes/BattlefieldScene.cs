@@ -164,8 +164,15 @@ public static partial class Scenes
             controller.cardSlots[i] = border.gameObject;
         }
         controller.endCardBar = Build.Add<UISprite>("EndCardBar", deck).gameObject;
+        BuildBattleTactics(ui, controller);
+        BuildBattleFlow(ui, controller);
         root.transform.position = new Vector3(0f, 0f, 10000f);
     }
+
+    // The tactics, commands and abilities windows; the battle's flow (pause, speed, tutorial, results, music).
+    static partial void BuildBattleTactics(InterfaceBattlefield ui, ControllerBattlefield controller);
+
+    static partial void BuildBattleFlow(InterfaceBattlefield ui, ControllerBattlefield controller);
 
     // A faction's build menu: a button per building, sending the menu's build function, and a back button.
     private static GameObject BuildMenu<T>(string name, GameObject parent, GameObject controller, params string[] buildings) where T : PanelBuildMenuScript
