@@ -540,6 +540,8 @@ public class ControllerBattlefield : MonoBehaviour
 
 		currentLevel = aiPlayer.faction.GetCurrentLevel();
 		m_levelName = currentLevel.name;
+		if (!string.IsNullOrEmpty(NetworkController.SERVERCOMMS.CachedRaidData))
+			Game.Instance.fileController.InitPlayerDataFromDecryptedData(aiPlayer, NetworkController.SERVERCOMMS.CachedRaidData);
 		
 		string currentFaction = Game.Instance.multiPlayerProfile.faction.FactionID;
 		Analytics.Instance.TrackEvent(Analytics.TrackingEventCategories_e.TEC_GAMEPLAY_BATTLE, 

@@ -1,0 +1,93 @@
+// Matchmaking, raid mode and the online services, played from Player: one process, the master server's host
+// list in it, the game server stand-in, and the social services not signed in.
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+public class MultiplayerTests
+{
+    private const string Register = "click MultiplayerButton; send AccountServicesScreen EmailSubmit me@example.com; click ConfirmButton; frames 3; send AccountServicesScreen UsernameSubmit Tester; frames 30; ";
+
+    [Fact]
+    public void TheSearchHostsAGameAndOnTimeOutOffersARaidBattleAgainstTheAI()
+    {
+        string output = PlayerRun.Run("click DebugButton; click ToggleMultiplayerDebug; click BackButton; " + Register
+            + "click FactionBattleButton; frames 905; show ConfirmPopup; click ConfirmButton; frames 60; click ContinueButton; frames 300");
+        string search = PlayerRun.After(output, "click FactionBattleButton");
+        Assert.Contains("OnMasterServerEvent: HostListReceived", search);
+        Assert.Contains("OnMasterServerEvent: RegistrationSucceeded", search);
+        Assert.Contains("m_body \"No opponent found", PlayerRun.After(output, "show ConfirmPopup"));
+        string raid = PlayerRun.After(output, "click ConfirmButton");
+        Assert.Contains("Network.Disconnect from: KillGameIAmHosting", raid);
+        Assert.Contains("Started Raid: ", raid);
+        Assert.Contains("m_type: O_", PlayerRun.After(output, "click ContinueButton"));
+    }
+
+    [Fact]
+    public void CancellingTheSearchLeavesTheHostedGame()
+    {
+        string output = PlayerRun.Run(Register + "click FactionBattleButton; frames 30; click BackButton; frames 5");
+        string back = PlayerRun.After(output, "click BackButton");
+        Assert.Contains("Network.Disconnect from: KillGameIAmHosting", back);
+        Assert.Contains("Screen: FactionSelectScreen", back);
+    }
+
+    [Fact]
+    public void FacebookAchievementsAndLeaderboardsReportNotSignedInAndTheGameGoesOn()
+    {
+        string output = PlayerRun.Run("click DebugButton; click ShowLeaderboard; click SubmitToLeaderboard; click BackButton; "
+            + Register + "click FriendButton; frames 150; show FactionSelectScreen");
+        Assert.Contains("not signed in: can't show leaderboard L_MULTIPLAYER_MAIN", output);
+        Assert.Contains("not signed in: score 1 for L_MULTIPLAYER_MAIN not sent", output);
+        string friend = PlayerRun.After(output, "click FriendButton");
+        Assert.Contains("Facebook login failed: Not signed in to Facebook", friend);
+        Assert.Contains("not signed in: achievement A_GENERAL_DEEP_STRIKE", friend);
+        Assert.Contains("FactionBattleButton", PlayerRun.After(output, "show FactionSelectScreen"));
+    }
+
+    // After a raid match the multiplayer profile counts the result, and the game sends the rating and the
+    // stats to the server (followed through MultiplayerPlayerData: no battle ends in Player, since units
+    // don't walk without root motion).
+    [Fact]
+    public void ARaidMatchsResultIsCountedAndSentToTheServer()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        GameServer server = GameServer.Start(port);
+        System.Environment.SetEnvironmentVariable("SOV_SERVER", server.Url);
+        new StudioClassTests();
+        GameObject services = new GameObject("Services");
+        try
+        {
+            if (NetworkController.SERVERCOMMS == null)
+                services.AddComponent<NetworkController>();
+            if (OnlineServices.Instance == null)
+                services.AddComponent<OnlineServices>().gameObject.AddComponent<SocialProfile>();
+            Engine.RunFrames(2);
+            ServerComms comms = services.GetComponent<ServerComms>() ?? NetworkController.SERVERCOMMS;
+            Game.Instance.fileController.InitPlayerData();
+            bool registered = false;
+            comms.Register("raider@example.com", "hash", "Raider", r => registered = r);
+            Engine.RunFrames(3);
+            Assert.True(registered);
+            MultiplayerPlayerData profile = Game.Instance.multiPlayerProfile;
+
+            profile.FinishMultiplayerGame(1010f, true, true);
+            Engine.RunFrames(5);
+            Assert.Equal(1, profile.GetLifeTimeWins());
+            Assert.Equal(1010f, profile.GetELORanking());
+            string account = new WebClient().DownloadString(server.Url + "multiplayer/MPRequestsV2.php?task=login2&emailAdd=raider@example.com&passHash=hash");
+            Assert.Contains("\"elo\":1010", account);
+            Assert.Contains("\"" + profile.faction.FactionID + "Wins\":1", account);
+        }
+        finally
+        {
+            Object.DestroyImmediate(services);
+            System.Environment.SetEnvironmentVariable("SOV_SERVER", null);
+            server.Stop();
+        }
+    }
+}
