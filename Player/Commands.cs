@@ -251,6 +251,9 @@ public static class Commands
         UISprite sprite = t.GetComponent<UISprite>();
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
             text.Append(" <").Append(sprite.spriteName).Append('>');
+        UIWidget widget = t.GetComponent<UIWidget>();
+        if (widget != null && widget.alpha == 0f)
+            text.Append(" [hidden]");
         MenuButton2 button = t.GetComponent<MenuButton2>();
         if (button != null && button.locked)
             text.Append(" [locked]");

@@ -6,53 +6,9 @@ using Xunit;
 
 public class BattlefieldTests
 {
-    private const string Register = "send AccountServicesScreen EmailSubmit commander@example.com; frames 5; "
-        + "click ConfirmButton; frames 30; send AccountServicesScreen UsernameSubmit Commander; frames 60; ";
-
-    // The faction's button in the faction select screen (the DLC Ork factions come first).
-    private static string FactionButton(string faction)
-    {
-        return faction == "Orks" ? "Orks Button#3" : faction + " Button";
-    }
-
-    // Main menu, faction, campaign, Day 2's battle, and the load screen's continue button.
-    private static string ToBattle(string faction)
-    {
-        string choose = faction == "DarkAngels" ? "" : "click MultiplayerButton; frames 5; " + Register
-            + "frames 10; click " + FactionButton(faction) + "; frames 5; click MainMenuButton; frames 40; ";
-        return choose + "click CampaignButton; frames 40; click Day2; click Tutorial5; click FightButton; frames 30; "
-            + "click ContinueButton; frames 30; ";
-    }
-
-    // A saved single player profile of the faction that has won Day 1's main mission, as the game saves it.
-    private static string WonDay1(string faction)
-    {
-        string folder = PlayerRun.NewDataFolder();
-        System.Environment.SetEnvironmentVariable("SOV_DATA", folder);
-        if (FactionManager.Instance == null)
-        {
-            GameObject go = new GameObject("FactionManager");
-            go.SetActive(false);
-            go.AddComponent<FactionManager>().textFile = (TextAsset)Resources.Load("InitialFactions");
-            go.SetActive(true);
-        }
-        if (Game.Instance == null)
-        {
-            GameObject go = new GameObject("Game");
-            go.SetActive(false);
-            go.AddComponent<Game>().enabled = false;
-            go.SetActive(true);
-        }
-        PlayerData profile = new PlayerData(PlayerData.PLAYER_TYPE.PLAYER_HUMAN, FactionManager.Instance.CreateFaction(faction));
-        profile.faction.SetCurrentLevel("Tutorial1");
-        profile.faction.SetCurrentLevelState(Level.LevelState.LEVEL_SILVER);
-        profile.SaveData(faction + "_SP.xml");
-        return folder;
-    }
-
     private static string Play(string faction, string commands)
     {
-        return PlayerRun.Run(ToBattle(faction) + commands, WonDay1(faction));
+        return PlayerRun.Run(Start.ToBattle(faction) + commands, Start.WonDay1(faction));
     }
 
     // Each faction's card building, the card it makes, its price, and the unit it spawns.

@@ -7,11 +7,9 @@ public class CampaignTests
 {
     private const string ToCampaign = "click CampaignButton; frames 40; ";
 
-    // A new account on the game server stand-in (the multiplayer menus need one), then the multiplayer skill
-    // tree: a new multiplayer profile has one skill point (MultiplayerPlayerData), a new single player one none.
-    private const string Register = "send AccountServicesScreen EmailSubmit commander@example.com; frames 5; "
-        + "click ConfirmButton; frames 30; send AccountServicesScreen UsernameSubmit Commander; frames 60; ";
-    private const string ToMultiplayerSkills = "click MultiplayerButton; frames 5; " + Register
+    // The multiplayer skill tree: a new multiplayer profile has one skill point (MultiplayerPlayerData), a new single
+    // player one none.
+    private const string ToMultiplayerSkills = Start.Register
         + "click SkillsButton; frames 40; click HeroSkillsButton; ";
 
     [Fact]
@@ -47,7 +45,7 @@ public class CampaignTests
     [Fact]
     public void TheChosenFactionsSkillTreeRefusesToLearnWithoutASkillPointAndReturnsToTheCampaign()
     {
-        string output = PlayerRun.Run("click MultiplayerButton; frames 5; " + Register
+        string output = PlayerRun.Run(Start.Register
             + "frames 10; click ImpG Button; frames 5; click MainMenuButton; frames 40; " + ToCampaign
             + "click SkillsButton; frames 40; show SkillsWindow; "
             + "click SkillButtonIG_SKILL_Aegis; show SkillDescriptionCamera; click LearnButton; show BattleSkillsPanel; "
@@ -88,7 +86,7 @@ public class CampaignTests
         PlayerRun.Run(ToMultiplayerSkills + "click SkillButtonDA_SKILL_Ravenwing; click LearnButton", data);
 
         // The game server stand-in forgets its accounts when Player stops: the stored log in fails, register again.
-        string output = PlayerRun.Run("click MultiplayerButton; frames 10; click OkButton; " + Register
+        string output = PlayerRun.Run("click MultiplayerButton; frames 10; click OkButton; " + Start.Account
             + "click SkillsButton; frames 40; click HeroSkillsButton; show SkillsWindow", data);
 
         string tree = PlayerRun.After(output, "show SkillsWindow");

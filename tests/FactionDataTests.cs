@@ -70,7 +70,9 @@ public class FactionDataTests
             }
             foreach (Command command in faction.commands)
             {
-                Assert.NotNull(faction.GetSkill(command.requiredSkill));
+                // GetSkill keeps the DLC gate: a command sold separately has its skill found only this way.
+                Assert.NotNull(faction.GetSkill(command.requiredSkill)
+                    ?? faction.commandSkills.Select(s => s.FindID(command.requiredSkill, false)).FirstOrDefault(s => s != null));
             }
             foreach (CardDefinition card in faction.cardDefinitions.Where(c => c.actionType == CardDefinition.CardActionType.LANE_UNIT))
             {

@@ -4,8 +4,6 @@ using Xunit;
 
 public class FrontEndTests
 {
-    private const string Register = "click MultiplayerButton; send AccountServicesScreen EmailSubmit me@example.com; click ConfirmButton; frames 3; send AccountServicesScreen UsernameSubmit Tester; frames 30";
-
     [Fact]
     public void StartsToTheMainMenuWithATipOnTheLoadScreen()
     {
@@ -18,7 +16,7 @@ public class FrontEndTests
     [Fact]
     public void ChoosingAFactionChangesItAndALockedOneLeadsToTheStore()
     {
-        string output = PlayerRun.Run(Register + "; show TitleBar; click ImpG Button; show TitleBar; click Orks Button#1; frames 30; show DLCScreen");
+        string output = PlayerRun.Run(Start.Register + "show TitleBar; click ImpG Button; show TitleBar; click Orks Button#1; frames 30; show DLCScreen");
         Assert.Contains("Title \"Initiate\"", output);
         Assert.Contains("Title \"Trooper\"", PlayerRun.After(output, "click ImpG Button"));
         Assert.Contains("S_DEATH_SKULLS_STORE_DESC Button", PlayerRun.After(output, "show DLCScreen"));

@@ -7,12 +7,10 @@ using Xunit;
 
 public class MultiplayerTests
 {
-    private const string Register = "click MultiplayerButton; send AccountServicesScreen EmailSubmit me@example.com; click ConfirmButton; frames 3; send AccountServicesScreen UsernameSubmit Tester; frames 30; ";
-
     [Fact]
     public void TheSearchHostsAGameAndOnTimeOutOffersARaidBattleAgainstTheAI()
     {
-        string output = PlayerRun.Run("click DebugButton; click ToggleMultiplayerDebug; click BackButton; " + Register
+        string output = PlayerRun.Run("click DebugButton; click ToggleMultiplayerDebug; click BackButton; " + Start.Register
             + "click FactionBattleButton; frames 905; show ConfirmPopup; click ConfirmButton; frames 60; click ContinueButton; frames 300");
         string search = PlayerRun.After(output, "click FactionBattleButton");
         Assert.Contains("OnMasterServerEvent: HostListReceived", search);
@@ -27,7 +25,7 @@ public class MultiplayerTests
     [Fact]
     public void CancellingTheSearchLeavesTheHostedGame()
     {
-        string output = PlayerRun.Run(Register + "click FactionBattleButton; frames 30; click BackButton; frames 5");
+        string output = PlayerRun.Run(Start.Register + "click FactionBattleButton; frames 30; click BackButton; frames 5");
         string back = PlayerRun.After(output, "click BackButton");
         Assert.Contains("Network.Disconnect from: KillGameIAmHosting", back);
         Assert.Contains("Screen: FactionSelectScreen", back);
@@ -37,7 +35,7 @@ public class MultiplayerTests
     public void FacebookAchievementsAndLeaderboardsReportNotSignedInAndTheGameGoesOn()
     {
         string output = PlayerRun.Run("click DebugButton; click ShowLeaderboard; click SubmitToLeaderboard; click BackButton; "
-            + Register + "click FriendButton; frames 150; show FactionSelectScreen");
+            + Start.Register + "click FriendButton; frames 150; show FactionSelectScreen");
         Assert.Contains("not signed in: can't show leaderboard L_MULTIPLAYER_MAIN", output);
         Assert.Contains("not signed in: score 1 for L_MULTIPLAYER_MAIN not sent", output);
         string friend = PlayerRun.After(output, "click FriendButton");

@@ -8,8 +8,6 @@ using Xunit;
 
 public class ServerTests
 {
-    private const string Register = "click MultiplayerButton; send AccountServicesScreen EmailSubmit me@example.com; click ConfirmButton; frames 3; send AccountServicesScreen UsernameSubmit Tester; frames 30";
-
     private static GameServer StartServer(string dataFolder = null)
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -26,14 +24,14 @@ public class ServerTests
         try
         {
             string profile = PlayerRun.NewDataFolder();
-            Assert.Contains("Level scene_multiplayer_menus loaded.", PlayerRun.Run(Register, profile, server.Url));
+            Assert.Contains("Level scene_multiplayer_menus loaded.", PlayerRun.Run(Start.Register, profile, server.Url));
 
             // The stored account logs in again on the next start.
             string again = PlayerRun.Run("click MultiplayerButton; frames 30", profile, server.Url);
             Assert.Contains("Level scene_multiplayer_menus loaded.", PlayerRun.After(again, "click MultiplayerButton"));
 
             // Elsewhere, the known address asks for the password: a wrong one is refused; a reset is sent.
-            string elsewhere = PlayerRun.Run("click MultiplayerButton; send AccountServicesScreen EmailSubmit me@example.com; click ConfirmButton; frames 3; send AccountServicesScreen PasswordSubmit notmypassword; frames 3; show ConfirmPopup; click OkButton; click ForgottenPasswordButton; frames 3; show ConfirmPopup", null, server.Url);
+            string elsewhere = PlayerRun.Run("click MultiplayerButton; send AccountServicesScreen EmailSubmit commander@example.com; click ConfirmButton; frames 3; send AccountServicesScreen PasswordSubmit notmypassword; frames 3; show ConfirmPopup; click OkButton; click ForgottenPasswordButton; frames 3; show ConfirmPopup", null, server.Url);
             Assert.Contains("m_body \"Wrong user name or password.\"", elsewhere);
             Assert.DoesNotContain("scene_multiplayer_menus", elsewhere);
             Assert.Contains("m_body \"A password reset", PlayerRun.After(elsewhere, "click ForgottenPasswordButton"));
@@ -63,7 +61,7 @@ public class ServerTests
             Assert.Equal(100, comms.GetFactionScore(2));
             Assert.Equal(0, comms.GetFactionScore(3));
 
-            string screen = PlayerRun.After(PlayerRun.Run(Register + "; show FactionPanel", null, server.Url), "show FactionPanel");
+            string screen = PlayerRun.After(PlayerRun.Run(Start.Register + "show FactionPanel", null, server.Url), "show FactionPanel");
             Assert.Contains("Label \"Dark Angels: 50%\"", screen);
             Assert.Contains("Label \"Imperial Guard: 0%\"", screen);
         }
@@ -99,7 +97,7 @@ public class ServerTests
     public void TheAssetPacksAreFetchedOnceAndOpenTheAssetGate()
     {
         string profile = PlayerRun.NewDataFolder();
-        string first = PlayerRun.Run(Register + "; click FactionBattleButton", profile);
+        string first = PlayerRun.Run(Start.Register + "click FactionBattleButton", profile);
         Assert.Contains("re-download of pack", first);
         Assert.Contains("Screen: Faction Battle Screen", PlayerRun.After(first, "click FactionBattleButton"));
         Assert.DoesNotContain("re-download of pack", PlayerRun.Run("frames 30", profile));

@@ -9,21 +9,7 @@ public class StudioClassTests
     public StudioClassTests()
     {
         System.Environment.SetEnvironmentVariable("SOV_DATA", PlayerRun.NewDataFolder());
-        if (FactionManager.Instance == null)
-        {
-            GameObject go = new GameObject("FactionManager");
-            go.SetActive(false);
-            go.AddComponent<FactionManager>().textFile = (TextAsset)Resources.Load("InitialFactions");
-            go.SetActive(true);
-        }
-        if (Game.Instance == null)
-        {
-            // The game's root, awake (it makes the FileController) but not started: no scene is loaded here.
-            GameObject go = new GameObject("Game");
-            go.SetActive(false);
-            go.AddComponent<Game>().enabled = false;
-            go.SetActive(true);
-        }
+        Start.GameData();
     }
 
     [Fact]

@@ -31,8 +31,9 @@ public static partial class Scenes
         GameObject music = Group(Build.Obj("MUSIC", audio), "MUSIC");
         BattleMusicController battleMusic = Group(Build.Obj("BattleMusic", music), "MUSIC").AddComponent<BattleMusicController>();
         Engine.KeepNull(battleMusic, "m_currentlyPlayingLoop");
+        BattleMusic(battleMusic);
         GameObject speech = Group(Build.Obj("SPEECH", audio), "SPEECH");
-        Build.Add<SOVDialogueController>("Dialogue", speech);
+        DialogueLines(Build.Add<SOVDialogueController>("Dialogue", speech));
         audio.AddComponent<SOVAudioController>();
 
         Build.Add<FrontEndController>("FrontEndController", root);

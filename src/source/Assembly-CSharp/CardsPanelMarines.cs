@@ -130,6 +130,7 @@ public class CardsPanelMarines : CardsPanel
     {
         base.Activate(_building);
         m_buildingDA = (BuildingCardGeneratorDA)_building;
+        maxUpgrades = m_buildingDA.maxUpgrades;
 
         spriteMarine.spriteName = m_building.m_currentCardDef.upgradeIcon;
 

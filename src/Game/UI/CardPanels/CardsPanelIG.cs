@@ -179,6 +179,7 @@ public class CardsPanelIG : CardsPanel
 		base.Activate(_building);
 		
 		m_buildingIG = (BuildingCardGeneratorIG)_building;
+		maxUpgrades = m_buildingIG.maxUpgrades;
 		
 		spriteMarine.spriteName = m_building.m_currentCardDef.upgradeIcon;
         if (m_baseCost != null)
