@@ -44,6 +44,19 @@ public class MultiplayerTests
         Assert.Contains("FactionBattleButton", PlayerRun.After(output, "show FactionSelectScreen"));
     }
 
+    [Fact]
+    public void SharingAWinOnFacebookReportsNotSignedInAndTwitterAndEveryplayAreNotOffered()
+    {
+        string output = PlayerRun.Run(Start.ToBattle("DarkAngels", "Skirmish2") + "frames 200; click FacebookBtn; frames 90; "
+            + "show ConfirmPopup; click OkButton; show PanelResultsScreen", Start.WonDay1("DarkAngels"));
+        Assert.Contains("Facebook login failed: Not signed in to Facebook", PlayerRun.After(output, "click FacebookBtn"));
+        Assert.Contains("m_body \"You need to be logged in to Facebook for this.\"", PlayerRun.After(output, "show ConfirmPopup"));
+        string results = PlayerRun.After(output, "show PanelResultsScreen");
+        Assert.Contains("ResultsLabel \"Victory\"", results);
+        Assert.DoesNotContain("TwitterBtn", results);
+        Assert.DoesNotContain("ShareBtn", results);
+    }
+
     // After a raid match the multiplayer profile counts the result, and the game sends the rating and the
     // stats to the server (followed through MultiplayerPlayerData: no battle ends in Player, since units
     // don't walk without root motion).
