@@ -33,9 +33,9 @@ public static class PlayerRun
         ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + player + "\"");
         start.RedirectStandardInput = true;
         start.RedirectStandardOutput = true;
-        start.RedirectStandardError = true;
         start.WorkingDirectory = AppContext.BaseDirectory;
-        start.Environment["SOV_DATA"] = dataFolder ?? NewDataFolder();
+        string data = dataFolder ?? NewDataFolder();
+        start.Environment["SOV_DATA"] = data;
         if (server != null)
             start.Environment["SOV_SERVER"] = server;
         else
@@ -46,6 +46,8 @@ public static class PlayerRun
             process.StandardInput.Close();
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
+            if (dataFolder == null)
+                Directory.Delete(data, true);
             return output;
         }
     }
