@@ -94,4 +94,13 @@ public class CampaignTests
         Assert.Contains("Icon <skill_da_ravenwing_learnt>", tree);
         Assert.Contains("Icon <skill_da_belial_available>", tree);
     }
+
+    [Fact]
+    public void TheMissionsConversationIsShownAndSkipped()
+    {
+        string output = PlayerRun.Run(Start.ToBattle("DarkAngels", "Skirmish1") + "show ConversationDialog; click SkipButton; frames 5; show ConversationDialog",
+            Start.WonDay1("DarkAngels"));
+        Assert.Contains("DialogueText \"We are cut off. Hold until the last of them falls.\"", output);
+        Assert.Contains("no active object named ConversationDialog", PlayerRun.After(output, "click SkipButton"));
+    }
 }
