@@ -245,16 +245,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.LiveObjects())
-            {
-                if (go.tag == tag && go.activeInHierarchy)
-                    return go;
-            }
-            return null;
-        }
-
     }
 }
