@@ -56,13 +56,10 @@ public static class Commands
         {
             int n = int.Parse(name.Substring(hash + 1));
             name = name.Substring(0, hash);
-            foreach (GameObject root in Engine.Roots())
+            foreach (GameObject named in Named(name))
             {
-                foreach (Transform t in root.GetComponentsInChildren<Transform>())
-                {
-                    if (t.name == name && --n == 0)
-                        go = t.gameObject;
-                }
+                if (--n == 0)
+                    go = named;
             }
         }
         else
@@ -84,15 +81,25 @@ public static class Commands
             mask |= ((UICamera)o).eventReceiverMask;
         if (go == null || name.IndexOf('#') >= 0 || (mask & (1 << go.layer)) != 0)
             return go;
+        foreach (GameObject named in Named(name))
+        {
+            if ((mask & (1 << named.layer)) != 0)
+                return named;
+        }
+        return go;
+    }
+
+    // The active objects of that name, in hierarchy order.
+    private static System.Collections.Generic.IEnumerable<GameObject> Named(string name)
+    {
         foreach (GameObject root in Engine.Roots())
         {
             foreach (Transform t in root.GetComponentsInChildren<Transform>())
             {
-                if (t.name == name && (mask & (1 << t.gameObject.layer)) != 0)
-                    return t.gameObject;
+                if (t.name == name)
+                    yield return t.gameObject;
             }
         }
-        return go;
     }
 
     // What NGUI does when a button is pressed and released over it.
