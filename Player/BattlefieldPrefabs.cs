@@ -12,6 +12,7 @@ public static partial class Prefabs
         Engine.RegisterPrefab("PrefabBuildingSlot", Plot);
         Engine.RegisterPrefab("PrefabCard", Card);
         Engine.RegisterPrefab("PrefabBullet", Bullet);
+        Engine.RegisterPrefab("PrefabGrenadeFrag", Grenade);
         Engine.RegisterPrefab("PrefabHUDText", HUDText);
         Engine.RegisterPrefab("PrefabBuildingProgressBar", ProgressBar);
         Engine.RegisterPrefab("PrefabUnitHealthBar", ProgressBar);
@@ -77,14 +78,17 @@ public static partial class Prefabs
         });
     }
 
-    // A unit: its definition and weapons by ID, the body the game moves and hits (capsule and rigidbody), the
-    // trigger box in front that meets other units, and the bullet its ranged weapon fires.
+    // A unit: its definition and weapons by ID, its animator controller (walls and the Aegis line stand where they
+    // are put: their clips have no root motion), the body the game moves and hits (capsule and rigidbody), the
+    // trigger box in front that meets other units, the node its bullets and grenades leave from, and the bullet its
+    // ranged weapon fires.
     private static void Unit(string name, string definition, string melee, string ranged)
     {
         Engine.RegisterPrefab(name, () =>
         {
             GameObject go = Build.Obj(name, null);
             go.AddComponent<Animator>();
+            go.AddComponent<UnitAnimation>().m_rootMotion = definition != "Wall" && definition != "Aegis";
             CapsuleCollider body = go.AddComponent<CapsuleCollider>();
             body.center = new Vector3(0f, 1f, 0f);
             go.AddComponent<Rigidbody>();
@@ -98,8 +102,11 @@ public static partial class Prefabs
             Dialogue(go, definition);
             GameObject trigger = Build.Obj("TriggerBox", go);
             trigger.transform.localPosition = new Vector3(0f, 1f, 0.75f);
-            trigger.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.5f);
+            BoxCollider box = trigger.AddComponent<BoxCollider>();
+            box.size = new Vector3(1f, 1f, 0.5f);
+            box.isTrigger = true;
             trigger.AddComponent<UnitTriggerScript>();
+            Build.Obj("Muzzle_FX_Node", go).transform.localPosition = new Vector3(0f, 1f, 0.5f);
             return go;
         });
     }
@@ -117,6 +124,11 @@ public static partial class Prefabs
         bullet.bulletSpeed = 40f;
         Engine.KeepNull(bullet, "hitEffectPrefab", "defaultMissEffectPrefab");
         return bullet.gameObject;
+    }
+
+    private static GameObject Grenade()
+    {
+        return Build.Add<Grenade>("PrefabGrenadeFrag", null).gameObject;
     }
 
     // The card: its picture, a collider to press, and the message the game points at its OnRelease.

@@ -1,7 +1,8 @@
 // The engine stand-in's own frame loop (not a Unity type): what the Unity player does with a built game.
 // Life cycle as Unity orders it (Awake and OnEnable when a component comes alive on an active object, Start
-// before its first Update, then FixedUpdate, Update, coroutines and invokes, LateUpdate, and destruction at
-// the end of the frame), scene loading through registered builders, prefabs, and calls by reflection.
+// before its first Update, then FixedUpdate and the physics contacts, Update, coroutines and invokes,
+// LateUpdate, and destruction at the end of the frame), scene loading through registered builders, prefabs,
+// and calls by reflection.
 // Registration (RegisterScene, RegisterPrefab) and RunFrame are this stand-in's additions, used only by Player.
 using System;
 using System.Collections;
@@ -141,7 +142,10 @@ namespace UnityEngine
                 }
             }
             if (Time.timeScale > 0f)
+            {
                 CallAll(behaviours, "FixedUpdate");
+                Physics.SendContacts();
+            }
             CallAll(behaviours, "Update");
             RunInvokes();
             StepCoroutines(false);

@@ -30,6 +30,12 @@ namespace UnityEngine
             m_extents = (hi - lo) * 0.5f;
         }
 
+        public bool Intersects(Bounds other)
+        {
+            Vector3 lo = min, hi = max, otherLo = other.min, otherHi = other.max;
+            return lo.x <= otherHi.x && hi.x >= otherLo.x && lo.y <= otherHi.y && hi.y >= otherLo.y && lo.z <= otherHi.z && hi.z >= otherLo.z;
+        }
+
         public bool Contains(Vector3 point)
         {
             Vector3 lo = min;

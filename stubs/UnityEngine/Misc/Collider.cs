@@ -1,16 +1,39 @@
 // Stand-in for UnityEngine.Collider, BoxCollider, CapsuleCollider and Rigidbody (Unity engine): the shapes'
-// sizes (capsules upright), and their world bounds (the box around the shape's transformed corners) that
-// Physics tests against. Rigidbody holds its settings; nothing is simulated.
+// sizes (capsules upright), the trigger flag, the rigidbody they belong to, and their world bounds (the box
+// around the shape's transformed corners) that Physics tests against. Rigidbody holds its settings; nothing is
+// simulated.
 namespace UnityEngine
 {
     public class Collider : Component
     {
         private bool m_enabled = true;
+        private bool m_isTrigger;
 
         public bool enabled
         {
             get { return m_enabled; }
             set { m_enabled = value; }
+        }
+
+        public bool isTrigger
+        {
+            get { return m_isTrigger; }
+            set { m_isTrigger = value; }
+        }
+
+        // The rigidbody on the collider's object or the nearest parent: the body the collider moves with.
+        public Rigidbody attachedRigidbody
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parent)
+                {
+                    Rigidbody body = t.GetComponent<Rigidbody>();
+                    if (body != null)
+                        return body;
+                }
+                return null;
+            }
         }
 
         public Bounds bounds

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Physics, RaycastHit and Collision (Unity engine): casts and overlaps tested against
 // the world bounds of every enabled collider on an active object, honouring layer masks. Casts, as in Unity,
-// miss the colliders they start inside. No simulation: nothing moves or collides by itself.
+// miss the colliders they start inside. Each fixed frame the contact messages are sent for the colliders whose
+// bounds overlap, by Unity's rules. No simulation: nothing moves, bounces or is pushed apart.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -44,6 +45,8 @@ namespace UnityEngine
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public const int AllLayers = ~0;
+
+        private static HashSet<KeyValuePair<Collider, Collider>> s_touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -110,6 +113,59 @@ namespace UnityEngine
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;
+        }
+
+        // The fixed frame's contacts, as Unity sends them: pairs of colliders whose bounds overlap, with a rigidbody
+        // on one side and not the same one on both. A trigger on either side gives OnTriggerEnter, then
+        // OnTriggerStay each frame, and OnTriggerExit once apart; two solid colliders give OnCollisionEnter.
+        // Both objects get the message, with the other's collider (or the collision with the other's object).
+        internal static void SendContacts()
+        {
+            List<Collider> all = Colliders(AllLayers);
+            Bounds[] bounds = new Bounds[all.Count];
+            Rigidbody[] bodies = new Rigidbody[all.Count];
+            for (int i = 0; i < all.Count; i++)
+            {
+                bounds[i] = all[i].bounds;
+                bodies[i] = all[i].attachedRigidbody;
+            }
+            HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+            for (int i = 0; i < all.Count; i++)
+            {
+                for (int j = 0; j < all.Count && bodies[i] != null; j++)
+                {
+                    if ((bodies[j] == null || j > i) && bodies[j] != bodies[i] && bounds[i].Intersects(bounds[j]))
+                        touching.Add(Pair(all[i], all[j]));
+                }
+            }
+            foreach (KeyValuePair<Collider, Collider> pair in touching)
+            {
+                bool trigger = pair.Key.isTrigger || pair.Value.isTrigger;
+                if (!s_touching.Contains(pair))
+                    Send(pair, trigger ? "OnTriggerEnter" : "OnCollisionEnter");
+                else if (trigger)
+                    Send(pair, "OnTriggerStay");
+            }
+            foreach (KeyValuePair<Collider, Collider> pair in s_touching)
+            {
+                if (!touching.Contains(pair) && (pair.Key.isTrigger || pair.Value.isTrigger))
+                    Send(pair, "OnTriggerExit");
+            }
+            s_touching = touching;
+        }
+
+        private static KeyValuePair<Collider, Collider> Pair(Collider a, Collider b)
+        {
+            return a.GetInstanceID() < b.GetInstanceID() ? new KeyValuePair<Collider, Collider>(a, b) : new KeyValuePair<Collider, Collider>(b, a);
+        }
+
+        private static void Send(KeyValuePair<Collider, Collider> pair, string message)
+        {
+            bool collision = message == "OnCollisionEnter";
+            if (pair.Key && pair.Value)
+                pair.Key.gameObject.SendMessage(message, collision ? (object)new Collision(pair.Value.gameObject) : pair.Value, SendMessageOptions.DontRequireReceiver);
+            if (pair.Key && pair.Value)
+                pair.Value.gameObject.SendMessage(message, collision ? (object)new Collision(pair.Key.gameObject) : pair.Key, SendMessageOptions.DontRequireReceiver);
         }
 
         private static List<Collider> Colliders(int layerMask)
