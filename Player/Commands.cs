@@ -19,16 +19,20 @@ public static class Commands
                 Engine.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
                 break;
             case "click":
-                Click(Arg(line, 1));
+                if (Has(words, 1, "click NAME"))
+                    Click(Arg(line, 1));
                 break;
             case "send":
-                Send(words[1], words[2], words.Length > 3 ? string.Join(" ", words, 3, words.Length - 3) : null);
+                if (Has(words, 2, "send NAME FUNCTION [ARG]"))
+                    Send(words[1], words[2], words.Length > 3 ? string.Join(" ", words, 3, words.Length - 3) : null);
                 break;
             case "tap":
-                Drag(words[1], null);
+                if (Has(words, 1, "tap NAME"))
+                    Drag(words[1], null);
                 break;
             case "drag":
-                Drag(words[1], words[2]);
+                if (Has(words, 2, "drag NAME NAME2"))
+                    Drag(words[1], words[2]);
                 break;
             case "show":
                 Console.Write(Show(words.Length > 1 ? Arg(line, 1) : null));
@@ -40,6 +44,15 @@ public static class Commands
                 break;
         }
         return true;
+    }
+
+    // Whether the command has the words it needs after its name; if not, says what it needs.
+    private static bool Has(string[] words, int count, string usage)
+    {
+        if (words.Length > count)
+            return true;
+        Console.WriteLine("usage: " + usage);
+        return false;
     }
 
     private static string Arg(string line, int index)
@@ -106,13 +119,23 @@ public static class Commands
     public static void Click(string name)
     {
         GameObject go = FindPressable(name);
-        if (go == null)
+        if (go == null || !Pressable(go))
             return;
         UICamera.hoveredObject = go;
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         Engine.RunFrame();
+    }
+
+    // NGUI delivers no press to an object whose collider is disabled (a disabled button), nor does a touch hit it.
+    private static bool Pressable(GameObject go)
+    {
+        Collider c = go.GetComponent<Collider>();
+        if (c == null || c.enabled)
+            return true;
+        Console.WriteLine(go.name + " is not pressed: its collider is disabled");
+        return false;
     }
 
     // SendMessage, as a wired button would; the argument is converted to what the method takes.
@@ -169,7 +192,7 @@ public static class Commands
     {
         GameObject from = FindPressable(name);
         GameObject to = toName == null ? from : Find(toName);
-        if (from == null || to == null)
+        if (from == null || to == null || !Pressable(from))
             return;
         if (IsInterface(from))
         {
