@@ -166,18 +166,20 @@ public class BattleFlowTests
     }
 
     // A unit's READY line plays when it is deployed, one of its takes; another line within 2 s of any line is
-    // refused (global cooldown), the same line within 10 s too (line cooldown).
+    // refused (global cooldown), the same line within 10 s too (line cooldown). The battle sorts the lines for
+    // both its factions: an enemy unit's line is found too, and its unit keeps it (not the player's team).
     [Fact]
     public void DeployedUnitsSayTheirLinesWithinTheirCooldowns()
     {
         string output = Play("Skirmish1", "click SkipButton; frames 330; drag PrefabCard(Clone)#1 Lane3; frames 30; "
-            + "drag PrefabCard(Clone)#1 Lane3; frames 90; click PrefabCard(Clone)#1; frames 5; drag PrefabCard(Clone)#1 Lane3");
+            + "drag PrefabCard(Clone)#1 Lane3; frames 90; click PrefabCard(Clone)#1; frames 5; drag PrefabCard(Clone)#1 Lane2");
 
-        string[] deploys = output.Split("> drag PrefabCard(Clone)#1 Lane3");
+        string[] deploys = output.Split("> drag PrefabCard(Clone)#1 Lane");
         Assert.Matches("SUCESS Played: speech_tacticalmarine_ready_[12] \\(AudioClip\\)\tUnit:PrefabTacticalMarineUnit", deploys[1]);
         Assert.Contains("FAILED TriggerLine: READY\t\t|| GLOBAL cooldown failed", deploys[2]);
         Assert.Contains("FAILED TriggerLine: READY\t\t|| LINE cooldown failed", deploys[3]);
         Assert.Equal(3, Count(output, "Spawned Unit | CardTacticalMarine"));
+        Assert.Matches("FAILED TriggerLine: speech_(ork|gretchin)_ready_[12]\t\t\\|\\| UNIT is not the player's team", output);
     }
 
     // The audio settings, set as a settings control would and applied, are saved in the preferences; a new run

@@ -2,8 +2,9 @@
 // the campaign), the pause button, the fast forward checkbox, the tutorial boxes TutorialManager looks up by
 // name (each a PanelTutorial, the lane ones with a TutorialLaneHighlight) and the deck highlight they use,
 // the skirmish counter, the results screen, the cutscene fade, the credits, the popups (a medal's, leaving a
-// multiplayer battle, a rematch) and the messages' camera.
-// Also the music containers and dialogue lines scene_void's audio objects hold (BattleMusic, DialogueLines).
+// multiplayer battle, a rematch), the messages' camera and the unit dialogue, under its speech group (its
+// Start sorts the lines for this battle's two factions).
+// Also the music containers scene_void's battle music holds (BattleMusic).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -44,6 +45,7 @@ public static partial class Scenes
         ui.cutsceneFade.gameObject.SetActive(false);
         ui.creditsPanel = Credits(root);
         Popups();
+        DialogueLines(Build.Add<SOVDialogueController>("Dialogue", Group(Build.Obj("Speech", null), "SPEECH")));
 
         // The messages' texts are made at run time on the HUD text camera.
         ControllerMessages messages = ui.PanelMessages.GetComponent<ControllerMessages>();
@@ -168,7 +170,7 @@ public static partial class Scenes
         return container;
     }
 
-    // scene_void's unit dialogue (SOVDialogueController.m_factionDialogue): the line each unit of a base faction
+    // The battle's unit dialogue (SOVDialogueController.m_factionDialogue): the line each unit of a base faction
     // says when it is deployed (READY), in two takes; a line plays at most once in 10 s, any line once in 2 s.
     public static void DialogueLines(SOVDialogueController dialogue)
     {

@@ -32,8 +32,7 @@ public static partial class Scenes
         BattleMusicController battleMusic = Group(Build.Obj("BattleMusic", music), "MUSIC").AddComponent<BattleMusicController>();
         Engine.KeepNull(battleMusic, "m_currentlyPlayingLoop");
         BattleMusic(battleMusic);
-        GameObject speech = Group(Build.Obj("SPEECH", audio), "SPEECH");
-        DialogueLines(Build.Add<SOVDialogueController>("Dialogue", speech));
+        Group(Build.Obj("SPEECH", audio), "SPEECH");
         audio.AddComponent<SOVAudioController>();
 
         Build.Add<FrontEndController>("FrontEndController", root);

@@ -94,13 +94,15 @@ namespace UnityEngine
                 Engine.DestroyNow(obj);
         }
 
+        // Keeps a root object (with its children) across scene loads; on an object under a parent it does nothing,
+        // as in Unity: the object goes with its scene's root.
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;
             if (go == null && target is Component)
                 go = ((Component)target).gameObject;
-            if (go != null)
-                go.transform.root.gameObject.m_dontDestroyOnLoad = true;
+            if (go != null && go.transform.parent == null)
+                go.m_dontDestroyOnLoad = true;
         }
 
         public static Object FindObjectOfType(Type type)
