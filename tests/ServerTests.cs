@@ -31,7 +31,7 @@ public class ServerTests
             Assert.Contains("Level scene_multiplayer_menus loaded.", PlayerRun.After(again, "click MultiplayerButton"));
 
             // Elsewhere, the known address asks for the password: a wrong one is refused; a reset is sent.
-            string elsewhere = PlayerRun.Run("click MultiplayerButton; send AccountServicesScreen EmailSubmit commander@example.com; click ConfirmButton; frames 3; send AccountServicesScreen PasswordSubmit notmypassword; frames 3; show ConfirmPopup; click OkButton; click ForgottenPasswordButton; frames 3; show ConfirmPopup", null, server.Url);
+            string elsewhere = PlayerRun.Run("click MultiplayerButton; send EmailInput OnInput commander@example.com; click ConfirmEmailButton; click ConfirmButton; frames 3; send PasswordInput OnInput notmypassword; click ConfirmPasswordButton; frames 3; show ConfirmPopup; click OkButton; click ForgottenPasswordButton; frames 3; show ConfirmPopup", null, server.Url);
             Assert.Contains("m_body \"Wrong user name or password.\"", elsewhere);
             Assert.DoesNotContain("scene_multiplayer_menus", elsewhere);
             Assert.Contains("m_body \"A password reset", PlayerRun.After(elsewhere, "click ForgottenPasswordButton"));

@@ -3,9 +3,9 @@ using UnityEngine;
 
 public static class Start
 {
-    // A new account on the account screen, then the multiplayer menus.
-    public const string Account = "send AccountServicesScreen EmailSubmit commander@example.com; frames 5; "
-        + "click ConfirmButton; frames 30; send AccountServicesScreen UsernameSubmit Commander; frames 60; ";
+    // A new account typed into the account screen's fields and confirmed by its buttons, then the multiplayer menus.
+    public const string Account = "send EmailInput OnInput commander@example.com; click ConfirmEmailButton; frames 5; "
+        + "click ConfirmButton; frames 30; send UsernameInput OnInput Commander; click ConfirmUsernameButton; frames 60; ";
 
     // The same from the main menu's Multiplayer button.
     public const string Register = "click MultiplayerButton; frames 5; " + Account;

@@ -28,11 +28,25 @@ public static partial class Scenes
         foreach (string function in new string[] { "BackButton", "ToggleMultiplayerDebug", "TogglePackManDebug", "ToggleFPSCounter", "ToggleFinalAssets", "ShowLeaderboard", "SubmitToLeaderboard", "EnableProfiling", "ToggleAlwaysSpecialKills", "UnlockAllMissions", "UnlimitedSkill" })
             Build.MenuButton(function, debug.gameObject, debug.gameObject, function, function);
 
+        // The account screen: a section for the email, one for a new account's user name (with the label shown
+        // when the name is taken) and one for a known account's password, each with its text field and buttons.
         AccountServicesScreen account = Screen<AccountServicesScreen>("AccountServicesScreen");
-        account.m_emailEntryRoot = Build.Obj("EmailEntry", account.gameObject);
-        account.m_userNameCreationRoot = Build.Obj("UserNameCreation", account.gameObject);
-        account.m_passwordEntryRoot = Build.Obj("PasswordEntry", account.gameObject);
-        Build.MenuButton("ForgottenPasswordButton", account.m_passwordEntryRoot, account.gameObject, "ForgottenPassword", "S_FORGOTTEN_PASSWORD");
+        go = account.gameObject;
+        Build.MenuButton("MainMenuButton", go, go, "OnBackButton", "S_MAIN_MENU");
+        account.m_emailEntryRoot = Build.Obj("EmailEntry", go);
+        account.m_emailLabel = Field("EmailInput", account.m_emailEntryRoot);
+        Build.MenuButton("ConfirmEmailButton", account.m_emailEntryRoot, go, "ConfirmEmail", "S_CONFIRM");
+        account.m_userNameCreationRoot = Build.Obj("UserNameCreation", go);
+        account.m_usernameLabel = Field("UsernameInput", account.m_userNameCreationRoot);
+        Build.MenuButton("ConfirmUsernameButton", account.m_userNameCreationRoot, go, "ConfirmUsername", "S_CONFIRM");
+        Build.MenuButton("NameCreationBackButton", account.m_userNameCreationRoot, go, "NameCreationBack", "S_BACK");
+        account.m_usernameTakenLabel = Build.Label("UsernameTakenLabel", account.m_userNameCreationRoot).gameObject;
+        account.m_usernameTakenLabel.AddComponent<TextTranslator>().labelText = "S_USERNAME_TAKEN";
+        account.m_passwordEntryRoot = Build.Obj("PasswordEntry", go);
+        account.m_passwordLabel = Field("PasswordInput", account.m_passwordEntryRoot);
+        Build.MenuButton("ConfirmPasswordButton", account.m_passwordEntryRoot, go, "ConfirmPassword", "S_CONFIRM");
+        Build.MenuButton("PasswordEntryBackButton", account.m_passwordEntryRoot, go, "PasswordEntryBack", "S_BACK");
+        Build.MenuButton("ForgottenPasswordButton", account.m_passwordEntryRoot, go, "ForgottenPassword", "S_FORGOTTEN_PASSWORD");
 
         Popups();
     }
@@ -74,6 +88,14 @@ public static partial class Scenes
 
         Popups();
         Popup<RatingPopup>("RatingPopup");
+    }
+
+    // A text field: what is typed into it goes into its label.
+    private static UILabel Field(string name, GameObject parent)
+    {
+        UIInput input = Build.Add<UIInput>(name, parent);
+        input.gameObject.AddComponent<BoxCollider>();
+        return input.label = Build.Label("Label", input.gameObject);
     }
 
     // A screen: its object, named as the front end knows it, with the interface camera it looks for.
