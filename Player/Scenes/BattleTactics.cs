@@ -1,7 +1,8 @@
 // The battle's tactics, commands and abilities windows, added to the bare panels of scene_battlefield: each
 // faction's tactics window of a card building (its cards panel with upgrades or card choice, the queue, retire),
-// the tactics window of a resource building (upgrade, retire), the commands window (a button per command of
-// the faction), the Ork hut's Ghazghkull button, the abilities interface around a unit, and the Abilities
+// the tactics window of a resource building (upgrade, retire), the commands window (a button per command in
+// the faction's data: the window's script inits them, for the player and for the AI, which uses only the
+// buttons so inited), the Ork hut's Ghazghkull button, the abilities interface around a unit, and the Abilities
 // controller. Names that the game's Awake looks up with GameObject.Find are as the game writes them.
 using UnityEngine;
 
@@ -17,9 +18,11 @@ public static partial class Scenes
         foreach (GameObject panel in new GameObject[] { ui.DA_PanelResourceTacticsMenu, ui.O_PanelResourceTacticsMenu, ui.IG_PanelResourceTacticsMenu })
             ResourceBuildingTactics(panel);
 
-        TacticsCommandsWindow(ui.DA_PanelTacticsMenuCommands, "DA_CMD_Ravenwing", "DA_CMD_Belial", "DA_CMD_Terminator");
-        TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, "O_CMD_Frazzle");
-        TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave");
+        TacticsCommandsWindow(ui.DA_PanelTacticsMenuCommands, null, "DA_CMD_Ravenwing", "DA_CMD_Belial", "DA_CMD_Terminator", "DA_CMD_Dreadnought");
+        // The Orks' Ghazghkull button is the hut's (its press closes the tactics window), held by the window too.
+        ButtonCommand ghazghkull = ui.O_PanelTacticsMenu.GetComponent<PanelTacticsScriptO>().m_ghazgkullBtn.GetComponent<ButtonCommand>();
+        TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, ghazghkull, "O_CMD_Frazzle", "O_CMD_Warpath");
+        TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, null, "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave");
 
         // The commands button's picture (the command button or, with a card over it, the recycle bin): the button is
         // anchored at the end of the deck, and a card dropped on its picture (its middle) is recycled.
@@ -34,7 +37,7 @@ public static partial class Scenes
     }
 
     // Dark Angels: the marines' cards panel (four upgrade boxes, a queue of three), resolve mode, retire, and the
-    // producers' hero command buttons.
+    // hero command buttons the panel shows by producer (its librarianButton is never used: none is made).
     private static void DarkAngelsTactics(GameObject panel)
     {
         PanelTacticsScriptDA tactics = panel.AddComponent<PanelTacticsScriptDA>();
@@ -57,7 +60,6 @@ public static partial class Scenes
         tactics.m_retireValue = Build.Label("RetireValue", tactics.m_retireBtn);
         tactics.dreadnoughtButton = TacticsCommandButton("DA_CMD_Dreadnought", panel, "command_da_dreadnought");
         tactics.terminatorButton = TacticsCommandButton("DA_CMD_Terminator", panel, "command_da_terminator");
-        tactics.librarianButton = TacticsCommandButton("DA_CMD_Librarian", panel, "command_da_librarian");
     }
 
     // Imperial Guard: the guardsmen's cards panel (four upgrade boxes, a queue of four) and retire.
@@ -181,13 +183,16 @@ public static partial class Scenes
         tactics.retirePrice = Build.Label("RetirePrice", retire.gameObject);
     }
 
-    // A commands window: a button for each of the faction's commands, in the panel the window's script inits.
-    private static void TacticsCommandsWindow(GameObject panel, params string[] commands)
+    // A commands window: a button for each of the faction's commands, in the panel the window's script inits, and
+    // the one placed elsewhere (if any).
+    private static void TacticsCommandsWindow(GameObject panel, ButtonCommand elsewhere, params string[] commands)
     {
         PanelCommandsScript script = panel.GetComponent<PanelCommandsScript>();
-        script.commands = new ButtonCommand[commands.Length];
+        script.commands = new ButtonCommand[commands.Length + (elsewhere != null ? 1 : 0)];
         for (int i = 0; i < commands.Length; i++)
             script.commands[i] = TacticsCommandButton(commands[i], panel, TacticsCommandSprite(commands[i]));
+        if (elsewhere != null)
+            script.commands[commands.Length] = elsewhere;
     }
 
     // The data's sprite name for a command: "command_", the faction's prefix and the command's words, in lower
