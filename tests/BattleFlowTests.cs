@@ -129,7 +129,7 @@ public class BattleFlowTests
         Assert.Contains("BottomXP \"0\"\n  TopXP \"1000\"", results);
         Assert.Contains("Kills \"0\"\n  Losses \"0\"", results);
         Assert.Contains("CampaignBtn", results);
-        Assert.Contains("m_title \"First Strike\"\n  m_body \"You won the battle.\"", PlayerRun.After(output, "show ConfirmPopup"));
+        Assert.Contains("m_title \"First Strike\"\n  m_body \"You fought this battle for the first time.\"", PlayerRun.After(output, "show ConfirmPopup"));
         Assert.Contains("ResultsLabel \"Victory\"", PlayerRun.After(output, "show PanelResultsScreen"));
         string level = PlayerRun.After(campaign, "show Skirmish2");
         Assert.Contains("Checkmark\n  FirstStrike\n  Victory\n", level);

@@ -112,7 +112,7 @@ public class AccountServicesScreen : BasicScreen
         if(username.Length < 3 || username.Length > 30)
         {
             ConfirmPopup popup = (ConfirmPopup)FrontEndController.Instance.FindPopup("ConfirmPopup");
-            popup.ShowInfoPopup("S_ATTENTION", "S_RESET_PASSWORD_CONFIRMATION", this.gameObject, string.Empty, "S_OK");
+            popup.ShowInfoPopup("S_ATTENTION", "S_INVALID_USERNAME", this.gameObject, string.Empty, "S_OK");
         }
         else
         {
