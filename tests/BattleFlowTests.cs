@@ -1,6 +1,6 @@
 // The battle's flow, played from Player as a player would: pause, speed, restart and leave; the tutorials;
 // winning a skirmish, its results and the saved medals; messages, music, unit dialogue and audio settings.
-// Dark Angels throughout; battles on Day 2 with a profile that has won Day 1 (as in BattlefieldTests).
+// Dark Angels throughout; battles on Day 2 with a profile that has won Day 1 (as in BattlefieldTests), or on Day 3.
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -86,14 +86,15 @@ public class BattleFlowTests
     }
 
     // Tutorial10's puzzle tutorial to its end: the player reads on, the enemy waves come, and only a unit
-    // deployed in the middle lane ends it.
+    // deployed in the middle lane ends it. It is on Day 3, which asks for the Frag grenade skill when it opens.
     [Fact]
     public void TheSkirmishTutorialRunsToItsEnd()
     {
         string output = Play("Tutorial10", "show PanelTutorial; click TutorialContinueButton; show PanelTutorial; "
             + "click TutorialContinueButton; show PanelTutorial; click TutorialContinueButton; show PanelTutorial; show SkirmishPanel; "
             + "click TutorialContinueButton; click TutorialContinueButton; show PanelTutorial; frames 900; show PanelTutorial; "
-            + "drag PrefabCard(Clone)#1 Lane1; show PanelTutorial; drag PrefabCard(Clone)#2 Lane2; frames 5; show PanelTutorial");
+            + "drag PrefabCard(Clone)#1 Lane1; show PanelTutorial; drag PrefabCard(Clone)#2 Lane2; frames 5; show PanelTutorial",
+            Start.Won("DarkAngels", new string[] { "Tutorial1", "Tutorial5" }, "DA_SKILL_GrenadeFrag"));
 
         string[] boxes = output.Split("> show PanelTutorial");
         Assert.Contains("PlainBoxTopPanel\n    TutorialText \"In a skirmish you fight the enemy waves", boxes[1]);

@@ -26,7 +26,10 @@ public class BattleTacticsTests
             start.RedirectStandardOutput = true;
             start.WorkingDirectory = AppContext.BaseDirectory;
             start.Environment["SOV_DATA"] = Start.WonDay1(faction, skills);
-            start.Environment.Remove("SOV_SERVER");
+            if (Start.Server(faction) != null)
+                start.Environment["SOV_SERVER"] = Start.Server(faction);
+            else
+                start.Environment.Remove("SOV_SERVER");
             m_process = Process.Start(start);
         }
 

@@ -8,7 +8,7 @@ public class BattlefieldTests
 {
     private static string Play(string faction, string commands)
     {
-        return PlayerRun.Run(Start.ToBattle(faction) + commands, Start.WonDay1(faction));
+        return PlayerRun.Run(Start.ToBattle(faction) + commands, Start.WonDay1(faction), Start.Server(faction));
     }
 
     // Each faction's card building, the card it makes, its price, and the unit it spawns.

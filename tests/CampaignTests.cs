@@ -17,9 +17,10 @@ public class CampaignTests
     {
         string output = PlayerRun.Run(ToCampaign + "show CampaignInterface; click Tutorial2; show MissionPanel; click Day2");
 
+        Assert.DoesNotContain("more than 3 missions", output);
         string map = PlayerRun.After(output, "show CampaignInterface");
         Assert.Contains("Day1\n        Label \"Day 1\"\n        CompletionLabel \"0%\"", map);
-        foreach (string mission in new string[] { "Tutorial1", "Cutscene1", "Tutorial2", "Tutorial4" })
+        foreach (string mission in new string[] { "Tutorial1", "Cutscene1", "Tutorial2" })
             Assert.Contains("      " + mission + "\n", map);
         Assert.DoesNotContain("FirstStrike", map);
         Assert.DoesNotContain("Tutorial5", map);
@@ -45,11 +46,10 @@ public class CampaignTests
     [Fact]
     public void TheChosenFactionsSkillTreeRefusesToLearnWithoutASkillPointAndReturnsToTheCampaign()
     {
-        string output = PlayerRun.Run(Start.Register
-            + "frames 10; click ImpG Button; frames 5; click MainMenuButton; frames 40; " + ToCampaign
+        string output = PlayerRun.Run(Start.Choose("ImpG") + ToCampaign
             + "click SkillsButton; frames 40; show SkillsWindow; "
             + "click SkillButtonIG_SKILL_Aegis; show SkillDescriptionCamera; click LearnButton; show BattleSkillsPanel; "
-            + "click ReturnButton; frames 40; show CampaignInterface");
+            + "click ReturnButton; frames 40; show CampaignInterface", Start.DataFolder("ImpG"), Start.Server("ImpG"));
 
         string tree = PlayerRun.After(output, "show SkillsWindow");
         Assert.Contains("SkillPoints \"0\"", tree);

@@ -13,13 +13,18 @@ public class FrontEndTests
         Assert.Matches("Hint \"[^\"S][^\"]+\"", screen);
     }
 
+    // The Imperial Guard is sold separately: unbought, its button leads to the store; bought (Start.Server: with
+    // the test's own paid billing), it is chosen.
     [Fact]
-    public void ChoosingAFactionChangesItAndALockedOneLeadsToTheStore()
+    public void ALockedFactionLeadsToTheStoreAndABoughtOneIsChosen()
     {
-        string output = PlayerRun.Run(Start.Register + "show TitleBar; click ImpG Button; show TitleBar; click Orks Button#1; frames 30; show DLCScreen");
-        Assert.Contains("Title \"Initiate\"", output);
-        Assert.Contains("Title \"Trooper\"", PlayerRun.After(output, "click ImpG Button"));
-        Assert.Contains("S_DEATH_SKULLS_STORE_DESC Button", PlayerRun.After(output, "show DLCScreen"));
+        string locked = PlayerRun.Run(Start.Register + "show TitleBar; click ImpG Button; frames 30; show DLCScreen");
+        Assert.Contains("Title \"Initiate\"", locked);
+        Assert.Contains("S_IMP_FACTION_STORE_DESC Button", PlayerRun.After(locked, "show DLCScreen"));
+
+        string bought = PlayerRun.Run("click MultiplayerButton; frames 30; click ImpG Button; show TitleBar", Start.DataFolder("ImpG"), Start.Server("ImpG"));
+        Assert.Contains("DLC owned: IAP_IMPG", bought);
+        Assert.Contains("Title \"Trooper\"", PlayerRun.After(bought, "click ImpG Button"));
     }
 
     [Fact]

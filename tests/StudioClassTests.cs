@@ -78,30 +78,31 @@ public class StudioClassTests
         }
     }
 
+    // The Dreadnought: this process may have bought the Imperial Guard already (Start.Server).
     [Fact]
     public void TheStoreSellsOnlyWhenBillingIsPaid()
     {
         InAppPurchaseValidator store = InAppPurchaseValidator.Instance;
         Engine.RunFrames(5);
         BaseInAppPurchaseValidator.InAppPurchaseResult_e result = BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_SUCCESS;
-        store.PurchaseThing(InAppPurchaseValidator.InAppPurchaseID_e.IAP_IMPG, 1, r => result = r);
+        store.PurchaseThing(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED, 1, r => result = r);
         Engine.RunFrames(3);
         Assert.Equal(BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_FAILED, result);
-        Assert.Equal(0, store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_IMPG));
+        Assert.Equal(0, store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED));
 
         GoogleIAB.TestSetPaid(true);
         try
         {
-            store.PurchaseThing(InAppPurchaseValidator.InAppPurchaseID_e.IAP_IMPG, 1, r => result = r);
+            store.PurchaseThing(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED, 1, r => result = r);
             Engine.RunFrames(3);
             Assert.Equal(BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_SUCCESS, result);
-            Assert.Equal(1, store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_IMPG));
+            Assert.Equal(1, store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED));
         }
         finally
         {
             GoogleIAB.TestSetPaid(false);
         }
-        Assert.Empty(Game.DLC_AQUIRED);
+        Assert.DoesNotContain("IAP_DA_DRED", Game.DLC_AQUIRED);
     }
 
     [Fact]
