@@ -248,18 +248,22 @@ public class BattleTacticsTests
         {
             player.Run(Start.ToBattle("DarkAngels") + Build("PlotLeft0", "DropPod") + "frames 30");
             player.Run("tap " + player.Find("PrefabBuildingDropPod") + "; click CheckboxGrenade; click TacticsBackButton; frames 300; "
-                + "click PrefabCard(Clone)#3; frames 30; drag PrefabCard(Clone)#3 Lane2; frames 30");
-            // A drag from the marine (lane 2's start) upwards on the screen, to the player's wall of lane 3.
+                + "click PrefabCard(Clone)#3; frames 30; drag PrefabCard(Clone)#3 Lane2; frames 2");
+            // A drag from the marine (just deployed at lane 2's start) upwards on the screen, to the player's wall of
+            // lane 3; a tap on the enemy's wall of lane 2, where the grenade lands and hurts.
             string marine = player.Find("PrefabTacticalMarineUnit");
-            string wall = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)\\d+)\\n")[6].Groups[1].Value;
-            string output = player.Run("drag " + marine + " " + wall + "; show PanelHelpText; tap Lane2; frames 5; show InterfaceBattlefield; "
-                + "drag " + marine + " " + wall + "; show InterfaceBattlefield");
+            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)\\d+)\\n");
+            string wall = walls[6].Groups[1].Value;
+            string output = player.Run("drag " + marine + " " + wall + "; show PanelHelpText; tap " + walls[5].Groups[1].Value + "; frames 5; "
+                + "show InterfaceBattlefield; drag " + marine + " " + wall + "; show InterfaceBattlefield; frames 90; show PanelHUDText");
 
             string chosen = Section(output, "drag " + marine);
             Assert.Contains("UpdateAbilitiesCursor", chosen);
             Assert.Contains("Starting grenade throw", chosen);
             Assert.Contains("HelpText \"Tap a target\"", Section(output, "show PanelHelpText"));
             Assert.DoesNotContain("HelpText", Section(output, "show InterfaceBattlefield"));
+            Assert.DoesNotContain(" DMG\"", Section(output, "show InterfaceBattlefield"));
+            Assert.Contains(" DMG\"", Section(output, "show PanelHUDText"));
             Assert.DoesNotContain("Starting grenade throw", PlayerRun.After(output, "drag " + marine));
         }
     }

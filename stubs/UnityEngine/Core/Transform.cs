@@ -9,6 +9,9 @@ namespace UnityEngine
     {
         private Transform m_parent;
         internal List<Transform> m_children = new List<Transform>();
+        // Counts every change of any transform (or collider shape): while it stands, Physics keeps the bounds.
+        internal static int s_changes;
+
         private Vector3 m_localPosition = Vector3.zero;
         private Quaternion m_localRotation = Quaternion.identity;
         private Vector3 m_localScale = Vector3.one;
@@ -16,31 +19,31 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return m_localPosition; }
-            set { m_localPosition = value; }
+            set { m_localPosition = value; s_changes++; }
         }
 
         public Quaternion localRotation
         {
             get { return m_localRotation; }
-            set { m_localRotation = value; }
+            set { m_localRotation = value; s_changes++; }
         }
 
         public Vector3 localScale
         {
             get { return m_localScale; }
-            set { m_localScale = value; }
+            set { m_localScale = value; s_changes++; }
         }
 
         public Vector3 position
         {
             get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
-            set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+            set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); s_changes++; }
         }
 
         public Quaternion rotation
         {
             get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
-            set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+            set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; s_changes++; }
         }
 
         public Vector3 eulerAngles
@@ -83,6 +86,7 @@ namespace UnityEngine
                 if (m_parent != null)
                     m_parent.m_children.Remove(this);
                 m_parent = value;
+                s_changes++;
                 if (m_parent != null)
                     m_parent.m_children.Add(this);
                 position = pos;
@@ -94,6 +98,7 @@ namespace UnityEngine
         internal void SetParentLocal(Transform parent)
         {
             m_parent = parent;
+            s_changes++;
             if (parent != null)
                 parent.m_children.Add(this);
         }
@@ -165,6 +170,7 @@ namespace UnityEngine
         public void Rotate(Vector3 eulerAngles)
         {
             m_localRotation = m_localRotation * Quaternion.Euler(eulerAngles);
+            s_changes++;
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)

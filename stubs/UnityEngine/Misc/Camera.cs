@@ -11,15 +11,21 @@ namespace UnityEngine
         private float m_depth;
         private float m_fieldOfView = 60f;
 
+        private static Camera s_main;
+
+        // The first enabled camera tagged MainCamera, kept while it stays so.
         public static Camera main
         {
             get
             {
+                if (s_main && s_main.enabled && s_main.gameObject.activeInHierarchy && s_main.CompareTag("MainCamera"))
+                    return s_main;
                 foreach (Object o in FindObjectsOfType(typeof(Camera)))
                 {
                     Camera camera = (Camera)o;
                     if (camera.enabled && camera.CompareTag("MainCamera"))
                     {
+                        s_main = camera;
                         return camera;
                     }
                 }

@@ -2,12 +2,22 @@
 // sizes (capsules upright), the trigger flag, the rigidbody they belong to, and their world bounds (the box
 // around the shape's transformed corners) that Physics tests against. Rigidbody holds its settings; nothing is
 // simulated.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Collider : Component
     {
+        // Every collider made (prefabs' too), in the order made: what Physics tests against.
+        internal static List<Collider> s_all = new List<Collider>();
+
         private bool m_enabled = true;
         private bool m_isTrigger;
+
+        public Collider()
+        {
+            s_all.Add(this);
+        }
 
         public bool enabled
         {
@@ -36,19 +46,24 @@ namespace UnityEngine
             }
         }
 
+        // The box around the transformed shape: its transformed centre, grown by its three transformed half-axes.
         public Bounds bounds
         {
             get
             {
                 Vector3 half = LocalSize * 0.5f;
-                Bounds b = new Bounds(transform.TransformPoint(LocalCenter - half), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                {
-                    Vector3 corner = new Vector3((i & 1) != 0 ? half.x : -half.x, (i & 2) != 0 ? half.y : -half.y, (i & 4) != 0 ? half.z : -half.z);
-                    b.Encapsulate(transform.TransformPoint(LocalCenter + corner));
-                }
-                return b;
+                Vector3 center = transform.TransformPoint(LocalCenter);
+                Vector3 x = transform.TransformPoint(LocalCenter + new Vector3(half.x, 0f, 0f)) - center;
+                Vector3 y = transform.TransformPoint(LocalCenter + new Vector3(0f, half.y, 0f)) - center;
+                Vector3 z = transform.TransformPoint(LocalCenter + new Vector3(0f, 0f, half.z)) - center;
+                Vector3 extents = new Vector3(Abs(x.x) + Abs(y.x) + Abs(z.x), Abs(x.y) + Abs(y.y) + Abs(z.y), Abs(x.z) + Abs(y.z) + Abs(z.z));
+                return new Bounds(center, extents * 2f);
             }
+        }
+
+        private static float Abs(float value)
+        {
+            return value < 0f ? -value : value;
         }
 
         internal virtual Vector3 LocalCenter
@@ -70,13 +85,13 @@ namespace UnityEngine
         public Vector3 center
         {
             get { return m_center; }
-            set { m_center = value; }
+            set { m_center = value; Transform.s_changes++; }
         }
 
         public Vector3 size
         {
             get { return m_size; }
-            set { m_size = value; }
+            set { m_size = value; Transform.s_changes++; }
         }
 
         internal override Vector3 LocalCenter
@@ -99,19 +114,19 @@ namespace UnityEngine
         public Vector3 center
         {
             get { return m_center; }
-            set { m_center = value; }
+            set { m_center = value; Transform.s_changes++; }
         }
 
         public float radius
         {
             get { return m_radius; }
-            set { m_radius = value; }
+            set { m_radius = value; Transform.s_changes++; }
         }
 
         public float height
         {
             get { return m_height; }
-            set { m_height = value; }
+            set { m_height = value; Transform.s_changes++; }
         }
 
         internal override Vector3 LocalCenter

@@ -47,6 +47,8 @@ namespace UnityEngine
         public const int AllLayers = ~0;
 
         private static HashSet<KeyValuePair<Collider, Collider>> s_touching = new HashSet<KeyValuePair<Collider, Collider>>();
+        private static Dictionary<Collider, Bounds> s_bounds = new Dictionary<Collider, Bounds>(ReferenceEqualityComparer.Instance);
+        private static int s_boundsChanges = -1;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -83,7 +85,7 @@ namespace UnityEngine
             List<Collider> found = new List<Collider>();
             foreach (Collider c in Colliders(layerMask))
             {
-                Bounds b = c.bounds;
+                Bounds b = BoundsOf(c);
                 Vector3 lo = b.min;
                 Vector3 hi = b.max;
                 Vector3 closest = new Vector3(Clamp(position.x, lo.x, hi.x), Clamp(position.y, lo.y, hi.y), Clamp(position.z, lo.z, hi.z));
@@ -102,7 +104,7 @@ namespace UnityEngine
             List<RaycastHit> hits = new List<RaycastHit>();
             foreach (Collider c in Colliders(layerMask))
             {
-                Bounds b = c.bounds;
+                Bounds b = BoundsOf(c);
                 b.extents = b.extents + grow;
                 float d;
                 if (b.Contains(origin) || !b.IntersectRay(ray, out d) || d > distance)
@@ -126,7 +128,7 @@ namespace UnityEngine
             Rigidbody[] bodies = new Rigidbody[all.Count];
             for (int i = 0; i < all.Count; i++)
             {
-                bounds[i] = all[i].bounds;
+                bounds[i] = BoundsOf(all[i]);
                 bodies[i] = all[i].attachedRigidbody;
             }
             HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
@@ -168,13 +170,27 @@ namespace UnityEngine
                 pair.Value.gameObject.SendMessage(message, collision ? (object)new Collision(pair.Key.gameObject) : pair.Key, SendMessageOptions.DontRequireReceiver);
         }
 
+        // A collider's bounds, kept until a transform or a collider's shape changes.
+        private static Bounds BoundsOf(Collider c)
+        {
+            if (s_boundsChanges != Transform.s_changes)
+            {
+                s_bounds.Clear();
+                s_boundsChanges = Transform.s_changes;
+            }
+            Bounds b;
+            if (!s_bounds.TryGetValue(c, out b))
+                s_bounds[c] = b = c.bounds;
+            return b;
+        }
+
         private static List<Collider> Colliders(int layerMask)
         {
-            List<Collider> found = new List<Collider>();
-            foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+            Collider.s_all.RemoveAll(c => c.m_destroyed);
+            List<Collider> found = new List<Collider>(Collider.s_all.Count);
+            foreach (Collider c in Collider.s_all)
             {
-                Collider c = (Collider)o;
-                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0)
+                if (c.enabled && !c.gameObject.m_isAsset && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0)
                 {
                     found.Add(c);
                 }
