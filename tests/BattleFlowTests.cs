@@ -2,6 +2,7 @@
 // winning a skirmish, its results and the saved medals; messages, music, unit dialogue and audio settings.
 // Dark Angels throughout; battles on Day 2 with a profile that has won Day 1 (as in BattlefieldTests), or on Day 3.
 using System.IO;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -83,6 +84,37 @@ public class BattleFlowTests
         Assert.Contains("HighlightAllLanesPanel\n    TutorialText \"Drag your card onto a lane to deploy the unit.\"", boxes[7]);
         Assert.Contains("Spawned Unit | CardTacticalMarine", boxes[7]);
         Assert.StartsWith("\nPanelTutorial\n>", boxes[8]);
+    }
+
+    // Tutorial1 played on to its end at double speed: each card the producers make goes into lane 0, 2 or 4 in
+    // turn; the marines walk, fight the Orks and break the walls, and taking three lanes wins the battle. The won
+    // main mission opens Day 2, as a new run of the game shows.
+    [Fact]
+    public void TutorialOneIsWonByTakingThreeLanesAndOpensDayTwo()
+    {
+        StringBuilder deploys = new StringBuilder();
+        for (int i = 1; i <= 80; i++)
+            deploys.Append("frames 125; click PrefabCard(Clone); frames 5; drag PrefabCard(Clone) Lane" + i % 3 * 2 + "; ");
+        string folder = PlayerRun.NewDataFolder();
+        string output = PlayerRun.Run(Start.ToBattle("DarkAngels", "Tutorial1") + "click SkipButton; frames 5; tap PlotLeft0; "
+            + "click ButtonHyperios; frames 5; click TutorialContinueButton; tap PlotLeft1; click ButtonDropPod; frames 220; "
+            + "tap PlotLeft2; click ButtonDropPod; frames 200; click PrefabCard(Clone); frames 10; drag PrefabCard(Clone) Lane2; "
+            + "click CheckboxSpeed; " + deploys + "show PanelResultsScreen", folder);
+        string campaign = PlayerRun.Run("click CampaignButton; frames 40; click Day2; show CampaignInterface", folder);
+
+        Assert.Contains("Won Level: Tutorial1", output);
+        Assert.Contains("ResultsLabel \"Victory\"", PlayerRun.After(output, "show PanelResultsScreen"));
+        Assert.Contains("      Tutorial5\n", PlayerRun.After(campaign, "show CampaignInterface"));
+    }
+
+    // A battle left to the AI: its Orks break three of the player's walls, take the lanes, and the battle is lost.
+    [Fact]
+    public void ABattleIsLostWhenTheEnemyTakesThreeLanes()
+    {
+        string output = Play("Tutorial5", "click CheckboxSpeed; frames 6000; show PanelResultsScreen");
+
+        Assert.Contains("Lost Level: Tutorial5", output);
+        Assert.Contains("ResultsLabel \"Defeat\"", PlayerRun.After(output, "show PanelResultsScreen"));
     }
 
     // Tutorial10's puzzle tutorial to its end: the player reads on, the enemy waves come, and only a unit

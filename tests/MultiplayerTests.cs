@@ -2,7 +2,6 @@
 // list in it, the game server stand-in, and the social services not signed in.
 using System.Net;
 using System.Net.Sockets;
-using UnityEngine;
 using Xunit;
 
 public class MultiplayerTests
@@ -57,47 +56,30 @@ public class MultiplayerTests
         Assert.DoesNotContain("ShareBtn", results);
     }
 
-    // After a raid match the multiplayer profile counts the result, and the game sends the rating and the
-    // stats to the server (followed through MultiplayerPlayerData: no battle ends in Player, since units
-    // don't walk without root motion).
+    // A raid battle left to the AI is lost by force: the game sends the result to the server, which counts the
+    // loss and keeps the rating (a raid doesn't rate), as the next start's log-in reads.
     [Fact]
-    public void ARaidMatchsResultIsCountedAndSentToTheServer()
+    public void ARaidBattlesEndSendsItsResultToTheServer()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         GameServer server = GameServer.Start(port);
-        System.Environment.SetEnvironmentVariable("SOV_SERVER", server.Url);
-        new StudioClassTests();
-        GameObject services = new GameObject("Services");
         try
         {
-            if (NetworkController.SERVERCOMMS == null)
-                services.AddComponent<NetworkController>();
-            if (OnlineServices.Instance == null)
-                services.AddComponent<OnlineServices>().gameObject.AddComponent<SocialProfile>();
-            Engine.RunFrames(2);
-            ServerComms comms = services.GetComponent<ServerComms>() ?? NetworkController.SERVERCOMMS;
-            Game.Instance.fileController.InitPlayerData();
-            bool registered = false;
-            comms.Register("raider@example.com", "hash", "Raider", r => registered = r);
-            Engine.RunFrames(3);
-            Assert.True(registered);
-            MultiplayerPlayerData profile = Game.Instance.multiPlayerProfile;
+            string folder = PlayerRun.NewDataFolder();
+            string output = PlayerRun.Run("click DebugButton; click ToggleMultiplayerDebug; click BackButton; " + Start.Register
+                + "click FactionBattleButton; frames 905; click ConfirmButton; frames 60; click ContinueButton; click CheckboxSpeed; "
+                + "frames 4500; show PanelResultsScreen", folder, server.Url);
+            string again = PlayerRun.Run("", folder, server.Url);
 
-            profile.FinishMultiplayerGame(1010f, true, true);
-            Engine.RunFrames(5);
-            Assert.Equal(1, profile.GetLifeTimeWins());
-            Assert.Equal(1010f, profile.GetELORanking());
-            string account = new WebClient().DownloadString(server.Url + "multiplayer/MPRequestsV2.php?task=login2&emailAdd=raider@example.com&passHash=hash");
-            Assert.Contains("\"elo\":1010", account);
-            Assert.Contains("\"" + profile.faction.FactionID + "Wins\":1", account);
+            Assert.Contains("Lost Level: First Landing | RaidMode - DarkAngels", output);
+            Assert.Contains("ResultsLabel \"Defeat\"", PlayerRun.After(output, "show PanelResultsScreen"));
+            Assert.Contains("\"elo\":1000,\"DarkAngelsWins\":0,\"DarkAngelsLosses\":1", again);
         }
         finally
         {
-            Object.DestroyImmediate(services);
-            System.Environment.SetEnvironmentVariable("SOV_SERVER", null);
             server.Stop();
         }
     }
