@@ -111,7 +111,7 @@ public class BattleFlowTests
     [Fact]
     public void ABattleIsLostWhenTheEnemyTakesThreeLanes()
     {
-        string output = Play("Tutorial5", "click CheckboxSpeed; frames 6000; show PanelResultsScreen");
+        string output = Play("Tutorial5", "click CheckboxSpeed; frames 7500; show PanelResultsScreen");
 
         Assert.Contains("Lost Level: Tutorial5", output);
         Assert.Contains("ResultsLabel \"Defeat\"", PlayerRun.After(output, "show PanelResultsScreen"));

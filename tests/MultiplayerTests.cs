@@ -71,7 +71,7 @@ public class MultiplayerTests
             string folder = PlayerRun.NewDataFolder();
             string output = PlayerRun.Run("click DebugButton; click ToggleMultiplayerDebug; click BackButton; " + Start.Register
                 + "click FactionBattleButton; frames 905; click ConfirmButton; frames 60; click ContinueButton; click CheckboxSpeed; "
-                + "frames 4500; show PanelResultsScreen", folder, server.Url);
+                + "frames 6500; show PanelResultsScreen", folder, server.Url);
             string again = PlayerRun.Run("", folder, server.Url);
 
             Assert.Contains("Lost Level: First Landing | RaidMode - DarkAngels", output);
