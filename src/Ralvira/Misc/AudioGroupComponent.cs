@@ -28,6 +28,16 @@ public class AudioGroupComponent : MonoBehaviour
         UpdateGroup();
     }
 
+    // A group of a scene's own (not under the audio controller) takes its volume from the group above it, or the
+    // audio controller's group of its name.
+    void Start()
+    {
+        if (AudioController.instance != null && transform.root != AudioController.instance.transform.root)
+        {
+            RegisterWithGroup();
+        }
+    }
+
     void Update()
     {
         UpdateGroup();
