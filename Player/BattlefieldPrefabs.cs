@@ -164,14 +164,11 @@ public static partial class Prefabs
     }
 }
 
-// The buildings' animator controller (the prefabs' AnimatorController asset): its states, one clip long each,
-// and the transitions the building's parameters drive, played on the building's Animator.
-public class BuildingAnimation : MonoBehaviour
+// The buildings' animator controller (the prefabs' AnimatorController asset): its states and the transitions the
+// building's parameters drive, played on the building's Animator.
+public class BuildingAnimation : ControllerAnimation
 {
-    private const float ClipLength = 1f;
-
-    // From, to, and the parameter that must be set (null: at the end of the from state's clip).
-    private static readonly string[][] Transitions = new string[][]
+    private static readonly string[][] BuildingTransitions = new string[][]
     {
         new string[] { "Constructing", "RegularMode", null },
         new string[] { "RegularMode", "CardArrive", "bCardArrive" },
@@ -192,20 +189,19 @@ public class BuildingAnimation : MonoBehaviour
         new string[] { "Retiring", "Retired", null },
     };
 
-    private Animator m_animator;
-    private string m_state;
-    private float m_time;
+    protected override string[][] Transitions
+    {
+        get { return BuildingTransitions; }
+    }
 
     private void Start()
     {
-        m_animator = GetComponent<Animator>();
-        Enter("Constructing");
+        Begin("Constructing");
     }
 
     private void Update()
     {
-        m_time += Time.deltaTime;
-        m_animator.Play(m_state, 0, m_time / ClipLength);
+        Advance(Time.deltaTime);
         if (m_state != "Destroying" && m_state != "Destroyed" && m_state != "Retiring" && m_state != "Retired")
         {
             if (m_animator.GetBool("bDestroyed"))
@@ -219,20 +215,6 @@ public class BuildingAnimation : MonoBehaviour
                 return;
             }
         }
-        foreach (string[] t in Transitions)
-        {
-            if (t[0] == m_state && (t[2] == null ? m_time >= ClipLength : m_animator.GetBool(t[2])))
-            {
-                Enter(t[1]);
-                return;
-            }
-        }
-    }
-
-    private void Enter(string state)
-    {
-        m_state = state;
-        m_time = 0f;
-        m_animator.Play(state, 0, 0f);
+        Transit();
     }
 }

@@ -1,17 +1,14 @@
 // The units' animator controller (the unit prefabs' AnimatorController asset and clips, art that isn't here):
-// the states Unit.Awake maps, one clip long each, and the transitions the parameters Unit.SendParameters sets
-// drive, played on the unit's Animator after the unit's Update, as Unity's animator runs. In Patrol.Locomotion
-// the unit moves along its forward at its speed parameter, as the walk's root motion would (where its clips have
-// any); the clip events whose methods nothing else calls are sent at their clip's middle.
+// the states Unit.Awake maps and the transitions the parameters Unit.SendParameters sets drive, played on the
+// unit's Animator after the unit's Update, as Unity's animator runs. In Patrol.Locomotion the unit moves along its
+// forward at its speed parameter, as the walk's root motion would (where its clips have any); the clip events
+// whose methods nothing else calls are sent at their clip's middle.
 using UnityEngine;
 
-public class UnitAnimation : MonoBehaviour
+public class UnitAnimation : ControllerAnimation
 {
-    private const float ClipLength = 1f;
-
-    // From, to, and the parameter that must be set ("!" before it: cleared; null: at the end of the from state's
-    // clip). A state's transitions are tried in order; bKill leads to the death from any state but the last two.
-    private static readonly string[][] Transitions = new string[][]
+    // bKill leads to the death from any state but the last two.
+    private static readonly string[][] UnitTransitions = new string[][]
     {
         new string[] { "Base Layer.Waiting", "Base Layer.Intro", "bIntro" },
         new string[] { "Base Layer.Waiting", "Patrol.Locomotion", "!bIntro" },
@@ -67,14 +64,14 @@ public class UnitAnimation : MonoBehaviour
 
     public bool m_rootMotion = true;
 
-    private Animator m_animator;
-    private string m_state;
-    private float m_time;
+    protected override string[][] Transitions
+    {
+        get { return UnitTransitions; }
+    }
 
     private void Start()
     {
-        m_animator = GetComponent<Animator>();
-        Enter("Base Layer.Waiting");
+        Begin("Base Layer.Waiting");
     }
 
     private void LateUpdate()
@@ -83,8 +80,7 @@ public class UnitAnimation : MonoBehaviour
             return;
         float step = Time.deltaTime * m_animator.speed;
         float before = m_time;
-        m_time += step;
-        m_animator.Play(m_state, 0, m_time / ClipLength);
+        Advance(step);
         if (m_rootMotion && m_state == "Patrol.Locomotion")
             transform.position += transform.forward * m_animator.GetFloat("speed") * step;
         foreach (string[] e in Events)
@@ -97,20 +93,6 @@ public class UnitAnimation : MonoBehaviour
             Enter("Base Layer.Death");
             return;
         }
-        foreach (string[] t in Transitions)
-        {
-            if (t[0] == m_state && (t[2] == null ? m_time >= ClipLength : m_animator.GetBool(t[2].TrimStart('!')) != t[2].StartsWith("!")))
-            {
-                Enter(t[1]);
-                return;
-            }
-        }
-    }
-
-    private void Enter(string state)
-    {
-        m_state = state;
-        m_time = 0f;
-        m_animator.Play(state, 0, 0f);
+        Transit();
     }
 }
