@@ -1,7 +1,5 @@
 // Matchmaking, raid mode and the online services, played from Player: one process, the master server's host
 // list in it, the game server stand-in, and the social services not signed in.
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 public class MultiplayerTests
@@ -61,11 +59,7 @@ public class MultiplayerTests
     [Fact]
     public void ARaidBattlesEndSendsItsResultToTheServer()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        GameServer server = GameServer.Start(port);
+        GameServer server = Start.StartServer();
         try
         {
             string folder = PlayerRun.NewDataFolder();

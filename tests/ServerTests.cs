@@ -1,26 +1,15 @@
 // The jobs that run against the game's server (the stand-in in stubs/GameServer): the account, the faction
 // war, the server's settings and text versions, and the asset packs.
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
 public class ServerTests
 {
-    private static GameServer StartServer(string dataFolder = null)
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return GameServer.Start(port, dataFolder);
-    }
-
     [Fact]
     public void AnAccountIsRegisteredLoggedInAgainAndAWrongPasswordRefused()
     {
-        GameServer server = StartServer();
+        GameServer server = Start.StartServer();
         try
         {
             string profile = PlayerRun.NewDataFolder();
@@ -45,7 +34,7 @@ public class ServerTests
     [Fact]
     public void FactionWinsArePostedCountedAndShownOnTheFactionSelectScreen()
     {
-        GameServer server = StartServer();
+        GameServer server = Start.StartServer();
         System.Environment.SetEnvironmentVariable("SOV_SERVER", server.Url);
         GameObject go = new GameObject("ServerComms");
         try
@@ -80,7 +69,7 @@ public class ServerTests
         File.Copy(Path.Combine(PlayerRun.Root, "src", "Resources", "InitialFactions.xml"), Path.Combine(data, "InitialFactions.xml"));
         File.WriteAllText(Path.Combine(data, "Strings.xml"), File.ReadAllText(Path.Combine(PlayerRun.Root, "src", "Resources", "Strings.xml"))
             .Replace("<strings version=\"1\">", "<strings version=\"2\">").Replace(">Campaign</string>", ">Crusade</string>"));
-        GameServer server = StartServer(data);
+        GameServer server = Start.StartServer(data);
         try
         {
             string profile = PlayerRun.NewDataFolder();

@@ -60,17 +60,23 @@ public static class Start
         return folder;
     }
 
+    // A game server stand-in, in this process, on a free loopback port.
+    public static GameServer StartServer(string dataFolder = null)
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return GameServer.Start(port, dataFolder);
+    }
+
     // In this process, on a game server started here: an account registered through the game's ServerComms and
     // stored in the preferences (as the account screen does), which buys the Imperial Guard through the game's
     // store with the billing paid by this test's own call; the game sends the purchase to the server (as the
     // store screen does on success), and the server hands it to each run that logs in.
     private static void Buy()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        s_buyerServer = GameServer.Start(port);
+        s_buyerServer = StartServer();
         System.Environment.SetEnvironmentVariable("SOV_SERVER", s_buyerServer.Url);
         string folder = PlayerRun.NewDataFolder();
         System.Environment.SetEnvironmentVariable("SOV_DATA", folder);
