@@ -13,6 +13,8 @@ public static class Commands
         if (words.Length == 0 || words[0].StartsWith("#"))
             return true;
         Console.WriteLine("> " + line.Trim());
+        if (words[0] != "frames")
+            Engine.StartPending();
         switch (words[0])
         {
             case "frames":

@@ -52,4 +52,15 @@ public class FrontEndTests
         Assert.Contains("CreditsName(Clone) \"A. Programmer\"", PlayerRun.After(output, "show Credits"));
         Assert.Contains("Level scene_main_menu loaded.", PlayerRun.After(output, "frames 300"));
     }
+
+    // A press in each frame of a scene load reaches only objects that have started (ConfirmPopup needs its Start).
+    [Fact]
+    public void APressRightAfterASceneLoadReachesAStartedObject()
+    {
+        string output = PlayerRun.Run("click MultiplayerButton; frames 5; send EmailInput OnInput commander@example.com; click ConfirmEmailButton; "
+            + "frames 5; click ConfirmButton; frames 30; send UsernameInput OnInput Commander; click ConfirmUsernameButton"
+            + string.Concat(System.Linq.Enumerable.Repeat("; frames 1; click OkButton", 8)));
+        Assert.Contains("Level scene_multiplayer_menus loaded.", output);
+        Assert.DoesNotContain("Exception", output);
+    }
 }

@@ -132,15 +132,7 @@ namespace UnityEngine
             Time.s_time += Time.s_deltaTime;
             Time.s_realtime += Time.FrameStep;
 
-            List<MonoBehaviour> behaviours = ActiveBehaviours();
-            foreach (MonoBehaviour mb in behaviours)
-            {
-                if (!mb.m_started && IsRunning(mb))
-                {
-                    mb.m_started = true;
-                    CallLifeCycle(mb, "Start");
-                }
-            }
+            List<MonoBehaviour> behaviours = StartPending();
             if (Time.timeScale > 0f)
             {
                 CallAll(behaviours, "FixedUpdate");
@@ -154,6 +146,22 @@ namespace UnityEngine
             RunDestroyQueue();
             RunPendingLoads();
             Input.NextFrame();
+        }
+
+        // Starts the running behaviours that have not started (as Unity does before their first Update: so before
+        // any input reaches them); returns the active behaviours.
+        public static List<MonoBehaviour> StartPending()
+        {
+            List<MonoBehaviour> behaviours = ActiveBehaviours();
+            foreach (MonoBehaviour mb in behaviours)
+            {
+                if (!mb.m_started && IsRunning(mb))
+                {
+                    mb.m_started = true;
+                    CallLifeCycle(mb, "Start");
+                }
+            }
+            return behaviours;
         }
 
         // Calls an instance method by name (private ones too) by reflection; true when one was found.
