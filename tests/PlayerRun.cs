@@ -59,4 +59,13 @@ public static class PlayerRun
         Assert.True(at >= 0, "command not run: " + command);
         return output.Substring(at);
     }
+
+    // The part of the output from the command that starts with the text to the next command.
+    public static string Section(string output, string from)
+    {
+        int at = output.IndexOf("> " + from, StringComparison.Ordinal);
+        Assert.True(at >= 0, "command not run: " + from);
+        int next = output.IndexOf("\n> ", at + 2, StringComparison.Ordinal);
+        return next < 0 ? output.Substring(at) : output.Substring(at, next - at + 1);
+    }
 }
