@@ -50,12 +50,14 @@ public static partial class Prefabs
         return go;
     }
 
-    // A skill: pressed, it selects itself; its icon shows the skill's state.
+    // A skill: pressed, it selects itself; its icon shows the skill's state; the skill tree's tutorial shows its
+    // highlight on the skill to learn.
     private static GameObject SkillButton()
     {
         GameObject go = Build.Button("SkillButton", null, null, "Select");
         go.AddComponent<SkillButton>();
         Build.Add<UISlicedSprite>("Icon", go);
+        Build.Add<UISprite>("TutorialHighlight", go).gameObject.SetActive(false);
         return go;
     }
 

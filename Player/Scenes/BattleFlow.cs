@@ -33,7 +33,7 @@ public static partial class Scenes
     {
         GameObject root = ui.gameObject;
         Menus(ui, controller, root);
-        Tutorial(ui, root);
+        Tutorial(ui, root, TutorialBoxes);
         ui.PanelResultsScreen = Results(root);
 
         ui.skirmishPanel = Build.Obj("SkirmishPanel", root);
@@ -86,11 +86,11 @@ public static partial class Scenes
     }
 
     // The tutorial's boxes, shut until a tutorial stage opens one: its text, and a continue button for the
-    // stages that wait for a click.
-    private static void Tutorial(InterfaceBattlefield ui, GameObject root)
+    // stages that wait for a click. The skill tree's boxes have no battle (ui null).
+    private static void Tutorial(InterfaceBattlefield ui, GameObject root, string[] boxes)
     {
         GameObject panel = Build.Obj("PanelTutorial", root);
-        foreach (string name in TutorialBoxes)
+        foreach (string name in boxes)
         {
             PanelTutorial box = Build.Add<PanelTutorial>(name, panel);
             box.m_tutorialTxt = Build.Label("TutorialText", box.gameObject);
@@ -101,12 +101,14 @@ public static partial class Scenes
             box.m_bHighlightFastForward = name == "FastForwardPanel";
             box.m_bHighlightSkillsButtonOnResults = name == "SkillButtonPanel";
             box.m_bUnitProducerHighlight = name == "HighlightUnitProducerPanel";
+            box.m_bHighlightSkillToLearn = name == "SingleSkillPanel";
             int lane = System.Array.IndexOf(LaneBoxes, name);
             if (lane >= 0)
                 box.gameObject.AddComponent<TutorialLaneHighlight>().m_laneToHighlight = LaneBoxLanes[lane];
             box.gameObject.SetActive(false);
         }
-        Build.Add<UISprite>("DeckHighlight", ui.PanelDeck).gameObject.SetActive(false);
+        if (ui != null)
+            Build.Add<UISprite>("DeckHighlight", ui.PanelDeck).gameObject.SetActive(false);
     }
 
     // The results: victory or defeat, the three medals (a tap on one tells what it is), the XP bar between this

@@ -1,9 +1,13 @@
 // scene_campaign and scene_skill_tree: the campaign map with its days, missions, mission text and
-// conversation dialog, and the skill tree with its battle and hero skill panels and the skill window.
+// conversation dialog, and the skill tree with its battle and hero skill panels, the skill window and the
+// boxes of its tutorial.
 using UnityEngine;
 
 public static partial class Scenes
 {
+    // The boxes of the skill tree's tutorial stages (TutorialManager.FindTutorialObject), built as the battle's.
+    private static readonly string[] SkillTreeTutorialBoxes = { "PlainBoxPanel", "SkillPointPanel", "SingleSkillPanel" };
+
     static partial void RegisterCampaign()
     {
         Engine.RegisterScene("scene_campaign", BuildCampaign);
@@ -107,6 +111,7 @@ public static partial class Scenes
         controller.rootSkillLabelPrefab = Engine.FindPrefab("RootSkillLabel").GetComponent<UILabel>();
         controller.skillPanelPrefab = Engine.FindPrefab("SkillPanel");
 
+        Tutorial(null, root, SkillTreeTutorialBoxes);
         Popups();
     }
 
