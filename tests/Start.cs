@@ -141,6 +141,12 @@ public static class Start
     // The same, having won the given main missions (Day 2's Tutorial5 opens Day 3).
     public static string Won(string faction, string[] missions, params string[] skills)
     {
+        return Won(faction, missions, 0, skills);
+    }
+
+    // The same, with the experience the profile has earned (a level each 1000 XP, and a skill point with each level).
+    public static string Won(string faction, string[] missions, int experience, params string[] skills)
+    {
         string folder = DataFolder(faction);
         System.Environment.SetEnvironmentVariable("SOV_DATA", folder);
         GameData();
@@ -150,6 +156,7 @@ public static class Start
             profile.faction.SetCurrentLevel(mission);
             profile.faction.SetCurrentLevelState(Level.LevelState.LEVEL_SILVER);
         }
+        profile.AwardXPAndFP(experience, 0);
         foreach (string skill in skills)
             profile.faction.GetSkill(skill).Learn(false);
         profile.SaveData(faction + "_SP.xml");
