@@ -12,7 +12,7 @@ public static partial class Prefabs
         Engine.RegisterPrefab("PrefabBuildingSlot", Plot);
         Engine.RegisterPrefab("PrefabCard", Card);
         Engine.RegisterPrefab("PrefabBullet", Bullet);
-        Engine.RegisterPrefab("PrefabGrenadeFrag", Grenade);
+        Engine.RegisterPrefab("PrefabGrenadeFrag", () => Grenade("PrefabGrenadeFrag"));
         Engine.RegisterPrefab("PrefabHUDText", HUDText);
         Engine.RegisterPrefab("PrefabBuildingProgressBar", ProgressBar);
         Engine.RegisterPrefab("PrefabUnitHealthBar", ProgressBar);
@@ -81,8 +81,8 @@ public static partial class Prefabs
     // A unit: its definition and weapons by ID, its animator controller (walls and the Aegis line stand where they
     // are put: their clips have no root motion), the body the game moves and hits (capsule and rigidbody), the
     // trigger box in front that meets other units, the node its bullets and grenades leave from, and the bullet its
-    // ranged weapon fires.
-    private static void Unit(string name, string definition, string melee, string ranged)
+    // ranged weapon fires; then the parts of its own that the unit's kind needs (if any).
+    private static void Unit(string name, string definition, string melee, string ranged, System.Action<GameObject> parts = null)
     {
         Engine.RegisterPrefab(name, () =>
         {
@@ -107,6 +107,8 @@ public static partial class Prefabs
             box.isTrigger = true;
             trigger.AddComponent<UnitTriggerScript>();
             Build.Obj("Muzzle_FX_Node", go).transform.localPosition = new Vector3(0f, 1f, 0.5f);
+            if (parts != null)
+                parts(go);
             return go;
         });
     }
@@ -126,9 +128,9 @@ public static partial class Prefabs
         return bullet.gameObject;
     }
 
-    private static GameObject Grenade()
+    private static GameObject Grenade(string name)
     {
-        return Build.Add<Grenade>("PrefabGrenadeFrag", null).gameObject;
+        return Build.Add<Grenade>(name, null).gameObject;
     }
 
     // The card: its picture, a collider to press, and the message the game points at its OnRelease.

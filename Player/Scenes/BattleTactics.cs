@@ -2,7 +2,7 @@
 // faction's tactics window of a card building (its cards panel with upgrades or card choice, the queue, retire),
 // the tactics window of a resource building (upgrade, retire), the commands window (a button per command in
 // the faction's data: the window's script inits them, for the player and for the AI, which uses only the
-// buttons so inited), the Ork hut's Ghazghkull button, the abilities interface around a unit, and the Abilities
+// buttons so inited), the Ork hut's Ghazghkull button, the tower command's help, the abilities interface around a unit, and the Abilities
 // controller. Names that the game's Awake looks up with GameObject.Find are as the game writes them.
 using UnityEngine;
 
@@ -18,7 +18,8 @@ public static partial class Scenes
         foreach (GameObject panel in new GameObject[] { ui.DA_PanelResourceTacticsMenu, ui.O_PanelResourceTacticsMenu, ui.IG_PanelResourceTacticsMenu })
             ResourceBuildingTactics(panel);
 
-        TacticsCommandsWindow(ui.DA_PanelTacticsMenuCommands, null, "DA_CMD_Ravenwing", "DA_CMD_Belial", "DA_CMD_Terminator", "DA_CMD_Dreadnought");
+        TacticsCommandsWindow(ui.DA_PanelTacticsMenuCommands, null, "DA_CMD_Ravenwing", "DA_CMD_Belial", "DA_CMD_Terminator", "DA_CMD_Dreadnought",
+            "DA_CMD_ForTheEmperor", "DA_CMD_Librarian", "DA_CMD_StasisGrenade", "DA_CMD_Teleport", "DA_CMD_Tower");
         // The Orks' Ghazghkull button is the hut's (its press closes the tactics window), held by the window too.
         ButtonCommand ghazghkull = ui.O_PanelTacticsMenu.GetComponent<PanelTacticsScriptO>().m_ghazgkullBtn.GetComponent<ButtonCommand>();
         TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, ghazghkull, "O_CMD_Frazzle", "O_CMD_Warpath");
@@ -30,6 +31,11 @@ public static partial class Scenes
         image.transform.localPosition = new Vector3(50f, 50f, 0f);
         ui.commandsButton.buttonImage = image;
         ui.commandsButton.GetComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+
+        // The tower command's help: the panel marks each lane section a tower may be raised on, where a tap raises it.
+        ui.PanelHelpBuild = Build.Add<PanelHelpBuild>("PanelHelpBuild", ui.gameObject).gameObject;
+        ui.PanelHelpBuild.SetActive(false);
+        ui.PrefabSpriteFieldSlot = Engine.FindPrefab("PrefabSpriteFieldSlot");
 
         ui.DA_PanelAbilitiesInterface = TacticsAbilitiesInterface("DA_PanelAbilitiesInterface", ui.gameObject);
         ui.O_PanelAbilitiesInterface = TacticsAbilitiesInterface("O_PanelAbilitiesInterface", ui.gameObject);
