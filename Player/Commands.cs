@@ -196,7 +196,9 @@ public static class Commands
         GameObject to = toName == null ? from : Find(toName);
         if (from == null || to == null || !Pressable(from))
             return;
-        if (IsInterface(from))
+        // A widget without a collider (a mark drawn over the field) takes no touch, as in NGUI: the touch reaches what
+        // lies under it.
+        if (IsInterface(from) && from.GetComponent<Collider>() != null)
         {
             DragInterface(from, to);
             return;
@@ -247,8 +249,11 @@ public static class Commands
         Engine.RunFrames(2);
     }
 
+    // An object's point on the screen: an interface object's x and y, else where the camera sees its collider (or it).
     private static Vector3 ScreenPoint(GameObject go)
     {
+        if (IsInterface(go))
+            return new Vector3(go.transform.position.x, go.transform.position.y, 0f);
         Collider c = go.GetComponent<Collider>();
         Vector3 world = c != null ? c.bounds.center : go.transform.position;
         Vector3 screen = Camera.main.WorldToScreenPoint(world);
