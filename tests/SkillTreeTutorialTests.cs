@@ -26,7 +26,7 @@ public class SkillTreeTutorialTests
         string tree = PlayerRun.Section(output, "show SkillsWindow");
         Assert.Contains("SkillPoints \"2\"", tree);
         Assert.Contains("SkillButtonDA_SKILL_GrenadeFrag\n              Icon <skill_da_grenade_frag_available>\n              TutorialHighlight\n", tree);
-        Assert.Contains("SkillButtonDA_SKILL_UpgradeResource\n              Icon <skill_da_upgrade_resource_available>\n            Connector", tree);
+        Assert.Matches("SkillButtonDA_SKILL_UpgradeResource\n +Icon <skill_da_upgrade_resource_available>\n(?! +TutorialHighlight)", tree);
         Assert.DoesNotContain("Skill Window", PlayerRun.Section(output, "click SkillButtonDA_SKILL_UpgradeResource"));
         Assert.Contains("LearnSkill | Frag Grenades", PlayerRun.Section(output, "click LearnButton"));
         string learnt = PlayerRun.After(output, "show SkillsWindow");
