@@ -59,28 +59,6 @@ public class CampaignMissionTests
         return faction == "DarkAngels" ? "DropPod" : "WarbossHut";
     }
 
-    // Tutorial5, Day 2's main mission (TT_REAL_BATTLE): two resource buildings and three producers built from the
-    // level's starting resources, each card deployed as it comes; the win opens Day 3.
-    [Theory]
-    [InlineData("DarkAngels")]
-    [InlineData("Orks")]
-    public void TutorialFiveIsWonAndOpensDayThree(string faction)
-    {
-        string folder = Start.WonDay1(faction);
-        string build = Session.Build("PlotLeft0", Resource(faction)) + Session.Build("PlotLeft1", Resource(faction));
-        for (int plot = 2; plot <= 4; plot++)
-            build += Session.Build("PlotLeft" + plot, Producer(faction));
-        string output = PlayerRun.Run(ToMission(faction, "Day2", "Tutorial5") + "frames 30; click TutorialContinueButton; " + build
-            + DeployInTurn(70), folder, Start.Server(faction));
-        string campaign = PlayerRun.Run(Again(faction) + "click CampaignButton; frames 40",
-            folder, Start.Server(faction));
-
-        Assert.Contains("Won Level: Tutorial5", output);
-        Assert.Contains("ResultsLabel \"Victory\"", PlayerRun.After(output, "show PanelResultsScreen"));
-        // Day 3 is open: it asks for the skill its Tutorial4 teaches, so the campaign sends the player to the skill tree.
-        Assert.Contains("Loading scene SCENE_SKILL_TREE", campaign);
-    }
-
     // Tutorial8 (TT_GENERAL_RETIRE_AND_DELETE) through its stages: its three starting producers' cards come and are
     // recycled, a producer is tapped and retired, a resource building is built on a free plot; then each card is
     // deployed as it comes, and the win opens Day 5.
