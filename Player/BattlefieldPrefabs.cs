@@ -37,7 +37,7 @@ public static partial class Prefabs
         Unit("PrefabUnitOrk", "Ork", "Choppa", "Slugga");
         Unit("PrefabUnitOrkPowerKlaw", "Ork", "PowerKlaw", "Slugga");
         Unit("PrefabUnitGretchin", "Gretchin", "Choppa", "GrotBlasta");
-        Unit("PrefabUnitTrukk1", "Trukk", "Choppa", "BigShoota");
+        Unit("PrefabUnitTrukk1", "Trukk", "Choppa", "BigShoota", TrukkParts);
         Unit("PrefabGhazghkullUnit", "Ghazghkull", "GhazKlaw", "Slugga");
         Unit("PrefabGuardsmanUnit", "Guardsman", "Bayonet", "Lasgun");
         Unit("PrefabUnitAegis", "Aegis", "", "");

@@ -14,6 +14,7 @@ public static partial class Prefabs
         RegisterBattleTactics();
         RegisterBattleFlow();
         RegisterDarkAngels();
+        RegisterOrks();
     }
 
     static partial void RegisterCampaign();
@@ -25,6 +26,8 @@ public static partial class Prefabs
     static partial void RegisterBattleFlow();
 
     static partial void RegisterDarkAngels();
+
+    static partial void RegisterOrks();
 
     private static GameObject StoreItemButton()
     {

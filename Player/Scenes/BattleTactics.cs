@@ -22,7 +22,8 @@ public static partial class Scenes
             "DA_CMD_ForTheEmperor", "DA_CMD_Librarian", "DA_CMD_StasisGrenade", "DA_CMD_Teleport", "DA_CMD_Tower");
         // The Orks' Ghazghkull button is the hut's (its press closes the tactics window), held by the window too.
         ButtonCommand ghazghkull = ui.O_PanelTacticsMenu.GetComponent<PanelTacticsScriptO>().m_ghazgkullBtn.GetComponent<ButtonCommand>();
-        TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, ghazghkull, "O_CMD_Frazzle", "O_CMD_Warpath");
+        TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, ghazghkull, "O_CMD_Frazzle", "O_CMD_Warpath", "O_CMD_Zzap", "O_CMD_SquigYa",
+            "O_CMD_Waaagh", "O_CMD_Prophet");
         TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, null, "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave");
 
         // The commands button's picture (the command button or, with a card over it, the recycle bin): the button is
