@@ -1,0 +1,83 @@
+// The Orks' whole army, played from Player on an Orks profile that has learnt the skills (Day 2's Tutorial5, as in
+// BattleTacticsTests): the skill trees, the mek shop's upgrades on the boyz they make, the trukk, the hut's squigs
+// and the Nobz, the passive skills, the weirdboyz' four commands, and the Ork AI's use of them.
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class OrkArmyTests
+{
+    // The card on the screen (in the hand, or waiting on its building) with the picture: its name and number.
+    private static string Card(Session player, string picture)
+    {
+        string[] cards = player.Run("show").Split("PrefabCard(Clone)\n");
+        for (int i = 1; i < cards.Length; i++)
+        {
+            if (cards[i].TrimStart().StartsWith("Background <" + picture + ">"))
+                return "PrefabCard(Clone)#" + i;
+        }
+        Assert.Fail(picture + " not on the screen");
+        return null;
+    }
+
+    // The card chosen in a building's tactics window, made in the frames.
+    private static void Make(Session player, string building, string choice, int frames)
+    {
+        player.Run("tap " + building + "; click " + choice + "; click TacticsBackButton; frames " + frames);
+    }
+
+    // The upgrade card collected and dropped on the boy's card in the hand.
+    private static void Combine(Session player, string picture)
+    {
+        player.Run("click " + Card(player, picture) + "; frames 30");
+        player.Run("drag " + Card(player, picture) + " " + Card(player, "card_o_ork") + "; frames 10");
+    }
+
+    // Unbought, the Stormboyz' rokkit has no button, and the rest of the trees is built around it.
+    [Fact]
+    public void TheOrksSkillTreesAreBuiltWholeWithoutTheStormboyzPackAndTheirNewSkillsAreLearnt()
+    {
+        string output = PlayerRun.Run(Start.Register + "click " + Start.FactionButton("Orks") + "; click SkillsButton; frames 40; "
+            + "show BattleSkillsPanel; click HeroSkillsButton; click SkillButtonO_SKILL_Zzap; click LearnButton; show SkillsWindow");
+
+        Assert.DoesNotContain("Exception", output);
+        string battle = PlayerRun.After(output, "show BattleSkillsPanel");
+        Assert.Contains("SkillButtonO_SKILL_Trukk", battle);
+        Assert.DoesNotContain("O_SKILL_Rokkit", battle);
+        Assert.Contains("RootSkillLabel(Clone) \"Weirdboy Tower\"", battle);
+        string hero = PlayerRun.After(output, "show SkillsWindow");
+        Assert.Contains("SkillButtonO_SKILL_Ghazghkull", hero);
+        Assert.Contains("SkillButtonO_SKILL_Zzap\n              Icon <skill_o_zzap_learnt>", hero);
+        Assert.Contains("SkillButtonO_SKILL_SquigYa\n              Icon <skill_o_squig_ya_available>", hero);
+        Assert.Contains("SkillPoints \"0\"", hero);
+    }
+
+    [Fact]
+    public void AMekShopsUpgradesGoOnABoyWhoComesWithAShootaAndEavyArmourAndThrowsHisStikkBomb()
+    {
+        using (Session player = new Session("Orks", "O_SKILL_MekShop", "O_SKILL_Shoota", "O_SKILL_StikkBomb", "O_SKILL_EavyArmour"))
+        {
+            player.Run(Start.ToBattle("Orks") + Session.Build("PlotLeft0", "WarbossHut") + Session.Build("PlotLeft1", "MekShop") + "frames 30");
+            string shop = player.Find("PrefabBuildingMekShop");
+            Make(player, shop, "CheckboxCard2", 150);
+            player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
+            Combine(player, "card_o_shoota");
+            Make(player, shop, "CheckboxCard4", 200);
+            Combine(player, "card_o_armour");
+            Make(player, shop, "CheckboxCard3", 150);
+            Combine(player, "card_o_stikk_bomb");
+            string card = player.Run("show PanelDeck");
+            // The boy dropped into lane 2 (a second's drop), then a drag from him up the screen to the player's wall of
+            // lane 4 chooses his stikk bomb, and a tap on the enemy's wall of lane 2 throws it there.
+            player.Run("drag " + Card(player, "card_o_ork") + " Lane2; frames 35");
+            string boy = player.Find("PrefabUnitOrkShootaArmour");
+            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)\\d+)\\n");
+            string output = player.Run("show PanelResources; drag " + boy + " " + walls[8].Groups[1].Value + "; tap " + walls[5].Groups[1].Value
+                + "; frames 30; show; frames 60; show PanelHUDText");
+
+            Assert.Contains("CardShoota <bubble_o_shoota>\n    CardArmour <bubble_o_armour>\n    CardStikkBomb <bubble_o_stikk_bomb>", card);
+            Assert.Contains("GoldAmount \"5\"", PlayerRun.Section(output, "show PanelResources"));
+            Assert.Contains("\nPrefabGrenadeStikkBomb(Clone)", PlayerRun.Section(output, "show\n"));
+            Assert.Contains(" DMG\"", PlayerRun.After(output, "show PanelHUDText"));
+        }
+    }
+}
