@@ -21,9 +21,11 @@ public static partial class Prefabs
         Engine.RegisterPrefab("PrefabGrenadeStikkBomb", () => Grenade("PrefabGrenadeStikkBomb"));
     }
 
-    // A trukk's turret, where a boy who mans it takes its gun.
+    // A trukk's body, wide enough to reach the boyz' sublanes beside it (a boy walking into a stopped trukk mans it),
+    // and its turret, where the boy takes its gun.
     private static void TrukkParts(GameObject go)
     {
+        go.GetComponent<CapsuleCollider>().radius = 1f;
         Build.Obj("Turret", go);
     }
 }

@@ -28,6 +28,7 @@ public class UnitAnimation : ControllerAnimation
         new string[] { "Patrol.StunnedLooping", "Patrol.Locomotion", "!bStunned" },
         new string[] { "Patrol.ActivateContinuousAbility", "Patrol.LoopContinuousAbility", null },
         new string[] { "Patrol.LoopContinuousAbility", "Patrol.DeactivateContinuousAbility", "!bContinuousActivity" },
+        new string[] { "Patrol.LoopContinuousAbility", "Patrol.SpecialAbility2", "bSpecialAbility2" },
         new string[] { "Patrol.SpecialAbilityStart", "Patrol.SpecialAbilityLoop", null },
         new string[] { "Patrol.SpecialAbilityLoop", "Patrol.SpecialAbilityEnd", "!bSpecialAbility" },
         new string[] { "Patrol.TakeRangedDamage", "Patrol.Locomotion", null },
