@@ -80,4 +80,32 @@ public class OrkArmyTests
             Assert.Contains(" DMG\"", PlayerRun.After(output, "show PanelHUDText"));
         }
     }
+
+    [Fact]
+    public void ATrukkStoppedByItsAbilityIsMannedByTheBoyBehindIt()
+    {
+        using (Session player = new Session("Orks", "O_SKILL_MekShop", "O_SKILL_Trukk"))
+        {
+            player.Run(Start.ToBattle("Orks") + Session.Build("PlotLeft0", "WarbossHut") + Session.Build("PlotLeft1", "MekShop") + "frames 30");
+            string shop = player.Find("PrefabBuildingMekShop");
+            Make(player, shop, "CheckboxCard2", 240);
+            player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
+            Combine(player, "card_o_trukk");
+            player.Run("drag " + Card(player, "card_o_ork") + " Lane4; frames 90");
+            string trukk = player.Find("PrefabUnitTrukk1");
+            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)\\d+)\\n");
+            // A drag from the trukk, on its way down the top lane, down the screen to the player's wall of lane 0 chooses
+            // its stop; the mek shop retired pays for the next boy, dropped into the trukk's lane behind it.
+            string output = player.Run("drag " + trukk + " " + walls[0].Groups[1].Value + "; frames 30; tap " + shop + "; click RetireButton; "
+                + "show PanelResources; frames 90");
+            output += player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
+            output += player.Run("drag " + Card(player, "card_o_ork") + " Lane4; frames 30; show; frames 300; show");
+
+            Assert.Contains("GoldAmount \"110\"", PlayerRun.Section(output, "show PanelResources"));
+            Assert.Contains("\nPrefabUnitOrk(Clone)", PlayerRun.Section(output, "show\n"));
+            string manned = PlayerRun.After(output, "show\n");
+            Assert.DoesNotContain("\nPrefabUnitOrk(Clone)", manned);
+            Assert.Contains("\n" + trukk + "\n", manned);
+        }
+    }
 }
