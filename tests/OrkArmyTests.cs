@@ -6,17 +6,24 @@ using Xunit;
 
 public class OrkArmyTests
 {
-    // The card on the screen (in the hand, or waiting on its building) with the picture: its name and number.
+    // The card on the screen (in the hand, or waiting on its building) with the picture (greyed while too dear) and the
+    // most upgrades: its name and number.
     private static string Card(Session player, string picture)
     {
         string[] cards = player.Run("show").Split("PrefabCard(Clone)\n");
+        int found = 0;
+        int upgrades = -1;
         for (int i = 1; i < cards.Length; i++)
         {
-            if (cards[i].TrimStart().StartsWith("Background <" + picture + ">"))
-                return "PrefabCard(Clone)#" + i;
+            int lines = Regex.Match(cards[i], "^(      .*\n)*").Value.Split('\n').Length;
+            if (Regex.IsMatch(cards[i], "^      Background <" + picture + "(_nodeploy)?>") && lines > upgrades)
+            {
+                found = i;
+                upgrades = lines;
+            }
         }
-        Assert.Fail(picture + " not on the screen");
-        return null;
+        Assert.True(found > 0, picture + " not on the screen");
+        return "PrefabCard(Clone)#" + found;
     }
 
     // The card chosen in a building's tactics window, made in the frames.
@@ -106,6 +113,34 @@ public class OrkArmyTests
             string manned = PlayerRun.After(output, "show\n");
             Assert.DoesNotContain("\nPrefabUnitOrk(Clone)", manned);
             Assert.Contains("\n" + trukk + "\n", manned);
+        }
+    }
+
+    [Fact]
+    public void TheHutsSquigBurstsOnTheEnemyAndABoyWithAPowerKlawAShootaAndEavyArmourComesAsANob()
+    {
+        using (Session player = new Session("Orks", "O_SKILL_Squig", "O_SKILL_MekShop", "O_SKILL_Shoota", "O_SKILL_EavyArmour", "O_SKILL_Nobz"))
+        {
+            player.Run(Start.ToBattle("Orks") + Session.Build("PlotLeft0", "WarbossHut") + Session.Build("PlotLeft1", "MekShop") + "frames 30");
+            string hut = player.Find("PrefabBuildingWarbossHut");
+            string shop = player.Find("PrefabBuildingMekShop");
+            Make(player, hut, "CheckboxCard2", 120);
+            player.Run("click " + Card(player, "card_o_squig") + "; frames 30");
+            string squig = player.Run("drag " + Card(player, "card_o_squig") + " Lane0; frames 5; show");
+            Make(player, hut, "CheckboxCard1", 150);
+            player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
+            Combine(player, "card_o_power_klaw");
+            Make(player, shop, "CheckboxCard2", 200);
+            Combine(player, "card_o_shoota");
+            Make(player, shop, "CheckboxCard3", 200);
+            Combine(player, "card_o_armour");
+            // The mek shop retired pays for the Nob.
+            player.Run("tap " + shop + "; click RetireButton");
+            string output = player.Run("drag " + Card(player, "card_o_ork") + " Lane2; frames 5; show");
+
+            Assert.Contains("\nPrefabUnitSquig(Clone)", PlayerRun.After(squig, "show"));
+            Assert.Contains("\nPrefabUnitNob(Clone)", PlayerRun.Section(output, "show\n"));
+            Assert.DoesNotContain("\nPrefabUnitSquig(Clone)", PlayerRun.Section(output, "show\n"));
         }
     }
 }
