@@ -1,6 +1,7 @@
 // The Orks' whole army, played from Player on an Orks profile that has learnt the skills (Day 2's Tutorial5, as in
 // BattleTacticsTests): the skill trees, the mek shop's upgrades on the boyz they make, the trukk, the hut's squigs
 // and the Nobz, the passive skills, the weirdboyz' four commands, and the Ork AI's use of them.
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -141,6 +142,42 @@ public class OrkArmyTests
             Assert.Contains("\nPrefabUnitSquig(Clone)", PlayerRun.After(squig, "show"));
             Assert.Contains("\nPrefabUnitNob(Clone)", PlayerRun.Section(output, "show\n"));
             Assert.DoesNotContain("\nPrefabUnitSquig(Clone)", PlayerRun.Section(output, "show\n"));
+        }
+    }
+
+    // Two weirdboy towers gather the Waaagh! that pays for the commands, and a moon camp's teef pays for a hut and
+    // its boy, dropped into lane 2. Zzap hits the boy's lane; Prophet fills the adrenaline and makes Zzap ready again;
+    // Waaagh! sends a boy from the tower it doesn't fire up; Squig Ya! turns an enemy marine into a squig.
+    [Fact]
+    public void TheWeirdboyzFourCommandsPayTheirCostAndDoTheirWork()
+    {
+        using (Session player = new Session("Orks", "O_SKILL_WeirdboyTower", "O_SKILL_Zzap", "O_SKILL_SquigYa", "O_SKILL_Waaagh", "O_SKILL_Prophet"))
+        {
+            player.Run(Start.ToBattle("Orks") + Session.Build("PlotLeft0", "WeirdboyTower") + Session.Build("PlotLeft4", "WeirdboyTower")
+                + Session.Build("PlotLeft1", "MoonCamp") + "frames 2500; " + Session.Build("PlotLeft3", "WarbossHut") + "frames 1400");
+            player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
+            player.Run("drag " + Card(player, "card_o_ork") + " Lane2; frames 60");
+            string marine = player.Find("PrefabTacticalMarineUnit");
+            string output = player.Run("show PanelResources; click CommandsButton; show O_PanelTacticsMenuCommands; click O_CMD_Zzap; tap Lane2; "
+                + "show PanelResources; show PanelHUDText; click CommandsButton; show O_PanelTacticsMenuCommands; click O_CMD_Prophet; "
+                + "show PanelResources; show labelCriticalAmount; click CommandsButton; show O_PanelTacticsMenuCommands; "
+                + "click O_CMD_Waaagh; show PanelResources; show; frames 20; show PanelResources; "
+                + "click CommandsButton; click O_CMD_SquigYa; tap " + marine + "; show PanelResources; frames 90; show");
+
+            string[] windows = output.Split("> show O_PanelTacticsMenuCommands");
+            Assert.Contains("O_CMD_Zzap\n    Image <command_o_zzap>\n    Time \"30s\"\n    Price \"8\"", windows[1]);
+            Assert.Contains("O_CMD_Zzap\n    Image <command_o_zzap_disabled>", windows[2]);
+            Assert.Contains("O_CMD_Zzap\n    Image <command_o_zzap>", windows[3]);
+            MatchCollection waaagh = Regex.Matches(output, "> show PanelResources\nPanelResources\n  GoldAmount \"\\d+\"\n  CommandAmount \"(\\d+)\"");
+            int[] paid = new int[] { 0, 1, 2, 4 }.Select(i => int.Parse(waaagh[i].Groups[1].Value) - int.Parse(waaagh[i + 1].Groups[1].Value)).ToArray();
+            Assert.Equal(new int[] { 8, 15, 12, 10 }, paid);
+            Assert.Contains("labelCriticalAmount \"50%\"", PlayerRun.Section(output, "show labelCriticalAmount"));
+            Assert.Contains("HUDText \"46 DMG\"", PlayerRun.Section(output, "show PanelHUDText"));
+            string waaaghed = PlayerRun.Section(output, "show\n");
+            Assert.Equal(2, Regex.Matches(waaaghed, "\\nPrefabUnitOrk\\(Clone\\)").Count);
+            string squigged = PlayerRun.After(output, "show\n");
+            Assert.DoesNotContain(marine, squigged);
+            Assert.Contains("\nPrefabUnitSquig(Clone)", squigged);
         }
     }
 }
