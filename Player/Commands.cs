@@ -260,7 +260,8 @@ public static class Commands
         return new Vector3(screen.x, screen.y, 0f);
     }
 
-    // The active hierarchy under the object (or every root), with the text of each label: the screen.
+    // The active hierarchy under the object (or every root), with the text of each label and the fill of a bar (a
+    // slider) below full: the screen.
     public static string Show(string name)
     {
         StringBuilder text = new StringBuilder();
@@ -288,6 +289,9 @@ public static class Commands
         UISprite sprite = t.GetComponent<UISprite>();
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
             text.Append(" <").Append(sprite.spriteName).Append('>');
+        UISlider bar = t.GetComponent<UISlider>();
+        if (bar != null && bar.sliderValue < 1f)
+            text.Append(" [").Append(bar.sliderValue.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)).Append(']');
         UIWidget widget = t.GetComponent<UIWidget>();
         if (widget != null && widget.alpha == 0f)
             text.Append(" [hidden]");
