@@ -180,4 +180,51 @@ public class OrkArmyTests
             Assert.Contains("\nPrefabUnitSquig(Clone)", squigged);
         }
     }
+
+    // The same battle without and with the passive skills: a weirdboy tower and a hut built, the walls left to the
+    // enemy's marines (nothing of the player's fights back, so both battles go alike), then a boy dropped into lane 1
+    // and zzapped.
+    private static string PassiveSkillsBattle(params string[] skills)
+    {
+        using (Session player = new Session("Orks", new string[] { "O_SKILL_WeirdboyTower", "O_SKILL_Zzap" }.Concat(skills).ToArray()))
+        {
+            string output = player.Run(Start.ToBattle("Orks") + Session.Build("PlotLeft0", "WeirdboyTower") + Session.Build("PlotLeft1", "WarbossHut")
+                + "frames 2400; show PanelDeck; show PanelResources; show labelCriticalAmount; show PanelHUDElements");
+            player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
+            player.Run("drag " + Card(player, "card_o_ork") + " Lane1; frames 40");
+            return output + player.Run("click CommandsButton; click O_CMD_Zzap; tap Lane1; frames 120; show PanelHUDText");
+        }
+    }
+
+    private static int Number(string output, string pattern)
+    {
+        return int.Parse(Regex.Match(output, pattern).Groups[1].Value);
+    }
+
+    // The walls' health bars (the first ten bars: the walls are there from the start), 1 when full.
+    private static float[] Walls(string output)
+    {
+        return Regex.Matches(PlayerRun.Section(output, "show PanelHUDElements"), "PrefabUnitHealthBar\\(Clone\\)( \\[(.*)\\])?\n").Take(10)
+            .Select(m => m.Groups[2].Success ? float.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) : 1f).ToArray();
+    }
+
+    [Fact]
+    public void TheCardsAdrenalineWaaaghFortificationsAndResilienceSkillsGiveCardSlotsCritsWaaaghWallsAndHealing()
+    {
+        string without = PassiveSkillsBattle();
+        string with = PassiveSkillsBattle("O_SKILL_Cards1", "O_SKILL_Cards2", "O_SKILL_Cards3", "O_SKILL_Adrenaline1", "O_SKILL_Adrenaline2",
+            "O_SKILL_Adrenaline3", "O_SKILL_Waaagh1", "O_SKILL_Waaagh2", "O_SKILL_Waaagh3", "O_SKILL_Fortifications", "O_SKILL_Resilience");
+
+        Assert.Contains("CardSlot2 ", without);
+        Assert.DoesNotContain("CardSlot3 ", without);
+        Assert.Contains("CardSlot8 ", with);
+        Assert.True(Number(with, "CommandAmount \"(\\d+)\"") > Number(without, "CommandAmount \"(\\d+)\""));
+        Assert.True(Number(with, "labelCriticalAmount \"(\\d+)%\"") > Number(without, "labelCriticalAmount \"(\\d+)%\""));
+        float[] walls = Walls(without);
+        float[] fortified = Walls(with);
+        Assert.Contains(walls, w => w < 1f);
+        Assert.All(Enumerable.Range(0, 10), i => Assert.True(walls[i] == 1f ? fortified[i] == 1f : fortified[i] > walls[i]));
+        Assert.DoesNotContain(" HP\"", PlayerRun.After(without, "show PanelHUDText"));
+        Assert.Contains(" HP\"", PlayerRun.After(with, "show PanelHUDText"));
+    }
 }
