@@ -559,6 +559,15 @@ public class ControllerBattlefield : MonoBehaviour
 		player1.SetRemainingLanes(3);
 		player2.SetRemainingLanes(3);
 		m_numPlayerReady = 2;
+
+		if (player2.faction.FactionID == "Orks")
+		{
+			interfaceController.O_InitCommands(null);
+		}
+		else if (player2.faction.FactionID == "DarkAngels")
+		{
+			interfaceController.DA_InitCommands(null);
+		}
 	}
 
 	private void CreateRaidAIPlayer(Faction aiFaction)
