@@ -227,4 +227,18 @@ public class OrkArmyTests
         Assert.DoesNotContain(" HP\"", PlayerRun.After(without, "show PanelHUDText"));
         Assert.Contains(" HP\"", PlayerRun.After(with, "show PanelHUDText"));
     }
+
+    // A Dark Angels player's search that finds no one ends in a raid against the Ork AI (MultiplayerTests); its raid
+    // definition's skills include the weirdboyz' commands, and it builds their tower first. The player's marine,
+    // dropped into lane 2, is zzapped.
+    [Fact]
+    public void TheOrkAIUsesTheCommandsItsSkillsInclude()
+    {
+        string output = PlayerRun.Run("click DebugButton; click ToggleMultiplayerDebug; click BackButton; " + Start.Register
+            + "click FactionBattleButton; frames 905; click ConfirmButton; frames 60; click ContinueButton; " + Session.Build("PlotLeft2", "DropPod")
+            + "frames 300; click PrefabCard(Clone); frames 20; drag PrefabCard(Clone) Lane2; frames 900; show");
+
+        Assert.Contains("\nPrefabBuildingWeirdboyTower(Clone)", PlayerRun.After(output, "show"));
+        Assert.Contains("Activated command | O_CMD_Zzap", PlayerRun.After(output, "drag PrefabCard(Clone) Lane2"));
+    }
 }
