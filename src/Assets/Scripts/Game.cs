@@ -42,6 +42,7 @@ public class Game : MonoBehaviour
     private FileController m_fileController;
     private CreditsData m_credits;
     private bool m_bSinglePlayer = true;
+    private bool m_bPendingReload = false;
 
     #region Statics
     public static Game Instance
@@ -79,6 +80,7 @@ public class Game : MonoBehaviour
     // answer is its updated list.
     public static void AquireDLC(string DLC, bool bFromServer, bool bLocalOnly)
     {
+        string before = string.Join("|", m_dlcAquired.ToArray());
         if (bFromServer)
         {
             m_dlcAquired.Clear();
@@ -100,6 +102,14 @@ public class Game : MonoBehaviour
             {
                 NetworkController.SERVERCOMMS.AddDLC(DLC);
             }
+        }
+
+        // Saves read before the list changed lack the skills of the DLC it gained (a profile finds only the skills
+        // the list unlocks): read them again in the menus, as FactionManager does for a factions file that comes late.
+        if (m_instance != null && string.Join("|", m_dlcAquired.ToArray()) != before)
+        {
+            m_instance.m_bPendingReload = true;
+            m_instance.Update();
         }
     }
     #endregion
@@ -186,6 +196,15 @@ public class Game : MonoBehaviour
     private void Start()
     {
         StartCoroutine(StartGame());
+    }
+
+    private void Update()
+    {
+        if (m_bPendingReload && (currentScene == Scene.SCENE_MAIN_MENU || currentScene == Scene.SCENE_MULTIPLAYER_MENUS))
+        {
+            m_fileController.InitPlayerData();
+            m_bPendingReload = false;
+        }
     }
     #endregion
 
