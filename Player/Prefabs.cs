@@ -15,6 +15,7 @@ public static partial class Prefabs
         RegisterBattleFlow();
         RegisterDarkAngels();
         RegisterOrks();
+        RegisterPacks();
     }
 
     static partial void RegisterCampaign();
@@ -28,6 +29,8 @@ public static partial class Prefabs
     static partial void RegisterDarkAngels();
 
     static partial void RegisterOrks();
+
+    static partial void RegisterPacks();
 
     private static GameObject StoreItemButton()
     {

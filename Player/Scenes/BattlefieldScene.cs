@@ -142,6 +142,7 @@ public static partial class Scenes
 
         ui.PrefabHUDText = Engine.FindPrefab("PrefabHUDText");
         ui.PrefabBuildingProgressBar = Engine.FindPrefab("PrefabBuildingProgressBar");
+        ui.PrefabDreadnoughtTimeBar = Engine.FindPrefab("PrefabDreadnoughtTimeBar");
         foreach (string bar in new string[] { "", "DA", "Ork", "ImpG" })
         {
             Build.Set(ui, "PrefabSmallUnitHealthBar" + bar, Engine.FindPrefab("PrefabUnitHealthBar"));
