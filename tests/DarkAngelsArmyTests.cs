@@ -23,7 +23,7 @@ public class DarkAngelsArmyTests
     // The walls, in the order the battle puts them (the player's and the enemy's of lane 0, then of lane 1, ...).
     private static string Wall(Session player, int index)
     {
-        return Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)\\d+)\\n")[index].Groups[1].Value;
+        return Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)-?\\d+)\\n")[index].Groups[1].Value;
     }
 
     // Deploys the player's card with the picture into the lane; returns what the drag printed.
@@ -120,7 +120,7 @@ public class DarkAngelsArmyTests
             Assert.Contains("Spawned Unit | CardTacticalMarine", Deploy(player, "card_da_tactical", "Lane4"));
             string output = player.Run("frames 30; show");
 
-            Match marine = Regex.Match(output, "\\nPrefabTacticalMarineUnit\\(Clone\\)\\d+\\n(  .*\\n)*");
+            Match marine = Regex.Match(output, "\\nPrefabTacticalMarineUnit\\(Clone\\)-?\\d+\\n(  .*\\n)*");
             Assert.Contains("PrefabAuraTactical", marine.Value);
             Assert.DoesNotContain("PrefabAuraTactical", Regex.Match(output, "\\n" + Regex.Escape(sergeant) + "\\n(  .*\\n)*").Value);
         }

@@ -78,7 +78,7 @@ public class OrkArmyTests
             // lane 4 chooses his stikk bomb, and a tap on the enemy's wall of lane 2 throws it there.
             player.Run("drag " + Card(player, "card_o_ork") + " Lane2; frames 35");
             string boy = player.Find("PrefabUnitOrkShootaArmour");
-            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)\\d+)\\n");
+            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)-?\\d+)\\n");
             string output = player.Run("show PanelResources; drag " + boy + " " + walls[8].Groups[1].Value + "; tap " + walls[5].Groups[1].Value
                 + "; frames 30; show; frames 60; show PanelHUDText");
 
@@ -101,7 +101,7 @@ public class OrkArmyTests
             Combine(player, "card_o_trukk");
             player.Run("drag " + Card(player, "card_o_ork") + " Lane4; frames 90");
             string trukk = player.Find("PrefabUnitTrukk1");
-            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)\\d+)\\n");
+            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)-?\\d+)\\n");
             // A drag from the trukk, on its way down the top lane, down the screen to the player's wall of lane 0 chooses
             // its stop; the mek shop retired pays for the next boy, dropped into the trukk's lane behind it.
             string output = player.Run("drag " + trukk + " " + walls[0].Groups[1].Value + "; frames 30; tap " + shop + "; click RetireButton; "

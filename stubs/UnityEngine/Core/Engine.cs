@@ -95,6 +95,12 @@ namespace UnityEngine
             }
         }
 
+        // Whether a prefab (an asset) is being built.
+        internal static bool BuildingPrefab
+        {
+            get { return s_prefabDepth > 0; }
+        }
+
         // Marks fields that the scene leaves empty ("None"), so no placeholder is put in them.
         public static void KeepNull(Component component, params string[] fields)
         {

@@ -7,8 +7,11 @@ namespace UnityEngine
 {
     public class Object
     {
+        // As in Unity, assets' IDs (here, the prefabs') are positive and those of objects made at run time
+        // (Instantiate, new) negative: a unit's name ends with its ID, and the game reads the number after the '-'.
+        // They rise in the order the objects are made, as this stand-in has always numbered them.
         private static int s_nextId = 1;
-        private int m_instanceId = s_nextId++;
+        private int m_instanceId = Engine.BuildingPrefab ? s_nextId++ : s_nextId++ - int.MaxValue;
         private string m_name = "";
         internal bool m_destroyed;
 
