@@ -97,6 +97,10 @@ public static partial class Prefabs
             unit.meleeWeapon = melee;
             unit.rangedWeapon = ranged;
             unit.m_unitCollider = body;
+            // The intros a boy dropped by a rokkit pack picks from (a clip each, blank: art).
+            unit.animationsData = new global::Unit.AnimationsData();
+            unit.animationsData.introAnimationsSuccess = new System.Collections.Generic.List<AnimationClip> { new AnimationClip() };
+            unit.animationsData.introAnimationsFail = new System.Collections.Generic.List<AnimationClip> { new AnimationClip() };
             unit.m_bulletTrailPrefab = Engine.FindPrefab("PrefabBullet");
             Engine.KeepNull(unit, UnitRunTimeFields);
             Dialogue(go, definition);
