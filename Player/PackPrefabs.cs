@@ -1,6 +1,7 @@
 // The prefabs of the packs sold in the store: the units the Terminator and Dreadnought commands call
-// (ControllerCommand.CallTerminator, CallDreadnought) and the Dreadnought's time bar that the interface clones
-// (InterfaceBattlefield.PrefabDreadnoughtTimeBar).
+// (ControllerCommand.CallTerminator, CallDreadnought), the Dreadnought's time bar that the interface clones
+// (InterfaceBattlefield.PrefabDreadnoughtTimeBar) and the effect its flamethrower spin plays (a particle system, which
+// the unit removes when the spin ends).
 using UnityEngine;
 
 public static partial class Prefabs
@@ -8,6 +9,7 @@ public static partial class Prefabs
     static partial void RegisterPacks()
     {
         Engine.RegisterPrefab("PrefabDreadnoughtTimeBar", ProgressBar);
+        Engine.RegisterPrefab("PrefabEffectFlamethrower", () => Build.Add<ParticleSystem>("PrefabEffectFlamethrower", null).gameObject);
 
         Unit("PrefabTerminatorMarineUnit", "TerminatorMarine", "PowerFist", "StormBolter");
         Unit("PrefabDreadnoughtUnit", "Dreadnought", "PowerFist", "StormBolter");
