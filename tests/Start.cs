@@ -47,7 +47,7 @@ public static class Start
         if (faction != "ImpG")
             return null;
         if (s_buyerServer == null)
-            Buy();
+            s_buyerServer = Buy(out s_buyerPrefs, InAppPurchaseValidator.InAppPurchaseID_e.IAP_IMPG);
         return s_buyerServer.Url;
     }
 
@@ -71,16 +71,18 @@ public static class Start
     }
 
     // In this process, on a game server started here: an account registered through the game's ServerComms and
-    // stored in the preferences (as the account screen does), which buys the Imperial Guard through the game's
-    // store with the billing paid by this test's own call; the game sends the purchase to the server (as the
-    // store screen does on success), and the server hands it to each run that logs in.
-    private static void Buy()
+    // stored in the preferences (as the account screen does), which buys the items through the game's store with
+    // the billing paid by this test's own call; the game sends each purchase to the server (as the store screen
+    // does on success), and the server hands them to each run that logs in. This process's own DLC list is left as
+    // it was. Returns the server; prefs: the preferences file that holds the log in.
+    public static GameServer Buy(out string prefs, params InAppPurchaseValidator.InAppPurchaseID_e[] items)
     {
-        s_buyerServer = StartServer();
-        System.Environment.SetEnvironmentVariable("SOV_SERVER", s_buyerServer.Url);
+        GameServer server = StartServer();
+        System.Environment.SetEnvironmentVariable("SOV_SERVER", server.Url);
         string folder = PlayerRun.NewDataFolder();
         System.Environment.SetEnvironmentVariable("SOV_DATA", folder);
         GameData();
+        string owned = string.Join("|", Game.DLC_AQUIRED);
         GameObject services = new GameObject("Services");
         GoogleIAB.TestSetPaid(true);
         try
@@ -92,12 +94,15 @@ public static class Start
             NetworkController.SERVERCOMMS.Register("buyer@example.com", "hash", "Buyer", r => { });
             NetworkController.SERVERCOMMS.SetUserLoginData("buyer@example.com", "hash");
             Engine.RunFrames(3);
-            store.PurchaseThing(InAppPurchaseValidator.InAppPurchaseID_e.IAP_IMPG, 1, r =>
+            foreach (InAppPurchaseValidator.InAppPurchaseID_e item in items)
             {
-                if (r == BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_SUCCESS)
-                    Game.AquireDLC(InAppPurchaseValidator.InAppPurchaseID_e.IAP_IMPG.ToString(), false, false);
-            });
-            Engine.RunFrames(5);
+                store.PurchaseThing(item, 1, r =>
+                {
+                    if (r == BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_SUCCESS)
+                        Game.AquireDLC(item.ToString(), false, false);
+                });
+                Engine.RunFrames(5);
+            }
             Game.Instance.fileController.TouchPrefs();
             Game.Instance.fileController.SavePrefs();
         }
@@ -106,8 +111,10 @@ public static class Start
             GoogleIAB.TestSetPaid(false);
             Object.DestroyImmediate(services);
             System.Environment.SetEnvironmentVariable("SOV_SERVER", null);
+            Game.AquireDLC(owned, true, false);
         }
-        s_buyerPrefs = Path.Combine(folder, "Preferences.xml");
+        prefs = Path.Combine(folder, "Preferences.xml");
+        return server;
     }
 
     // The game's data and root, in this process, as the boot scene has them: FactionManager awake with its text

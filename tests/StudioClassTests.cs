@@ -78,17 +78,18 @@ public class StudioClassTests
         }
     }
 
-    // The Dreadnought: this process may have bought the Imperial Guard already (Start.Server).
+    // The Dreadnought: this process may have bought it already, and the Imperial Guard (Start.Buy).
     [Fact]
     public void TheStoreSellsOnlyWhenBillingIsPaid()
     {
         InAppPurchaseValidator store = InAppPurchaseValidator.Instance;
         Engine.RunFrames(5);
+        int bought = store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED);
         BaseInAppPurchaseValidator.InAppPurchaseResult_e result = BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_SUCCESS;
         store.PurchaseThing(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED, 1, r => result = r);
         Engine.RunFrames(3);
         Assert.Equal(BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_FAILED, result);
-        Assert.Equal(0, store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED));
+        Assert.Equal(bought, store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED));
 
         GoogleIAB.TestSetPaid(true);
         try
@@ -96,7 +97,7 @@ public class StudioClassTests
             store.PurchaseThing(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED, 1, r => result = r);
             Engine.RunFrames(3);
             Assert.Equal(BaseInAppPurchaseValidator.InAppPurchaseResult_e.IAR_SUCCESS, result);
-            Assert.Equal(1, store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED));
+            Assert.Equal(bought + 1, store.GetNumberPurchased(InAppPurchaseValidator.InAppPurchaseID_e.IAP_DA_DRED));
         }
         finally
         {
