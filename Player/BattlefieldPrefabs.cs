@@ -104,8 +104,6 @@ public static partial class Prefabs
             unit.m_bulletTrailPrefab = Engine.FindPrefab("PrefabBullet");
             Engine.KeepNull(unit, UnitRunTimeFields);
             Dialogue(go, definition);
-            if (definition == "Dreadnought")
-                Build.Obj("Flamer_FX_Node", go).transform.localPosition = new Vector3(0f, 1f, 0.5f);
             GameObject trigger = Build.Obj("TriggerBox", go);
             trigger.transform.localPosition = new Vector3(0f, 1f, 0.75f);
             BoxCollider box = trigger.AddComponent<BoxCollider>();

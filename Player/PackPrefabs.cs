@@ -12,6 +12,12 @@ public static partial class Prefabs
         Engine.RegisterPrefab("PrefabEffectFlamethrower", () => Build.Add<ParticleSystem>("PrefabEffectFlamethrower", null).gameObject);
 
         Unit("PrefabTerminatorMarineUnit", "TerminatorMarine", "PowerFist", "StormBolter");
-        Unit("PrefabDreadnoughtUnit", "Dreadnought", "PowerFist", "StormBolter");
+        Unit("PrefabDreadnoughtUnit", "Dreadnought", "PowerFist", "StormBolter", FlamerNode);
+    }
+
+    // The node in front of the Dreadnought that its flamethrower spin burns from.
+    private static void FlamerNode(GameObject go)
+    {
+        Build.Obj("Flamer_FX_Node", go).transform.localPosition = new Vector3(0f, 1f, 0.5f);
     }
 }
