@@ -63,7 +63,8 @@ public class BattleFlowTests
         Assert.DoesNotContain("PanelMenu", campaign);
     }
 
-    // Tutorial1 (a new profile's first battle) from its first stage to the deployment of the first unit.
+    // Tutorial1 (a new profile's first battle) from its first stage to the deployment of the first unit, which the
+    // enemy answers.
     [Fact]
     public void TutorialOneWalksItsStagesAsThePlayerBuildsAndDeploys()
     {
@@ -83,7 +84,7 @@ public class BattleFlowTests
         Assert.Contains("FreeBuildSlotPanel\n    TutorialText \"Build on another empty plot.\"", boxes[6]);
         Assert.Contains("HighlightAllLanesPanel\n    TutorialText \"Drag your card onto a lane to deploy the unit.\"", boxes[7]);
         Assert.Contains("Spawned Unit | CardTacticalMarine", boxes[7]);
-        Assert.StartsWith("\nPanelTutorial\n>", boxes[8]);
+        Assert.Contains("PlainBoxPanel\n    TutorialText \"The enemy is coming!", boxes[8]);
     }
 
     // Tutorial1 played on to its end at double speed: each card the producers make goes into lane 0, 2 or 4 in

@@ -180,7 +180,7 @@ public class BattleTacticsTests
         {
             player.Run(Start.ToBattle("DarkAngels") + Session.Build("PlotLeft0", "DropPod") + "frames 30");
             player.Run("tap " + player.Find("PrefabBuildingDropPod") + "; click CheckboxGrenade; click TacticsBackButton; frames 300; "
-                + "click PrefabCard(Clone)#3; frames 30; drag PrefabCard(Clone)#3 Lane2; frames 2");
+                + "click PrefabCard(Clone); frames 30; drag PrefabCard(Clone) Lane2; frames 2");
             // A drag from the marine (just deployed at lane 2's start) upwards on the screen, to the player's wall of
             // lane 3; a tap on the enemy's wall of lane 2, where the grenade lands and hurts.
             string marine = player.Find("PrefabTacticalMarineUnit");

@@ -116,19 +116,20 @@ public class BattlefieldTests
         Assert.DoesNotMatch("Weapon definition not found: \\S", output);
     }
 
+    // Each of the AI definition's buildings (the campaign's Battle01: one and one; the Guard's level keeps Raid01: two and two).
     [Theory]
-    [InlineData("DarkAngels", "PrefabBuildingMoonCamp", "PrefabBuildingWarbossHut", "PrefabUnitOrk")]
-    [InlineData("Orks", "PrefabBuildingHyperios", "PrefabBuildingDropPod", "PrefabTacticalMarineUnit")]
-    [InlineData("ImpG", "PrefabBuildingMoonCamp", "PrefabBuildingWarbossHut", "PrefabUnitOrk")]
-    public void TheAIBuildsOnItsPlotsAndDeploysTheCardsItCollects(string faction, string aiResource, string aiProducer, string aiUnit)
+    [InlineData("DarkAngels", "PrefabBuildingMoonCamp", "PrefabBuildingWarbossHut", "PrefabUnitOrk", 1)]
+    [InlineData("Orks", "PrefabBuildingHyperios", "PrefabBuildingDropPod", "PrefabTacticalMarineUnit", 1)]
+    [InlineData("ImpG", "PrefabBuildingMoonCamp", "PrefabBuildingWarbossHut", "PrefabUnitOrk", 2)]
+    public void TheAIBuildsOnItsPlotsAndDeploysTheCardsItCollects(string faction, string aiResource, string aiProducer, string aiUnit, int each)
     {
         string output = Play(faction, "frames 1500; show Lanes; show");
 
         string lanes = PlayerRun.After(output, "show Lanes");
-        Assert.Equal(1, Count(lanes.Substring(0, lanes.IndexOf("> show\n")), "PlotRight"));
+        Assert.Equal(5 - 2 * each, Count(lanes.Substring(0, lanes.IndexOf("> show\n")), "PlotRight"));
         string screen = PlayerRun.After(output, "show\n");
-        Assert.Equal(2, Count(screen, "\n" + aiResource + "(Clone)"));
-        Assert.Equal(2, Count(screen, "\n" + aiProducer + "(Clone)"));
+        Assert.Equal(each, Count(screen, "\n" + aiResource + "(Clone)"));
+        Assert.Equal(each, Count(screen, "\n" + aiProducer + "(Clone)"));
         Assert.Contains("\n" + aiUnit + "(Clone)", screen);
         Assert.Contains("Creating Unit", output);
     }

@@ -167,10 +167,10 @@ public class DarkAngelsArmyTests
         using (Session player = new Session("DarkAngels", "DA_SKILL_Librarian"))
         {
             string window = ReadyCommands(player, 3600, false);
-            string output = player.Run("click DA_CMD_Librarian; tap Lane2; frames 5; show PanelResources");
-            // His Inferno (a drag up on the screen, to the player's wall of lane 3) is cast on an ork: it burns when the 3 s
+            string output = player.Run("click DA_CMD_Librarian; tap Lane1; frames 5; show PanelResources");
+            // His Inferno (a drag up on the screen, to the player's wall of lane 2) is cast on an ork: it burns when the 3 s
             // cast is over.
-            string inferno = player.Run("drag " + player.Find("PrefabLibrarianUnit") + " " + Wall(player, 6) + "; tap "
+            string inferno = player.Run("drag " + player.Find("PrefabLibrarianUnit") + " " + Wall(player, 4) + "; tap "
                 + player.Find("PrefabUnitOrk") + "; frames 120; show");
 
             Assert.Contains("DA_CMD_Librarian\n      Image <command_da_librarian>\n      Time \"120s\"\n      Price \"15\"", window);

@@ -154,7 +154,7 @@ public class OrkArmyTests
         using (Session player = new Session("Orks", "O_SKILL_WeirdboyTower", "O_SKILL_Zzap", "O_SKILL_SquigYa", "O_SKILL_Waaagh", "O_SKILL_Prophet"))
         {
             player.Run(Start.ToBattle("Orks") + Session.Build("PlotLeft0", "WeirdboyTower") + Session.Build("PlotLeft4", "WeirdboyTower")
-                + Session.Build("PlotLeft1", "MoonCamp") + "frames 2500; " + Session.Build("PlotLeft3", "WarbossHut") + "frames 1400");
+                + Session.Build("PlotLeft2", "MoonCamp") + "frames 2500; " + Session.Build("PlotLeft3", "WarbossHut") + "frames 1400");
             player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
             player.Run("drag " + Card(player, "card_o_ork") + " Lane2; frames 60");
             string marine = player.Find("PrefabTacticalMarineUnit");
@@ -182,7 +182,7 @@ public class OrkArmyTests
     }
 
     // The same battle without and with the passive skills: a weirdboy tower and a hut built, the walls left to the
-    // enemy's marines (nothing of the player's fights back, so both battles go alike), then a boy dropped into lane 1
+    // enemy's marines (nothing of the player's fights back, so both battles go alike), then a boy dropped into lane 0
     // and zzapped.
     private static string PassiveSkillsBattle(params string[] skills)
     {
@@ -191,8 +191,8 @@ public class OrkArmyTests
             string output = player.Run(Start.ToBattle("Orks") + Session.Build("PlotLeft0", "WeirdboyTower") + Session.Build("PlotLeft1", "WarbossHut")
                 + "frames 2400; show PanelDeck; show PanelResources; show labelCriticalAmount; show PanelHUDElements");
             player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
-            player.Run("drag " + Card(player, "card_o_ork") + " Lane1; frames 40");
-            return output + player.Run("click CommandsButton; click O_CMD_Zzap; tap Lane1; frames 120; show PanelHUDText");
+            player.Run("drag " + Card(player, "card_o_ork") + " Lane0; frames 40");
+            return output + player.Run("click CommandsButton; click O_CMD_Zzap; tap Lane0; frames 120; show PanelHUDText");
         }
     }
 
