@@ -1,6 +1,8 @@
 // The campaign's missions played from Player to their ends, for the Dark Angels and the Orks: the Day 1
 // cutscene, and the tutorial and main missions each won through their tutorial stages.
+using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class CampaignMissionTests
@@ -49,6 +51,59 @@ public class CampaignMissionTests
         return deploys + "show PanelResultsScreen";
     }
 
+    // The numbers (NAME#N) of the player's cards on the screen, in their order: the AI's cards share the name, but
+    // show no picture.
+    private static List<string> OwnCards(Session session)
+    {
+        string[] cards = session.Run("show PanelDeck").Split("PrefabCard(Clone)\n");
+        List<string> own = new List<string>();
+        for (int i = 1; i < cards.Length; i++)
+        {
+            if (cards[i].StartsWith("    Background <card_"))
+                own.Add("PrefabCard(Clone)#" + i);
+        }
+        return own;
+    }
+
+    // The player's first card collected (or picked) and deployed into the lane.
+    private static string Deploy(Session session, int lane)
+    {
+        List<string> cards = OwnCards(session);
+        if (cards.Count == 0)
+            return "";
+        string output = session.Run("click " + cards[0] + "; frames 5");
+        cards = OwnCards(session);
+        return cards.Count == 0 ? output : output + session.Run("drag " + cards[0] + " Lane" + lane + "; frames 2");
+    }
+
+    // The battle played on to its end at the speed set: every 125 frames, the next planned building (PLOT:BUILDING:PRICE)
+    // built once its gold is there (the cards wait meanwhile), else each of the player's cards deployed, into the lanes in
+    // turn. Returns what the run printed.
+    private static string PlayOn(Session session, string[] builds, params int[] lanes)
+    {
+        StringBuilder output = new StringBuilder();
+        int built = 0;
+        int deployed = 0;
+        for (int round = 0; round < 120 && !Regex.IsMatch(output.ToString(), "(Won|Lost) Level: "); round++)
+        {
+            string step = session.Run("frames 125; show GoldAmount");
+            output.Append(step);
+            if (built < builds.Length)
+            {
+                string[] plan = builds[built].Split(':');
+                if (int.Parse(Regex.Match(step, "GoldAmount \"(\\d+)\"").Groups[1].Value) >= int.Parse(plan[2]))
+                {
+                    output.Append(session.Run(Session.Build(plan[0], plan[1])));
+                    built++;
+                }
+                continue;
+            }
+            for (int cards = OwnCards(session).Count; cards > 0; cards--)
+                output.Append(Deploy(session, lanes[deployed++ % lanes.Length]));
+        }
+        return output.ToString();
+    }
+
     private static string Resource(string faction)
     {
         return faction == "DarkAngels" ? "Hyperios" : "MoonCamp";
@@ -90,6 +145,31 @@ public class CampaignMissionTests
         Assert.StartsWith("\nPanelTutorial\n>", boxes[5]);
         Assert.Contains("Won Level: Tutorial8", output);
         // Day 5 is open: it asks for the skill its Tutorial7 teaches, so the campaign sends the player to the skill tree.
+        Assert.Contains("Loading scene SCENE_SKILL_TREE", campaign);
+    }
+
+    // Tutorial5, Day 2's main mission (TT_REAL_BATTLE): two resource buildings and two producers built from the
+    // starting gold, each card deployed as it comes into lanes 0, 2 and 4 in turn; the win opens Day 3.
+    [Theory]
+    [InlineData("DarkAngels")]
+    [InlineData("Orks")]
+    public void TutorialFiveIsWonAndOpensDayThree(string faction)
+    {
+        string folder = Start.WonDay1(faction);
+        string output;
+        using (Session session = Session.On(folder, Start.Server(faction)))
+        {
+            output = session.Run(ToMission(faction, "Day2", "Tutorial5") + "frames 30; show PanelTutorial; click TutorialContinueButton; "
+                + Session.Build("PlotLeft0", Resource(faction)) + Session.Build("PlotLeft1", Resource(faction))
+                + Session.Build("PlotLeft2", Producer(faction)) + Session.Build("PlotLeft3", Producer(faction)) + "click CheckboxSpeed");
+            output += PlayOn(session, new string[0], 0, 2, 4);
+        }
+        string campaign = PlayerRun.Run(Again(faction) + "click CampaignButton; frames 40", folder, Start.Server(faction));
+
+        Assert.Contains("TutorialText \"No more lessons, commander. Win this battle.\"", PlayerRun.Section(output, "show PanelTutorial"));
+        Assert.Contains("Won Level: Tutorial5", output);
+        Assert.DoesNotContain("Exception", output);
+        // Day 3 is open: it asks for the skill its Tutorial4 teaches, so the campaign sends the player to the skill tree.
         Assert.Contains("Loading scene SCENE_SKILL_TREE", campaign);
     }
 }
