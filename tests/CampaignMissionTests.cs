@@ -172,4 +172,78 @@ public class CampaignMissionTests
         // Day 3 is open: it asks for the skill its Tutorial4 teaches, so the campaign sends the player to the skill tree.
         Assert.Contains("Loading scene SCENE_SKILL_TREE", campaign);
     }
+
+    // The walls in the battle's order (the player's and the enemy's of lane 0, then of lane 1, ...).
+    private static string[] Walls(Session session)
+    {
+        MatchCollection walls = Regex.Matches(session.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)-?\\d+)\\n");
+        string[] names = new string[walls.Count];
+        for (int i = 0; i < walls.Count; i++)
+            names[i] = walls[i].Groups[1].Value;
+        return names;
+    }
+
+    // Day 3 open (the opening profile has learnt the skill its skill tree tutorial asks for).
+    private static string DayThree(string faction)
+    {
+        return Start.Won(faction, new string[] { "Tutorial1", "Tutorial5" }, faction == "DarkAngels" ? "DA_SKILL_GrenadeFrag" : "O_SKILL_Gretchin");
+    }
+
+    // Tutorial4 for the Dark Angels (TT_DA_GRENADE): a drop pod built and tapped, its frag grenade upgrade ticked (the box
+    // shows ticked, as its start sent the change that the tutorial then refused: a first tap clears it), fast forward,
+    // the marine deployed and its grenade swiped up (to the player's wall of lane 3) and thrown at the enemy's wall of
+    // lane 2, a Hyperios built; then a second Hyperios and a drop pod as the gold comes, each card deployed; the win
+    // opens Day 4.
+    [Fact]
+    public void TutorialFourIsWonByTheDarkAngelsThroughTheirGrenadeStagesAndOpensDayFour()
+    {
+        string folder = DayThree("DarkAngels");
+        string output;
+        using (Session session = Session.On(folder, null))
+        {
+            output = session.Run(ToMission("DarkAngels", "Day3", "Tutorial4") + "frames 5; tap PlotLeft1; click ButtonDropPod; frames 30");
+            output += session.Run("tap " + session.Find("PrefabBuildingDropPod") + "; click TutorialContinueButton; click CheckboxGrenade; "
+                + "show PanelTutorial; click CheckboxGrenade; click TutorialContinueButton; click TacticsBackButton; click CheckboxSpeed; frames 300");
+            output += Deploy(session, 2) + session.Run("click CheckboxSpeed; show PanelTutorial");
+            string[] walls = Walls(session);
+            output += session.Run("drag " + session.Find("PrefabTacticalMarineUnit") + " " + walls[6] + "; show PanelTutorial; tap " + walls[5]
+                + "; frames 30; tap PlotLeft0; click ButtonHyperios; frames 10; show PanelTutorial; frames 200; click CheckboxSpeed");
+            output += PlayOn(session, new string[] { "PlotLeft2:Hyperios:100", "PlotLeft3:DropPod:150" }, 0, 2, 4);
+        }
+        string campaign = PlayerRun.Run("click CampaignButton; frames 40; click Day4; show CampaignInterface", folder);
+
+        string[] boxes = output.Split("> show PanelTutorial");
+        Assert.Contains("TutorialText \"Turn on the frag grenade upgrade.\"", boxes[1]);
+        Assert.Contains("TutorialText \"Swipe up on your unit to throw a grenade.\"", boxes[2]);
+        Assert.Contains("TutorialText \"Tap where the grenade should land.\"", boxes[3]);
+        Assert.Contains("TutorialText \"Now capture three lanes.\"", boxes[4]);
+        Assert.Contains("Won Level: Tutorial4", output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("      Tutorial8\n", PlayerRun.After(campaign, "show CampaignInterface"));
+    }
+
+    // Tutorial4 for the Orks (TT_ORK_GRETCHIN): a hut built and tapped, the Gretchin card chosen, a camp built; then two
+    // more camps as the teef come, each card deployed; the win opens Day 4.
+    [Fact]
+    public void TutorialFourIsWonByTheOrksThroughTheirGretchinStagesAndOpensDayFour()
+    {
+        string folder = DayThree("Orks");
+        string output;
+        using (Session session = Session.On(folder, null))
+        {
+            output = session.Run(ToMission("Orks", "Day3", "Tutorial4") + "frames 5; tap PlotLeft1; click ButtonWarbossHut; frames 30");
+            output += session.Run("tap " + session.Find("PrefabBuildingWarbossHut") + "; click TutorialContinueButton; show PanelTutorial; "
+                + "click CheckboxCard2; click TutorialContinueButton; click TacticsBackButton; tap PlotLeft0; click ButtonMoonCamp; frames 10; "
+                + "show PanelTutorial; frames 200; click CheckboxSpeed");
+            output += PlayOn(session, new string[] { "PlotLeft2:MoonCamp:100", "PlotLeft3:MoonCamp:100" }, 0, 2, 4);
+        }
+        string campaign = PlayerRun.Run(Again("Orks") + "click CampaignButton; frames 40; click Day4; show CampaignInterface", folder);
+
+        string[] boxes = output.Split("> show PanelTutorial");
+        Assert.Contains("TutorialText \"Choose the Gretchin card.\"", boxes[1]);
+        Assert.Contains("TutorialText \"Now capture three lanes.\"", boxes[2]);
+        Assert.Contains("Won Level: Tutorial4", output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("      Tutorial8\n", PlayerRun.After(campaign, "show CampaignInterface"));
+    }
 }
