@@ -246,4 +246,79 @@ public class CampaignMissionTests
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("      Tutorial8\n", PlayerRun.After(campaign, "show CampaignInterface"));
     }
+
+    // Day 5 open (the opening profile has learnt the skills the skill tree's tutorials ask for).
+    private static string DayFive(string faction)
+    {
+        return faction == "DarkAngels"
+            ? Start.Won(faction, new string[] { "Tutorial1", "Tutorial5", "Tutorial4", "Tutorial8" }, "DA_SKILL_GrenadeFrag", "DA_SKILL_Ravenwing")
+            : Start.Won(faction, new string[] { "Tutorial1", "Tutorial5", "Tutorial4", "Tutorial8" }, "O_SKILL_Gretchin", "O_SKILL_WeirdboyTower");
+    }
+
+    // The tactics window of each of the level's two drop pods: resolve mode switched.
+    private static string SwitchPods(Session session)
+    {
+        MatchCollection pods = Regex.Matches(session.Run("show"), "\\n *(PrefabBuildingDropPod\\(Clone\\)-?\\d+)(?=\\n)");
+        return session.Run("tap " + pods[0].Groups[1].Value + "; click CheckboxResourceMode; click TacticsBackButton; tap " + pods[1].Groups[1].Value
+            + "; click CheckboxResourceMode; click TacticsBackButton");
+    }
+
+    // Tutorial7 for the Dark Angels (TT_DA_RESOLVE_BIKE), Day 5's main mission: the commands window opened and closed,
+    // the level's two drop pods switched to resolve mode (the second once built), fast forward while the Ravenwing
+    // charges, the bike called into lane 2; then the pods back to cards, a Hyperios built, each card deployed. Won, the
+    // last day's mission leaves the campaign on Day 5 with its victory.
+    [Fact]
+    public void TutorialSevenIsWonByTheDarkAngelsThroughTheirResolveAndRavenwingStages()
+    {
+        string folder = DayFive("DarkAngels");
+        string output;
+        using (Session session = Session.On(folder, null))
+        {
+            output = session.Run(ToMission("DarkAngels", "Day5", "Tutorial7") + "frames 5; click TutorialContinueButton; click CommandsButton; "
+                + "click TutorialContinueButton; click CommandsBackButton; click TutorialContinueButton; show PanelTutorial");
+            output += SwitchPods(session) + session.Run("frames 30; show PanelTutorial; click CheckboxSpeed; frames 600; click CheckboxSpeed; "
+                + "click CommandsButton; click DA_CMD_Ravenwing; show PanelTutorial; tap Lane2; show PanelTutorial; frames 360");
+            output += SwitchPods(session) + session.Run("tap PlotLeft0; click ButtonHyperios; click CheckboxSpeed");
+            output += PlayOn(session, new string[0], 0, 2, 4);
+        }
+        string campaign = PlayerRun.Run("click CampaignButton; frames 40; click Day5; show Tutorial7", folder);
+
+        string[] boxes = output.Split("> show PanelTutorial");
+        Assert.Contains("TutorialText \"Tap a unit producer.\"", boxes[1]);
+        Assert.Contains("TutorialText \"Tap fast forward while the command charges.\"", boxes[2]);
+        Assert.Contains("TutorialText \"Tap a lane to call in the Ravenwing.\"", boxes[3]);
+        Assert.Contains("Register DialogueUnitComponent: PrefabBikeUnit", boxes[3]);
+        Assert.Contains("TutorialText \"Now capture three lanes.\"", boxes[4]);
+        Assert.Contains("Won Level: Tutorial7", output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("Victory", PlayerRun.After(campaign, "show Tutorial7"));
+    }
+
+    // Tutorial7 for the Orks (TT_ORK_FRAZZLE), Day 5's main mission: two weirdboy towers built around a look at the
+    // commands window, Frazzle charged and cast on an enemy marine; then a camp and two huts built, each card deployed.
+    // Won, the last day's mission leaves the campaign on Day 5 with its victory.
+    [Fact]
+    public void TutorialSevenIsWonByTheOrksThroughTheirFrazzleStages()
+    {
+        string folder = DayFive("Orks");
+        string output;
+        using (Session session = Session.On(folder, null))
+        {
+            output = session.Run(ToMission("Orks", "Day5", "Tutorial7") + "frames 5; click TutorialContinueButton; tap PlotLeft0; "
+                + "click ButtonWeirdboyTower; frames 5; click CommandsButton; click CommandsBackButton; show PanelTutorial; tap PlotLeft4; "
+                + "click ButtonWeirdboyTower; frames 5; click CheckboxSpeed; frames 900; click CommandsButton; click O_CMD_Frazzle; show PanelTutorial");
+            output += session.Run("tap " + session.Find("PrefabTacticalMarineUnit") + "; show PanelTutorial; frames 200; "
+                + Session.Build("PlotLeft1", "MoonCamp") + Session.Build("PlotLeft2", "WarbossHut") + Session.Build("PlotLeft3", "WarbossHut"));
+            output += PlayOn(session, new string[0], 0, 2, 4);
+        }
+        string campaign = PlayerRun.Run(Again("Orks") + "click CampaignButton; frames 40; click Day5; show Tutorial7", folder);
+
+        string[] boxes = output.Split("> show PanelTutorial");
+        Assert.Contains("TutorialText \"Build a second Weirdboy Tower.\"", boxes[1]);
+        Assert.Contains("TutorialText \"Tap an enemy unit to Frazzle it.\"", boxes[2]);
+        Assert.Contains("TutorialText \"Now capture three lanes.\"", boxes[3]);
+        Assert.Contains("Won Level: Tutorial7", output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("Victory", PlayerRun.After(campaign, "show Tutorial7"));
+    }
 }
