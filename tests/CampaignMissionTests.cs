@@ -321,4 +321,86 @@ public class CampaignMissionTests
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("Victory", PlayerRun.After(campaign, "show Tutorial7"));
     }
+
+    // Tutorial10 for the Orks (TT_ORK_PUZZLE), a skirmish: while the tutorial holds the marines (lane 1, lane 3, and a
+    // third with a frag grenade that came into lane 1), the hut's cards are collected as they come; two boyz go into
+    // lane 3 and two into lane 1 as highlighted, the rest follow as the lanes' starts clear (two into lane 1 for each
+    // into lane 3), and the skirmish is won.
+    [Fact]
+    public void TutorialTenIsWonByTheOrksThroughTheirPuzzleStages()
+    {
+        string output;
+        using (Session session = Session.On(DayThree("Orks"), null))
+        {
+            output = session.Run(ToMission("Orks", "Day3", "Tutorial10") + "frames 30; click TutorialContinueButton; click TutorialContinueButton; "
+                + "click TutorialContinueButton; click TutorialContinueButton; click TutorialContinueButton; frames 900; show PanelTutorial");
+            for (int card = 0; card < 6; card++)
+            {
+                output += session.Run("frames 300");
+                List<string> cards = OwnCards(session);
+                output += session.Run("click " + cards[cards.Count - 1] + "; frames 5");
+            }
+            output += Deploy(session, 3) + Deploy(session, 3) + session.Run("show PanelTutorial") + Deploy(session, 1) + session.Run("show PanelTutorial")
+                + Deploy(session, 1);
+            for (int round = 0; round < 120 && !Regex.IsMatch(output, "(Won|Lost) Level: "); round++)
+                output += session.Run("frames 40") + Deploy(session, round % 3 == 2 ? 3 : 1);
+        }
+
+        string[] boxes = output.Split("> show PanelTutorial");
+        Assert.Contains("HighlightLane3Panel\n    TutorialText \"Deploy a unit in the highlighted lane.\"", boxes[1]);
+        Assert.Contains("HighlightLane1Panel\n    TutorialText \"Deploy a unit in the highlighted lane.\"", boxes[2]);
+        Assert.Contains("HighlightLane1Panel\n    TutorialText \"And one more in the highlighted lane.\"", boxes[3]);
+        Assert.Contains("Won Level: Tutorial10", output);
+        Assert.DoesNotContain("Exception", output);
+    }
+
+    // The Orks' Tutorial1 from a new profile registered through Player, played as the Dark Angels' is won: a camp and two
+    // huts built through the tutorial's stages, then each card deployed as it comes into lanes 0, 2 and 4 in turn. Time
+    // runs on to the win, which opens Day 2.
+    [Fact]
+    public void TutorialOneIsWonByTheOrksAsByTheDarkAngelsAndOpensDayTwo()
+    {
+        string folder = PlayerRun.NewDataFolder();
+        string output;
+        using (Session session = Session.On(folder, null))
+        {
+            output = session.Run(Start.ToBattle("Orks", "Tutorial1") + "click SkipButton; frames 5; tap PlotLeft0; click ButtonMoonCamp; frames 5; "
+                + "click TutorialContinueButton; tap PlotLeft1; click ButtonWarbossHut; frames 220; tap PlotLeft2; click ButtonWarbossHut; frames 200; "
+                + "show PanelTutorial");
+            output += Deploy(session, 2) + session.Run("click CheckboxSpeed");
+            output += PlayOn(session, new string[0], 0, 2, 4);
+        }
+        string campaign = PlayerRun.Run(Again("Orks") + "click CampaignButton; frames 40; click Day2; show CampaignInterface", folder);
+
+        Assert.Contains("HighlightAllLanesPanel\n    TutorialText \"Drag your card onto a lane to deploy the unit.\"", PlayerRun.Section(output, "show PanelTutorial"));
+        Assert.Contains("Won Level: Tutorial1", output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("      Tutorial5\n", PlayerRun.After(campaign, "show CampaignInterface"));
+    }
+
+    // Tutorial2 (TT_GENERAL_DECK_AND_SPEED), on Day 1: two resource buildings and three producers built as its stages
+    // ask (the third once the gold is there), fast forward, the first card collected and deployed; then each card
+    // deployed as it comes, and the battle is won.
+    [Theory]
+    [InlineData("DarkAngels")]
+    [InlineData("Orks")]
+    public void TutorialTwoIsWonThroughItsDeckAndSpeedStages(string faction)
+    {
+        string output;
+        using (Session session = Session.On(Start.WonDay1(faction), Start.Server(faction)))
+        {
+            output = session.Run(ToMission(faction, "Day1", "Tutorial2") + "frames 5; " + Session.Build("PlotLeft0", Resource(faction))
+                + Session.Build("PlotLeft1", Resource(faction)) + Session.Build("PlotLeft2", Producer(faction)) + Session.Build("PlotLeft3", Producer(faction))
+                + "frames 1200; " + Session.Build("PlotLeft4", Producer(faction)) + "show PanelTutorial; click CheckboxSpeed; frames 200; show PanelTutorial");
+            output += session.Run("click " + OwnCards(session)[0] + "; frames 10; show PanelTutorial") + Deploy(session, 2);
+            output += PlayOn(session, new string[0], 0, 2, 4);
+        }
+
+        string[] boxes = output.Split("> show PanelTutorial");
+        Assert.Contains("FastForwardPanel\n    TutorialText \"Tap fast forward to speed up the battle.\"", boxes[1]);
+        Assert.Contains("TutorialText \"Tap the card to collect it into your deck.\"", boxes[2]);
+        Assert.Contains("TutorialText \"Cards wait in your deck until you deploy them.\"", boxes[3]);
+        Assert.Contains("Won Level: Tutorial2", output);
+        Assert.DoesNotContain("Exception", output);
+    }
 }
