@@ -184,7 +184,7 @@ public class BattleTacticsTests
             // A drag from the marine (just deployed at lane 2's start) upwards on the screen, to the player's wall of
             // lane 3; a tap on the enemy's wall of lane 2, where the grenade lands and hurts.
             string marine = player.Find("PrefabTacticalMarineUnit");
-            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)\\d+)\\n");
+            MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)-\\d+)\\n");
             string wall = walls[6].Groups[1].Value;
             string output = player.Run("drag " + marine + " " + wall + "; show PanelHelpText; tap " + walls[5].Groups[1].Value + "; frames 5; "
                 + "show InterfaceBattlefield; drag " + marine + " " + wall + "; show InterfaceBattlefield; frames 90; show PanelHUDText");

@@ -64,7 +64,7 @@ public sealed class Session : IDisposable
     // The name of the first object on the screen made from the prefab (its name and instance number, if any).
     public string Find(string prefab)
     {
-        Match found = Regex.Match(Run("show"), "\\n *(" + Regex.Escape(prefab) + "\\(Clone\\)\\d*)\\n");
+        Match found = Regex.Match(Run("show"), "\\n *(" + Regex.Escape(prefab) + "\\(Clone\\)-?\\d*)\\n");
         Assert.True(found.Success, prefab + " not on the screen");
         return found.Groups[1].Value;
     }

@@ -7,8 +7,9 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int s_nextId = 1;
-        private int m_instanceId = s_nextId++;
+        // As Unity numbers the objects made at run time: -1, -2, ...
+        private static int s_nextId = -1;
+        private int m_instanceId = s_nextId--;
         private string m_name = "";
         internal bool m_destroyed;
 
