@@ -3,6 +3,7 @@
 // buildings, the card, the units the cards and commands spawn (with the unit definition and weapons the data's
 // top comment gives them), the bullet, and the interface prefabs the battle interface clones. The other assets
 // the packs list are blank (the engine stand-in's placeholder for an asset without a prefab).
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Prefabs
@@ -81,8 +82,8 @@ public static partial class Prefabs
     // A unit: its definition and weapons by ID, its animator controller (walls and the Aegis line stand where they
     // are put: their clips have no root motion), the body the game moves and hits (capsule and rigidbody), the
     // trigger box in front that meets other units, the node its bullets and grenades leave from, and the bullet its
-    // ranged weapon fires.
-    private static void Unit(string name, string definition, string melee, string ranged)
+    // ranged weapon fires. A unit that can drop in (deep strike) has an intro clip for a landing and one for a crash.
+    private static void Unit(string name, string definition, string melee, string ranged, bool dropsIn = false)
     {
         Engine.RegisterPrefab(name, () =>
         {
@@ -98,6 +99,12 @@ public static partial class Prefabs
             unit.rangedWeapon = ranged;
             unit.m_unitCollider = body;
             unit.m_bulletTrailPrefab = Engine.FindPrefab("PrefabBullet");
+            if (dropsIn)
+            {
+                unit.animationsData = new global::Unit.AnimationsData();
+                unit.animationsData.introAnimationsSuccess = new List<AnimationClip> { new AnimationClip() };
+                unit.animationsData.introAnimationsFail = new List<AnimationClip> { new AnimationClip() };
+            }
             Engine.KeepNull(unit, UnitRunTimeFields);
             Dialogue(go, definition);
             GameObject trigger = Build.Obj("TriggerBox", go);

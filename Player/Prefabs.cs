@@ -13,6 +13,7 @@ public static partial class Prefabs
         RegisterBattlefield();
         RegisterBattleTactics();
         RegisterBattleFlow();
+        RegisterGuard();
     }
 
     static partial void RegisterCampaign();
@@ -22,6 +23,8 @@ public static partial class Prefabs
     static partial void RegisterBattleTactics();
 
     static partial void RegisterBattleFlow();
+
+    static partial void RegisterGuard();
 
     private static GameObject StoreItemButton()
     {

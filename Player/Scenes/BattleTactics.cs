@@ -22,7 +22,8 @@ public static partial class Scenes
         // The Orks' Ghazghkull button is the hut's (its press closes the tactics window), held by the window too.
         ButtonCommand ghazghkull = ui.O_PanelTacticsMenu.GetComponent<PanelTacticsScriptO>().m_ghazgkullBtn.GetComponent<ButtonCommand>();
         TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, ghazghkull, "O_CMD_Frazzle", "O_CMD_Warpath");
-        TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, null, "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave");
+        TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, null, "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave", "IG_CMD_DeathstrikeMissile",
+            "IG_CMD_LemanRuss", "IG_CMD_StormShard");
 
         // The commands button's picture (the command button or, with a card over it, the recycle bin): the button is
         // anchored at the end of the deck, and a card dropped on its picture (its middle) is recycled.
