@@ -238,6 +238,8 @@ public class AIBattlefieldComponent
 									laneToDeploy = ControllerBattlefield.Instance.lanes [UnityEngine.Random.Range (0, 5)];
 								}
 
+								// A card that drops its unit in (deep strike, rokkit pack) lands it at the lane's click position, as the commands above.
+								laneToDeploy.SetClickPosition(laneToDeploy.sections[0]);
 								bManagedToActivate = AI.cards [i].Activate<LaneScript> (laneToDeploy);
 
 								if (bManagedToActivate) {
