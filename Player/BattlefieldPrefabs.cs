@@ -28,8 +28,8 @@ public static partial class Prefabs
         Building<BuildingWeirdboyTower>("PrefabBuildingWeirdboyTower", 200);
         Building<BuildingVox>("PrefabBuildingVox", 100);
         Building<BuildingBunker>("PrefabBuildingBunker", 150);
-        Building<BuildingValkyrie>("PrefabBuildingValkyrie", 250);
-        Building<BuildingBastion>("PrefabBuildingBastion", 250);
+        Building<BuildingValkyrie>("PrefabBuildingValkyrie", 200);
+        Building<BuildingBastion>("PrefabBuildingBastion", 200);
 
         Unit("PrefabUnitWall", "Wall", "", "");
         Unit("PrefabTacticalMarineUnit", "TacticalMarine", "Chainsword", "Bolter");
