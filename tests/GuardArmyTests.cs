@@ -5,6 +5,8 @@
 // number, so a test reads the screen before it drags them. On the screen, up is a higher lane: from lane 2's
 // start, the player's walls of lanes 3 and 1 lie up and down, the enemy's wall of lane 2 ahead.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -17,7 +19,10 @@ public class GuardArmyTests
 
     private static string[] Skills(params string[][] groups)
     {
-        return string.Join(",", Array.ConvertAll(groups, g => string.Join(",", g))).Split(',');
+        List<string> skills = new List<string>();
+        foreach (string[] group in groups)
+            skills.AddRange(group);
+        return skills.ToArray();
     }
 
     // The walls on the screen, in the order the battle makes them: lane 0's (the player's, the enemy's), lane 1's...
@@ -52,6 +57,8 @@ public class GuardArmyTests
         return int.Parse(Regex.Matches(output, "CommandAmount \"(\\d+)\"")[^1].Groups[1].Value);
     }
 
+    // The build menu offers both once their skills are learnt; built, they leave a hundred of the profile's gold,
+    // and their cards, made with every upgrade ticked (the command skills allow four), wait in the deck too dear.
     [Fact]
     public void AValkyrieAndABastionAreBuiltAndMakeTheirCardsWithEveryUpgradeTicked()
     {
@@ -65,7 +72,7 @@ public class GuardArmyTests
 
             string menu = PlayerRun.Section(built, "show IG_PanelBuildMenu");
             Assert.Contains("  ButtonValkyrie\n    Background\n  ButtonBastion\n    Background\n", menu);
-            Assert.Contains("GoldAmount \"0\"", PlayerRun.After(built, "show PanelResources"));
+            Assert.Contains("GoldAmount \"100\"", PlayerRun.After(built, "show PanelResources"));
             string[] panels = output.Split("> show SubPanelCardsIG");
             Assert.Contains("CardCost \"250\"", panels[1]);
             Assert.Contains("UpgradesSelected \"4 of 4 upgrades selected\"", panels[1]);
@@ -210,6 +217,70 @@ public class GuardArmyTests
                 Assert.DoesNotContain(unit.Groups[1].Value, after);
             Assert.Contains(tank, after);
             Assert.DoesNotContain("Exception", before + shard + russ + cannon + launched + strike);
+        }
+    }
+
+    // In this process, on a game server started here: a Guard player registered through the game's ServerComms
+    // saves a multiplayer profile with the skills learnt, which the game uploads to the server (as it does when it
+    // saves a multiplayer profile after a match or a change).
+    private static GameServer ServerWithGuardSave(params string[] skills)
+    {
+        GameServer server = Start.StartServer();
+        string folder = PlayerRun.NewDataFolder();
+        System.Environment.SetEnvironmentVariable("SOV_SERVER", server.Url);
+        System.Environment.SetEnvironmentVariable("SOV_DATA", folder);
+        Start.GameData();
+        GameObject services = new GameObject("Services");
+        try
+        {
+            services.AddComponent<NetworkController>();
+            Engine.RunFrames(5);
+            Game.Instance.fileController.InitPlayerData();
+            NetworkController.SERVERCOMMS.Register("guard@example.com", "hash", "Guard", r => { });
+            Engine.RunFrames(3);
+            MultiplayerPlayerData profile = new MultiplayerPlayerData(PlayerData.PLAYER_TYPE.PLAYER_HUMAN, FactionManager.Instance.CreateFaction("ImpG"));
+            foreach (string skill in skills)
+                profile.faction.GetSkill(skill).Learn(false);
+            profile.SaveAndUpload();
+            Engine.RunFrames(5);
+        }
+        finally
+        {
+            UnityEngine.Object.DestroyImmediate(services);
+            System.Environment.SetEnvironmentVariable("SOV_SERVER", null);
+            Directory.Delete(folder, true);
+        }
+        return server;
+    }
+
+    // A Dark Angels player's search times out into a raid against the Guard player's save: the Guard AI, with the
+    // save's skills and its raid definition, builds its Valkyrie and Bastion and sends their Scions and officers,
+    // with the upgrades the skills allow (a Scion that deep strikes among them).
+    [Fact]
+    public void ARaidAgainstAnUploadedGuardSaveLetsTheGuardAIBuildAndUseItsArmy()
+    {
+        GameServer server = ServerWithGuardSave(Skills(Valkyrie, Bastion, Command, new string[] { "IG_SKILL_Aegis", "IG_SKILL_GrenadeFrag",
+            "IG_SKILL_Sergeant", "IG_SKILL_LookOutSir", "IG_SKILL_Adrenaline1", "IG_SKILL_Adrenaline2", "IG_SKILL_Adrenaline3" }));
+        try
+        {
+            string output = PlayerRun.Run("click DebugButton; click ToggleMultiplayerDebug; click BackButton; " + Start.Register
+                + "click FactionBattleButton; frames 905; click ConfirmButton; frames 60; click ContinueButton; click CheckboxSpeed; frames 4000; show",
+                null, server.Url);
+
+            string raid = PlayerRun.After(output, "click ConfirmButton");
+            Assert.Contains("Started Raid: ", raid);
+            Assert.Contains("Generated Card | CardScion", raid);
+            Assert.Contains("Generated Card | CardOfficer", raid);
+            string screen = PlayerRun.After(output, "show");
+            Assert.Contains("\nPrefabBuildingValkyrie(Clone)-", screen);
+            Assert.Contains("\nPrefabBuildingBastion(Clone)-", screen);
+            Assert.Matches("\\nPrefabScion(VolleyGun)?Unit\\(Clone\\)-", screen);
+            Assert.Matches("\\nPrefabOfficer(Chainsword|Powersword)Unit\\(Clone\\)-", screen);
+            Assert.DoesNotContain("Exception", output);
+        }
+        finally
+        {
+            server.Stop();
         }
     }
 }
