@@ -3,7 +3,6 @@
 // buildings, the card, the units the cards and commands spawn (with the unit definition and weapons the data's
 // top comment gives them), the bullet, and the interface prefabs the battle interface clones. The other assets
 // the packs list are blank (the engine stand-in's placeholder for an asset without a prefab).
-using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Prefabs
@@ -13,7 +12,7 @@ public static partial class Prefabs
         Engine.RegisterPrefab("PrefabBuildingSlot", Plot);
         Engine.RegisterPrefab("PrefabCard", Card);
         Engine.RegisterPrefab("PrefabBullet", Bullet);
-        Engine.RegisterPrefab("PrefabGrenadeFrag", Grenade);
+        Engine.RegisterPrefab("PrefabGrenadeFrag", () => Grenade("PrefabGrenadeFrag"));
         Engine.RegisterPrefab("PrefabHUDText", HUDText);
         Engine.RegisterPrefab("PrefabBuildingProgressBar", ProgressBar);
         Engine.RegisterPrefab("PrefabUnitHealthBar", ProgressBar);
@@ -82,8 +81,8 @@ public static partial class Prefabs
     // A unit: its definition and weapons by ID, its animator controller (walls and the Aegis line stand where they
     // are put: their clips have no root motion), the body the game moves and hits (capsule and rigidbody), the
     // trigger box in front that meets other units, the node its bullets and grenades leave from, and the bullet its
-    // ranged weapon fires. A unit that can drop in (deep strike) has an intro clip for a landing and one for a crash.
-    private static void Unit(string name, string definition, string melee, string ranged, bool dropsIn = false)
+    // ranged weapon fires; then the parts of its own that the unit's kind needs (if any).
+    private static void Unit(string name, string definition, string melee, string ranged, System.Action<GameObject> parts = null)
     {
         Engine.RegisterPrefab(name, () =>
         {
@@ -99,12 +98,6 @@ public static partial class Prefabs
             unit.rangedWeapon = ranged;
             unit.m_unitCollider = body;
             unit.m_bulletTrailPrefab = Engine.FindPrefab("PrefabBullet");
-            if (dropsIn)
-            {
-                unit.animationsData = new global::Unit.AnimationsData();
-                unit.animationsData.introAnimationsSuccess = new List<AnimationClip> { new AnimationClip() };
-                unit.animationsData.introAnimationsFail = new List<AnimationClip> { new AnimationClip() };
-            }
             Engine.KeepNull(unit, UnitRunTimeFields);
             Dialogue(go, definition);
             GameObject trigger = Build.Obj("TriggerBox", go);
@@ -114,6 +107,8 @@ public static partial class Prefabs
             box.isTrigger = true;
             trigger.AddComponent<UnitTriggerScript>();
             Build.Obj("Muzzle_FX_Node", go).transform.localPosition = new Vector3(0f, 1f, 0.5f);
+            if (parts != null)
+                parts(go);
             return go;
         });
     }
@@ -133,9 +128,9 @@ public static partial class Prefabs
         return bullet.gameObject;
     }
 
-    private static GameObject Grenade()
+    private static GameObject Grenade(string name)
     {
-        return Build.Add<Grenade>("PrefabGrenadeFrag", null).gameObject;
+        return Build.Add<Grenade>(name, null).gameObject;
     }
 
     // The card: its picture, a collider to press, and the message the game points at its OnRelease.

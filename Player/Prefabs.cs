@@ -13,6 +13,7 @@ public static partial class Prefabs
         RegisterBattlefield();
         RegisterBattleTactics();
         RegisterBattleFlow();
+        RegisterDarkAngels();
         RegisterGuard();
     }
 
@@ -23,6 +24,8 @@ public static partial class Prefabs
     static partial void RegisterBattleTactics();
 
     static partial void RegisterBattleFlow();
+
+    static partial void RegisterDarkAngels();
 
     static partial void RegisterGuard();
 
