@@ -7,9 +7,9 @@ namespace UnityEngine
 {
     public class Object
     {
-        // As Unity numbers the objects made at run time: -1, -2, ...
-        private static int s_nextId = -1;
-        private int m_instanceId = s_nextId--;
+        // Negative, as Unity numbers the objects made at run time, in the order they are made.
+        private static int s_nextId = -1000000000;
+        private int m_instanceId = s_nextId++;
         private string m_name = "";
         internal bool m_destroyed;
 
