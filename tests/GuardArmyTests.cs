@@ -89,9 +89,9 @@ public class GuardArmyTests
 
     // A Scion (the Valkyrie's card with every upgrade: a volley gun, deep strike) dropped at lane 2's start throws a
     // krak grenade where the player taps, runs with move through cover, and walks to the enemy's wall, fighting the
-    // Orks on the way. Two officers from the Bastion (the second card queued without upgrades): the first is
-    // rallied by the second's Get back in the fight; the second marks the enemy's wall with Fire on my target and
-    // its refractor field turns aside the Orks' shots.
+    // Orks on the way. An officer (the Bastion retired once its card is made, for the gold of a guardsman from a
+    // bunker retired in turn) rallies the guardsman in the next lane with Get back in the fight, marks the enemy's
+    // wall with Fire on my target, raises his refractor field for its twenty seconds and walks on to that wall.
     [Fact]
     public void TheScionsAndTheOfficersWalkFightAndUseTheirAbilities()
     {
@@ -114,27 +114,33 @@ public class GuardArmyTests
         }
         using (Session player = new Session("ImpG", Skills(Bastion, Command)))
         {
-            player.Run(Start.ToBattle("ImpG") + Session.Build("PlotLeft0", "Vox") + Session.Build("PlotLeft1", "Bastion") + "frames 30");
+            player.Run(Start.ToBattle("ImpG") + Session.Build("PlotLeft0", "Bastion") + "frames 30");
             string[] walls = Walls(player);
-            string deck = player.Run("tap " + player.Find("PrefabBuildingBastion") + "; click QueueButton; click CheckboxUpg1; click CheckboxUpg2; "
-                + "click CheckboxUpg4; click TacticsBackButton; click CheckboxSpeed; frames 350; click PrefabCard(Clone); frames 400; click PrefabCard(Clone); "
-                + "frames 2000; click CheckboxSpeed; show PanelDeck");
-            int plain = Card(deck, "card_ig_officer", true);
-            int upgraded = Card(deck, "card_ig_officer");
-            player.Run("click PrefabCard(Clone)#" + plain + "; frames 5; drag PrefabCard(Clone)#" + plain + " Lane2; frames 30; click PrefabCard(Clone)#"
-                + upgraded + "; frames 5; drag PrefabCard(Clone)#" + upgraded + " Lane2; frames 15");
-            MatchCollection officers = Regex.Matches(player.Run("show"), "\\n(PrefabOfficerChainswordUnit\\(Clone\\)-\\d+)\\n");
-            string first = officers[0].Groups[1].Value, officer = officers[1].Groups[1].Value;
-            string output = player.Run("show " + first + "; drag " + officer + " " + walls[2] + "; frames 2; show " + first + "; drag " + officer + " "
-                + walls[5] + "; tap " + walls[5] + "; frames 2; show " + walls[5] + "; frames 200; drag " + officer + " " + walls[6] + "; frames 600; show " + officer);
+            string bastion = player.Find("PrefabBuildingBastion");
+            string deck = player.Run("tap " + bastion + "; click CheckboxUpg1; click CheckboxUpg2; click CheckboxUpg4; click TacticsBackButton; frames 500; "
+                + "click PrefabCard(Clone); tap " + bastion + "; click RetireButton; frames 60; " + Session.Build("PlotLeft1", "Bunker") + "frames 150; show PanelDeck");
+            player.Run("click PrefabCard(Clone)#" + Card(deck, "card_ig_guardsman") + "; tap " + player.Find("PrefabBuildingBunker") + "; click RetireButton; "
+                + "frames 5");
+            deck = player.Run("show PanelDeck");
+            player.Run("click PrefabCard(Clone)#" + Card(deck, "card_ig_guardsman") + "; frames 5; drag PrefabCard(Clone)#" + Card(deck, "card_ig_guardsman")
+                + " Lane3; frames 5");
+            deck = player.Run("show PanelDeck");
+            player.Run("click PrefabCard(Clone)#" + Card(deck, "card_ig_officer") + "; frames 5; drag PrefabCard(Clone)#" + Card(deck, "card_ig_officer")
+                + " Lane2; frames 5");
+            string guardsman = player.Find("PrefabGuardsmanUnit"), officer = player.Find("PrefabOfficerChainswordUnit");
+            string output = player.Run("show " + guardsman + "; drag " + officer + " " + walls[2] + "; frames 2; show " + guardsman + "; drag " + officer + " "
+                + walls[5] + "; tap " + walls[5] + "; frames 2; show " + walls[5] + "; show " + officer + "; drag " + officer + " " + walls[6] + "; frames 2; show "
+                + officer + "; frames 600; show " + officer);
 
-            Assert.NotEqual(plain, upgraded);
-            Assert.DoesNotContain("PrefabAuraSergeant", PlayerRun.Section(output, "show " + first));
-            Assert.Contains("PrefabAuraSergeant(Clone)", PlayerRun.Section(PlayerRun.After(output, "drag " + officer + " " + walls[2]), "show " + first));
+            Assert.DoesNotContain("PrefabAuraSergeant", PlayerRun.Section(output, "show " + guardsman));
+            Assert.Contains("PrefabAuraSergeant(Clone)", PlayerRun.Section(PlayerRun.After(output, "drag " + officer + " " + walls[2]), "show " + guardsman));
             Assert.Contains("PrefabFireOnMyTargetFX.prefab(Clone)", PlayerRun.Section(output, "show " + walls[5]));
-            string shielded = PlayerRun.After(output, "show " + officer);
-            Assert.Contains("PrefabRefractorShieldHit.prefab(Clone)", shielded);
-            Assert.DoesNotContain("PrefabAbilityAura", shielded);
+            string[] shown = output.Split("> show " + officer);
+            Assert.DoesNotContain("RefractorField", shown[1]);
+            Assert.Contains("RefractorField", shown[2]);
+            Assert.DoesNotContain("PrefabAbilityAura", shown[2]);
+            Assert.DoesNotContain("RefractorField", shown[3]);
+            Assert.Matches("m_type: O_\\w+ requesting from \\w+ to TAKE_DAMAGE", PlayerRun.After(output, "frames 600"));
         }
     }
 
@@ -181,7 +187,8 @@ public class GuardArmyTests
 
     // Storm Shard strikes a strip across the lanes where the player taps, the Leman Russ comes into the lane tapped
     // (its battle cannon fires where the player taps), and the Deathstrike missile, five seconds after its launch,
-    // kills all on the field but the heroes (the Leman Russ among them). Each is paid from the command points.
+    // kills all on the field but the heroes (the Leman Russ among them). Each is paid from the command points (an
+    // Ork or a Gretchin the Storm Shard kills gives its 8 or 4 points back at once).
     [Fact]
     public void EachOfTheThreeCommandsPaysItsCostAndDoesItsWork()
     {
@@ -202,7 +209,8 @@ public class GuardArmyTests
             Assert.Contains("IG_CMD_DeathstrikeMissile\n    Image <command_ig_deathstrike_missile_disabled>\n    Time \"180s\"\n    Price \"20\"", window);
             Assert.Contains("IG_CMD_LemanRuss\n    Image <command_ig_leman_russ>\n    Time \"120s\"\n    Price \"15\"", window);
             Assert.Contains("IG_CMD_StormShard\n    Image <command_ig_storm_shard>\n    Time \"60s\"\n    Price \"8\"", window);
-            Assert.Equal(CommandPoints(before) - 8, CommandPoints(shard));
+            int refund = CommandPoints(shard) - (CommandPoints(before) - 8);
+            Assert.True(refund >= 0 && refund % 4 == 0, "Storm Shard's price not paid: " + refund);
             Assert.Contains("\nPrefabStormShard(Clone)\n", PlayerRun.After(shard, "show"));
             Assert.Equal(CommandPoints(shard) - 15, CommandPoints(russ));
             Assert.Contains("HelpText \"Tap a target\"", PlayerRun.Section(cannon, "show PanelHelpText"));
