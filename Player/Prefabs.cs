@@ -14,6 +14,7 @@ public static partial class Prefabs
         RegisterBattleTactics();
         RegisterBattleFlow();
         RegisterDarkAngels();
+        RegisterOrks();
         RegisterGuard();
     }
 
@@ -26,6 +27,8 @@ public static partial class Prefabs
     static partial void RegisterBattleFlow();
 
     static partial void RegisterDarkAngels();
+
+    static partial void RegisterOrks();
 
     static partial void RegisterGuard();
 
