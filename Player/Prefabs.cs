@@ -16,6 +16,7 @@ public static partial class Prefabs
         RegisterDarkAngels();
         RegisterOrks();
         RegisterPacks();
+        RegisterGuard();
     }
 
     static partial void RegisterCampaign();
@@ -31,6 +32,8 @@ public static partial class Prefabs
     static partial void RegisterOrks();
 
     static partial void RegisterPacks();
+
+    static partial void RegisterGuard();
 
     private static GameObject StoreItemButton()
     {

@@ -24,7 +24,8 @@ public static partial class Scenes
         ButtonCommand ghazghkull = ui.O_PanelTacticsMenu.GetComponent<PanelTacticsScriptO>().m_ghazgkullBtn.GetComponent<ButtonCommand>();
         TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, ghazghkull, "O_CMD_Frazzle", "O_CMD_Warpath", "O_CMD_Zzap", "O_CMD_SquigYa",
             "O_CMD_Waaagh", "O_CMD_Prophet");
-        TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, null, "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave");
+        TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, null, "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave", "IG_CMD_DeathstrikeMissile",
+            "IG_CMD_LemanRuss", "IG_CMD_StormShard");
 
         // The commands button's picture (the command button or, with a card over it, the recycle bin): the button is
         // anchored at the end of the deck, and a card dropped on its picture (its middle) is recycled.
