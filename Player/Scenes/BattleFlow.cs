@@ -179,9 +179,10 @@ public static partial class Scenes
         dialogue.m_globalCoolDown = 2f;
         dialogue.m_factionDialogue = new List<SOVDialogueController.FactionDialogue>
         {
-            Faction("DarkAngels", "TacticalMarine", "RavenwingBike", "Belial"),
-            Faction("Orks", "Ork", "Gretchin", "Trukk", "Ghazghkull"),
-            Faction("ImpG", "Guardsman"),
+            Faction("DarkAngels", "TacticalMarine", "AssaultMarine", "DevastatorMarine", "Librarian", "RavenwingBike", "Belial",
+                "TerminatorMarine", "Dreadnought"),
+            Faction("Orks", "Ork", "Gretchin", "Trukk", "ArmouredOrk", "Nob", "Squig", "Squiggoth", "Ghazghkull"),
+            Faction("ImpG", "Guardsman", "GuardsmanSergeant", "Scion", "Officer", "OfficerPowerSword", "LemanRuss"),
         };
     }
 
