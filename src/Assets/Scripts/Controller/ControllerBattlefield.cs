@@ -568,6 +568,10 @@ public class ControllerBattlefield : MonoBehaviour
 		{
 			interfaceController.DA_InitCommands(null);
 		}
+		else if (player2.faction.FactionID == "ImpG")
+		{
+			interfaceController.IG_InitCommands(null);
+		}
 	}
 
 	private void CreateRaidAIPlayer(Faction aiFaction)
