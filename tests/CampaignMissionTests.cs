@@ -322,6 +322,29 @@ public class CampaignMissionTests
         Assert.Contains("Victory", PlayerRun.After(campaign, "show Tutorial7"));
     }
 
+    // Tutorial10 for the Dark Angels (TT_DA_BASIC_PUZZLE), a skirmish: the Ork (lane 1) and the Gretchin (lane 3) come
+    // and the tutorial holds them once the power klaw Ork is in the middle lane; a marine goes into the middle lane as
+    // highlighted, the other into lane 3, then each card as it comes into lanes 1, 2 and 3 in turn, and it is won.
+    [Fact]
+    public void TutorialTenIsWonByTheDarkAngelsThroughTheirPuzzleStages()
+    {
+        string output;
+        using (Session session = Session.On(DayThree("DarkAngels"), null))
+        {
+            output = session.Run(ToMission("DarkAngels", "Day3", "Tutorial10") + "frames 30; click TutorialContinueButton; click TutorialContinueButton; "
+                + "click TutorialContinueButton; click TutorialContinueButton; click TutorialContinueButton; frames 900; show PanelTutorial; "
+                + "drag PrefabCard(Clone)#2 Lane2; frames 5; show PanelTutorial") + Deploy(session, 3);
+            for (int round = 0; round < 150 && !Regex.IsMatch(output, "(Won|Lost) Level: "); round++)
+                output += session.Run("frames 40") + Deploy(session, round % 3 + 1);
+        }
+
+        string[] boxes = output.Split("> show PanelTutorial");
+        Assert.Contains("HighlightMiddleLanePanel\n    TutorialText \"Deploy a unit in the highlighted lane.\"", boxes[1]);
+        Assert.StartsWith("\nPanelTutorial\n>", boxes[2]);
+        Assert.Contains("Won Level: Tutorial10", output);
+        Assert.DoesNotContain("Exception", output);
+    }
+
     // Tutorial10 for the Orks (TT_ORK_PUZZLE), a skirmish: while the tutorial holds the marines (lane 1, lane 3, and a
     // third with a frag grenade that came into lane 1), the hut's cards are collected as they come; two boyz go into
     // lane 3 and two into lane 1 as highlighted, the rest follow as the lanes' starts clear (two into lane 1 for each
