@@ -250,9 +250,8 @@ public class CampaignMissionTests
     // Day 5 open (the opening profile has learnt the skills the skill tree's tutorials ask for).
     private static string DayFive(string faction)
     {
-        return faction == "DarkAngels"
-            ? Start.Won(faction, new string[] { "Tutorial1", "Tutorial5", "Tutorial4", "Tutorial8" }, "DA_SKILL_GrenadeFrag", "DA_SKILL_Ravenwing")
-            : Start.Won(faction, new string[] { "Tutorial1", "Tutorial5", "Tutorial4", "Tutorial8" }, "O_SKILL_Gretchin", "O_SKILL_WeirdboyTower");
+        return Start.Won(faction, new string[] { "Tutorial1", "Tutorial5", "Tutorial4", "Tutorial8" }, faction == "DarkAngels"
+            ? new string[] { "DA_SKILL_GrenadeFrag", "DA_SKILL_Ravenwing" } : new string[] { "O_SKILL_Gretchin", "O_SKILL_WeirdboyTower" });
     }
 
     // The tactics window of each of the level's two drop pods: resolve mode switched.

@@ -496,18 +496,7 @@ public class ControllerBattlefield : MonoBehaviour
 		player2.SetRemainingLanes(3);
 		m_numPlayerReady = 2;
 
-		if (player2.faction.FactionID == "Orks")
-		{
-			interfaceController.O_InitCommands(null);
-		}
-		else if (player2.faction.FactionID == "DarkAngels")
-		{
-			interfaceController.DA_InitCommands(null);
-		}
-		else if (player2.faction.FactionID == "ImpG")
-		{
-			interfaceController.IG_InitCommands(null);
-		}
+		InitAICommands();
 		
 		m_bProcessingConversation = false;
 		if (!String.IsNullOrEmpty(currentLevel.mStartConversation))
@@ -560,6 +549,12 @@ public class ControllerBattlefield : MonoBehaviour
 		player2.SetRemainingLanes(3);
 		m_numPlayerReady = 2;
 
+		InitAICommands();
+	}
+
+	// The AI's commands window, from which its AI takes the commands it uses.
+	private void InitAICommands()
+	{
 		if (player2.faction.FactionID == "Orks")
 		{
 			interfaceController.O_InitCommands(null);
