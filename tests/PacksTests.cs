@@ -56,26 +56,30 @@ public class PacksTests
         return longest;
     }
 
-    // Both skills learnt with the profile's two skill points; both commands on lane 1, the Terminator when ready (at
-    // 90 s), the Dreadnought 30 s later (at 120 s). The walks are read from the game's own measure of a drag from the
-    // Dreadnought (a unit with an ability): to the Terminator, ahead; and to lane 2's wall, first upwards, then, once
-    // it has walked on, farther and to its back, which chooses its flamethrower spin.
+    // Both skills learnt with the profile's two skill points; both commands on lane 1, the Terminator from the Rhino's
+    // panel when ready (at 90 s), the Dreadnought from the Stormraven's 30 s later (at 120 s). The walks are read from
+    // the game's own measure of a drag from the Dreadnought (a unit with an ability): to the Terminator, ahead; and to
+    // lane 2's wall, first upwards, then, once it has walked on, farther and to its back, which chooses its
+    // flamethrower spin.
     [Fact]
     public void TheTerminatorAndDreadnoughtCommandsArePaidForTheirUnitsWalkAndTheDreadnoughtSpinsItsFlamethrower()
     {
-        using (Session player = Session.On(Buyer("DarkAngels", 2000), Server))
+        using (Session player = Session.On(Buyer("DarkAngels", 2000, "DA_SKILL_Stormraven", "DA_SKILL_Rhino"), Server))
         {
             string battle = player.Run("click CampaignButton; frames 40; click SkillsButton; frames 40; click HeroSkillsButton; "
                 + "click SkillButtonDA_SKILL_Terminator; click LearnButton; click SkillButtonDA_SKILL_Dreadnought; click LearnButton; "
                 + "click ReturnButton; frames 40; click Day2; click Tutorial5; click FightButton; frames 30; click ContinueButton; frames 30; show");
             string wall = Regex.Matches(battle, "\\n(PrefabUnitWall\\(Clone\\)-?\\d+)\\n")[4].Groups[1].Value;
-            player.Run(Session.Build("PlotLeft0", "DropPod") + "frames 30");
-            // Command points from resolve mode while the commands get ready, and for the Dreadnought's upkeep.
-            player.Run("tap " + player.Find("PrefabBuildingDropPod") + "; click CheckboxResourceMode; click TacticsBackButton; frames 2700");
-            string terminator = player.Run("click CommandsButton; show DA_PanelTacticsMenuCommands; show PanelResources; click DA_CMD_Terminator; "
+            player.Run(Session.Build("PlotLeft0", "Rhino") + "frames 60");
+            // Command points from resolve mode while the commands get ready; the Rhino retired for a Stormraven.
+            string rhino = player.Find("PrefabBuildingRhino");
+            player.Run("tap " + rhino + "; click CheckboxResourceMode; click TacticsBackButton; frames 2640");
+            string terminator = player.Run("tap " + rhino + "; frames 2; show DA_PanelTacticsMenu; show PanelResources; click DA_CMD_Terminator; "
                 + "tap Lane1; show PanelResources; show");
-            string dreadnought = player.Run("frames 900; show PanelResources; click CommandsButton; show DA_PanelTacticsMenuCommands; "
-                + "click DA_CMD_Dreadnought; tap Lane1; show PanelResources; frames 35");
+            player.Run("tap " + rhino + "; frames 2; click RetireButton; frames 810; " + Session.Build("PrefabBuildingSlot(Clone)", "Stormraven")
+                + "frames 60");
+            string dreadnought = player.Run("show PanelResources; tap " + player.Find("PrefabBuildingStormraven") + "; frames 2; "
+                + "show DA_PanelTacticsMenu; click DA_CMD_Dreadnought; tap Lane1; show PanelResources; frames 35");
             string dread = player.Find("PrefabDreadnoughtUnit");
             string walk = player.Run("drag " + dread + " " + wall + "; drag " + dread + " " + player.Find("PrefabTerminatorMarineUnit")
                 + "; show " + dread + "; frames 150; drag " + dread + " " + wall + "; show " + dread + "; frames 40; show " + dread
@@ -102,6 +106,30 @@ public class PacksTests
             Assert.True(Amount(PlayerRun.After(walk, "show PanelResources"), "GoldAmount")
                 < Amount(PlayerRun.Section(walk, "show PanelResources"), "GoldAmount"), "no upkeep paid: " + walk);
             Assert.DoesNotContain("Exception", battle + terminator + dreadnought + walk);
+        }
+    }
+
+    // Unbought, the Rhino's and the Stormraven's panels hold no Terminator or Dreadnought button (the commands
+    // window's init removes them); each panel still opens, its card ticks on once it is closed, and it retires.
+    [Fact]
+    public void UnboughtTheRhinosAndStormravensPanelsHoldNoPackButtonAndStillWork()
+    {
+        using (Session player = new Session("DarkAngels", "DA_SKILL_Stormraven", "DA_SKILL_Rhino"))
+        {
+            player.Run(Start.ToBattle("DarkAngels") + Session.Build("PlotLeft0", "Rhino") + "frames 30; " + Session.Build("PlotLeft1", "Stormraven")
+                + "frames 30");
+            string rhino = player.Find("PrefabBuildingRhino");
+            string output = player.Run("tap " + rhino + "; frames 2; show DA_PanelTacticsMenu; click TacticsBackButton; frames 30; tap "
+                + player.Find("PrefabBuildingStormraven") + "; frames 2; show DA_PanelTacticsMenu; click RetireButton; frames 30; tap " + rhino
+                + "; frames 2; show DA_PanelTacticsMenu; show");
+
+            string[] panels = output.Split("> show DA_PanelTacticsMenu");
+            Assert.Contains("RetireImage <rhino_button>", panels[1]);
+            Assert.Contains("RetireImage <stormraven_button>", panels[2]);
+            Assert.DoesNotContain("DA_CMD_", output);
+            string progress = "CardProgress \\[[\\d.]+\\]";
+            Assert.NotEqual(Regex.Match(panels[1], progress).Value, Regex.Match(panels[3], progress).Value);
+            Assert.DoesNotContain("PrefabBuildingStormraven", PlayerRun.After(output, "show\n"));
         }
     }
 

@@ -18,14 +18,17 @@ public static partial class Scenes
         foreach (GameObject panel in new GameObject[] { ui.DA_PanelResourceTacticsMenu, ui.O_PanelResourceTacticsMenu, ui.IG_PanelResourceTacticsMenu })
             ResourceBuildingTactics(panel);
 
-        TacticsCommandsWindow(ui.DA_PanelTacticsMenuCommands, null, "DA_CMD_Ravenwing", "DA_CMD_Belial", "DA_CMD_Terminator", "DA_CMD_Dreadnought",
-            "DA_CMD_ForTheEmperor", "DA_CMD_Librarian", "DA_CMD_StasisGrenade", "DA_CMD_Teleport", "DA_CMD_Tower");
-        // The Orks' Ghazghkull button is the hut's (its press closes the tactics window), held by the window too.
+        // The Dark Angels' Terminator and Dreadnought buttons of the Rhino's and Stormraven's panel, and the Orks'
+        // Ghazghkull button of the hut (its press closes the tactics window), are held by the window too.
+        PanelTacticsScriptDA daTactics = ui.DA_PanelTacticsMenu.GetComponent<PanelTacticsScriptDA>();
+        TacticsCommandsWindow(ui.DA_PanelTacticsMenuCommands, new ButtonCommand[] { daTactics.terminatorButton, daTactics.dreadnoughtButton },
+            "DA_CMD_Ravenwing", "DA_CMD_Belial", "DA_CMD_Terminator", "DA_CMD_Dreadnought", "DA_CMD_ForTheEmperor", "DA_CMD_Librarian",
+            "DA_CMD_StasisGrenade", "DA_CMD_Teleport", "DA_CMD_Tower");
         ButtonCommand ghazghkull = ui.O_PanelTacticsMenu.GetComponent<PanelTacticsScriptO>().m_ghazgkullBtn.GetComponent<ButtonCommand>();
-        TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, ghazghkull, "O_CMD_Frazzle", "O_CMD_Warpath", "O_CMD_Zzap", "O_CMD_SquigYa",
-            "O_CMD_Waaagh", "O_CMD_Prophet");
-        TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, null, "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave", "IG_CMD_DeathstrikeMissile",
-            "IG_CMD_LemanRuss", "IG_CMD_StormShard");
+        TacticsCommandsWindow(ui.O_PanelTacticsMenuCommands, new ButtonCommand[] { ghazghkull }, "O_CMD_Frazzle", "O_CMD_Warpath", "O_CMD_Zzap",
+            "O_CMD_SquigYa", "O_CMD_Waaagh", "O_CMD_Prophet");
+        TacticsCommandsWindow(ui.IG_PanelTacticsMenuCommands, new ButtonCommand[0], "IG_CMD_SignOfTheEmperor", "IG_CMD_HumanWave",
+            "IG_CMD_DeathstrikeMissile", "IG_CMD_LemanRuss", "IG_CMD_StormShard");
 
         // The commands button's picture (the command button or, with a card over it, the recycle bin): the button is
         // anchored at the end of the deck, and a card dropped on its picture (its middle) is recycled.
@@ -192,15 +195,14 @@ public static partial class Scenes
     }
 
     // A commands window: a button for each of the faction's commands, in the panel the window's script inits, and
-    // the one placed elsewhere (if any).
-    private static void TacticsCommandsWindow(GameObject panel, ButtonCommand elsewhere, params string[] commands)
+    // those placed elsewhere.
+    private static void TacticsCommandsWindow(GameObject panel, ButtonCommand[] elsewhere, params string[] commands)
     {
         PanelCommandsScript script = panel.GetComponent<PanelCommandsScript>();
-        script.commands = new ButtonCommand[commands.Length + (elsewhere != null ? 1 : 0)];
+        script.commands = new ButtonCommand[commands.Length + elsewhere.Length];
         for (int i = 0; i < commands.Length; i++)
             script.commands[i] = TacticsCommandButton(commands[i], panel, TacticsCommandSprite(commands[i]));
-        if (elsewhere != null)
-            script.commands[commands.Length] = elsewhere;
+        elsewhere.CopyTo(script.commands, commands.Length);
     }
 
     // The data's sprite name for a command: "command_", the faction's prefix and the command's words, in lower
