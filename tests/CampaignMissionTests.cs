@@ -254,12 +254,13 @@ public class CampaignMissionTests
             ? new string[] { "DA_SKILL_GrenadeFrag", "DA_SKILL_Ravenwing" } : new string[] { "O_SKILL_Gretchin", "O_SKILL_WeirdboyTower" });
     }
 
-    // The tactics window of each of the level's two drop pods: resolve mode switched.
+    // The tactics window of each of the level's two drop pods: resolve mode switched, the window closed some frames
+    // later, as a player's hand takes (the pod changes mode once the game runs again).
     private static string SwitchPods(Session session)
     {
         MatchCollection pods = Regex.Matches(session.Run("show"), "\\n *(PrefabBuildingDropPod\\(Clone\\)-?\\d+)(?=\\n)");
-        return session.Run("tap " + pods[0].Groups[1].Value + "; click CheckboxResourceMode; click TacticsBackButton; tap " + pods[1].Groups[1].Value
-            + "; click CheckboxResourceMode; click TacticsBackButton");
+        return session.Run("tap " + pods[0].Groups[1].Value + "; click CheckboxResourceMode; frames 5; click TacticsBackButton; tap "
+            + pods[1].Groups[1].Value + "; click CheckboxResourceMode; frames 5; click TacticsBackButton");
     }
 
     // Tutorial7 for the Dark Angels (TT_DA_RESOLVE_BIKE), Day 5's main mission: the commands window opened and closed,
@@ -273,7 +274,7 @@ public class CampaignMissionTests
         string output;
         using (Session session = Session.On(folder, null))
         {
-            output = session.Run(ToMission("DarkAngels", "Day5", "Tutorial7") + "frames 5; click TutorialContinueButton; click CommandsButton; "
+            output = session.Run(ToMission("DarkAngels", "Day5", "Tutorial7") + "frames 30; click TutorialContinueButton; click CommandsButton; "
                 + "click TutorialContinueButton; click CommandsBackButton; click TutorialContinueButton; show PanelTutorial");
             output += SwitchPods(session) + session.Run("frames 30; show PanelTutorial; click CheckboxSpeed; frames 600; click CheckboxSpeed; "
                 + "click CommandsButton; click DA_CMD_Ravenwing; show PanelTutorial; tap Lane2; show PanelTutorial; frames 360");
