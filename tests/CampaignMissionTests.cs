@@ -189,11 +189,10 @@ public class CampaignMissionTests
         return Start.Won(faction, new string[] { "Tutorial1", "Tutorial5" }, faction == "DarkAngels" ? "DA_SKILL_GrenadeFrag" : "O_SKILL_Gretchin");
     }
 
-    // Tutorial4 for the Dark Angels (TT_DA_GRENADE): a drop pod built and tapped, its frag grenade upgrade ticked (the box
-    // shows ticked, as its start sent the change that the tutorial then refused: a first tap clears it), fast forward,
-    // the marine deployed and its grenade swiped up (to the player's wall of lane 3) and thrown at the enemy's wall of
-    // lane 2, a Hyperios built; then a second Hyperios and a drop pod as the gold comes, each card deployed; the win
-    // opens Day 4.
+    // Tutorial4 for the Dark Angels (TT_DA_GRENADE): a drop pod built and tapped, its frag grenade upgrade ticked with one
+    // press (the tutorial moves on to the upgrades' cost), fast forward, the marine deployed and its grenade swiped up (to
+    // the player's wall of lane 3) and thrown at the enemy's wall of lane 2, a Hyperios built; then a second Hyperios and a
+    // drop pod as the gold comes, each card deployed; the win opens Day 4.
     [Fact]
     public void TutorialFourIsWonByTheDarkAngelsThroughTheirGrenadeStagesAndOpensDayFour()
     {
@@ -202,8 +201,8 @@ public class CampaignMissionTests
         using (Session session = Session.On(folder, null))
         {
             output = session.Run(ToMission("DarkAngels", "Day3", "Tutorial4") + "frames 5; tap PlotLeft1; click ButtonDropPod; frames 30");
-            output += session.Run("tap " + session.Find("PrefabBuildingDropPod") + "; click TutorialContinueButton; click CheckboxGrenade; "
-                + "show PanelTutorial; click CheckboxGrenade; click TutorialContinueButton; click TacticsBackButton; click CheckboxSpeed; frames 300");
+            output += session.Run("tap " + session.Find("PrefabBuildingDropPod") + "; click TutorialContinueButton; show PanelTutorial; click CheckboxGrenade; "
+                + "show PanelTutorial; show UpgradesSelected; click TutorialContinueButton; click TacticsBackButton; click CheckboxSpeed; frames 300");
             output += Deploy(session, 2) + session.Run("click CheckboxSpeed; show PanelTutorial");
             string[] walls = Walls(session);
             output += session.Run("drag " + session.Find("PrefabTacticalMarineUnit") + " " + walls[6] + "; show PanelTutorial; tap " + walls[5]
@@ -214,9 +213,11 @@ public class CampaignMissionTests
 
         string[] boxes = output.Split("> show PanelTutorial");
         Assert.Contains("TutorialText \"Turn on the frag grenade upgrade.\"", boxes[1]);
-        Assert.Contains("TutorialText \"Swipe up on your unit to throw a grenade.\"", boxes[2]);
-        Assert.Contains("TutorialText \"Tap where the grenade should land.\"", boxes[3]);
-        Assert.Contains("TutorialText \"Now capture three lanes.\"", boxes[4]);
+        Assert.Contains("TutorialText \"Upgrades add to the cost and time of the card.\"", boxes[2]);
+        Assert.Contains("UpgradesSelected \"1 of 1 upgrades selected\"", boxes[2]);
+        Assert.Contains("TutorialText \"Swipe up on your unit to throw a grenade.\"", boxes[3]);
+        Assert.Contains("TutorialText \"Tap where the grenade should land.\"", boxes[4]);
+        Assert.Contains("TutorialText \"Now capture three lanes.\"", boxes[5]);
         Assert.Contains("Won Level: Tutorial4", output);
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("      Tutorial8\n", PlayerRun.After(campaign, "show CampaignInterface"));

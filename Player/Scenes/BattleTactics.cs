@@ -49,18 +49,19 @@ public static partial class Scenes
     private static void DarkAngelsTactics(GameObject panel)
     {
         PanelTacticsScriptDA tactics = panel.AddComponent<PanelTacticsScriptDA>();
-        UICheckbox resolve = TacticsCheckbox("CheckboxResourceMode", panel, panel, "OnResourceModeChange");
+        UICheckbox resolve = TacticsCheckbox(Build.Obj("CheckboxResourceMode", panel), panel, "OnResourceModeChange");
         resolve.startsChecked = false;
 
+        GameObject[] boxes = TacticsBoxesFirst(panel, "CheckboxGrenade", "CheckboxAbility", "CheckboxSergeant", "CheckboxWeapon");
         CardsPanelMarines cards = Build.Add<CardsPanelMarines>("SubPanelCardsDA", panel);
         TacticsCardsPanel(cards);
         cards.spriteMarine = Build.Add<UISprite>("CardIcon", cards.gameObject);
         cards.m_baseCost = Build.Label("BaseCost", cards.gameObject);
         cards.m_xyUpgradeLabel = Build.Label("UpgradesSelected", cards.gameObject);
-        cards.checkboxGrenade = TacticsUpgradeBox("CheckboxGrenade", cards.gameObject, "OnGrenadeModeChange", out cards.spriteGrenade, out cards.m_grenadeCost);
-        cards.checkboxAbility = TacticsUpgradeBox("CheckboxAbility", cards.gameObject, "OnAbilityModeChange", out cards.spriteAbility, out cards.m_abilityCost);
-        cards.checkboxSergeant = TacticsUpgradeBox("CheckboxSergeant", cards.gameObject, "OnSergeantModeChange", out cards.spriteSergeant, out cards.m_sergeantCost);
-        cards.checkboxWeapon = TacticsUpgradeBox("CheckboxWeapon", cards.gameObject, "OnWeaponModeChange", out cards.spriteWeapon, out cards.m_weaponCost);
+        cards.checkboxGrenade = TacticsUpgradeBox(boxes[0], cards.gameObject, "OnGrenadeModeChange", out cards.spriteGrenade, out cards.m_grenadeCost);
+        cards.checkboxAbility = TacticsUpgradeBox(boxes[1], cards.gameObject, "OnAbilityModeChange", out cards.spriteAbility, out cards.m_abilityCost);
+        cards.checkboxSergeant = TacticsUpgradeBox(boxes[2], cards.gameObject, "OnSergeantModeChange", out cards.spriteSergeant, out cards.m_sergeantCost);
+        cards.checkboxWeapon = TacticsUpgradeBox(boxes[3], cards.gameObject, "OnWeaponModeChange", out cards.spriteWeapon, out cards.m_weaponCost);
         cards.queueItemGroups = TacticsQueue(cards.gameObject, 3);
 
         tactics.m_retireBtn = Build.Button("RetireButton", panel, panel, "RetireBuilding");
@@ -74,6 +75,7 @@ public static partial class Scenes
     private static void GuardTactics(GameObject panel)
     {
         PanelTacticsScriptIG tactics = panel.AddComponent<PanelTacticsScriptIG>();
+        GameObject[] boxes = TacticsBoxesFirst(panel, "CheckboxUpg1", "CheckboxUpg2", "CheckboxUpg3", "CheckboxUpg4");
         CardsPanelIG cards = Build.Add<CardsPanelIG>("SubPanelCardsIG", panel);
         TacticsCardsPanel(cards);
         cards.spriteMarine = Build.Add<UISprite>("CardIcon", cards.gameObject);
@@ -83,7 +85,7 @@ public static partial class Scenes
         cards.m_sprites = new UISlicedSprite[4];
         cards.m_upgradeLabels = new UILabel[4];
         for (int i = 0; i < 4; i++)
-            cards.m_checkboxUpgrades[i] = TacticsUpgradeBox("CheckboxUpg" + (i + 1), cards.gameObject, "OnUPG" + (i + 1) + "Change", out cards.m_sprites[i], out cards.m_upgradeLabels[i]);
+            cards.m_checkboxUpgrades[i] = TacticsUpgradeBox(boxes[i], cards.gameObject, "OnUPG" + (i + 1) + "Change", out cards.m_sprites[i], out cards.m_upgradeLabels[i]);
         cards.queueItemGroups = TacticsQueue(cards.gameObject, 4);
 
         tactics.m_retireBtn = Build.Button("RetireButton", panel, panel, "RetireBuilding");
@@ -141,19 +143,32 @@ public static partial class Scenes
         Build.Button("ClearQueueButton", cards.gameObject, cards.gameObject, "OnClearQueue");
     }
 
-    // An upgrade's box: a checkbox sending its change to the cards panel, the upgrade's picture and price.
-    private static UICheckbox TacticsUpgradeBox(string name, GameObject cards, string function, out UISlicedSprite picture, out UILabel price)
+    // A cards panel's upgrade boxes, made before the panel (TacticsUpgradeBox puts them under it): they come before it
+    // in the scene, so they start first, as the panel's start means: it clears them while it ignores the tutorial (a box
+    // starting after it would send the tutorial a change that it refuses, and stay ticked).
+    private static GameObject[] TacticsBoxesFirst(GameObject window, params string[] names)
     {
-        UICheckbox box = TacticsCheckbox(name, cards, cards, function);
+        GameObject[] boxes = new GameObject[names.Length];
+        for (int i = 0; i < names.Length; i++)
+            boxes[i] = Build.Obj(names[i], window);
+        return boxes;
+    }
+
+    // An upgrade's box, put under the cards panel: a checkbox sending its change to the panel, the upgrade's picture
+    // and price.
+    private static UICheckbox TacticsUpgradeBox(GameObject go, GameObject cards, string function, out UISlicedSprite picture, out UILabel price)
+    {
+        go.transform.parent = cards.transform;
+        UICheckbox box = TacticsCheckbox(go, cards, function);
         box.startsChecked = false;
         picture = Build.Add<UISlicedSprite>("Icon", box.gameObject);
         price = Build.Label("Price", box.gameObject);
         return box;
     }
 
-    private static UICheckbox TacticsCheckbox(string name, GameObject parent, GameObject receiver, string function)
+    private static UICheckbox TacticsCheckbox(GameObject go, GameObject receiver, string function)
     {
-        UICheckbox box = Build.Add<UICheckbox>(name, parent);
+        UICheckbox box = go.AddComponent<UICheckbox>();
         box.gameObject.AddComponent<BoxCollider>();
         box.eventReceiver = receiver;
         box.functionName = function;
