@@ -33,6 +33,14 @@ public class OrkArmyTests
         player.Run("tap " + building + "; click " + choice + "; click TacticsBackButton; frames " + frames);
     }
 
+    // The length of each drag from a unit in the output, as the game measures it: how far the unit is from where the
+    // drag ends.
+    private static float[] DragLengths(string output)
+    {
+        return output.Split("> drag ").Skip(1).Where(d => d.Contains("distSq:")).Select(d => Regex.Matches(d, "distSq:([\\d.]+)")
+            .Max(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture))).ToArray();
+    }
+
     // The upgrade card collected and dropped on the boy's card in the hand.
     private static void Combine(Session player, string picture)
     {
@@ -89,8 +97,12 @@ public class OrkArmyTests
         }
     }
 
+    // A drag from the trukk, on its way down the middle lane, down the screen (to the player's wall of lane 0) chooses
+    // its stop, which lasts until a drag up the screen (to the player's wall of lane 4) sends it on; the mek shop
+    // retired pays for the next boy, dropped into the trukk's lane behind it, who mans it. How far the trukk is from
+    // the wall up the screen is the game's own measure of the drag.
     [Fact]
-    public void ATrukkStoppedByItsAbilityIsMannedByTheBoyBehindIt()
+    public void ATrukkStoppedByItsAbilityIsMannedByTheBoyBehindItAndSentOnByADragUp()
     {
         using (Session player = new Session("Orks", "O_SKILL_MekShop", "O_SKILL_Trukk"))
         {
@@ -99,21 +111,22 @@ public class OrkArmyTests
             Make(player, shop, "CheckboxCard2", 240);
             player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
             Combine(player, "card_o_trukk");
-            player.Run("drag " + Card(player, "card_o_ork") + " Lane4; frames 90");
+            player.Run("drag " + Card(player, "card_o_ork") + " Lane2; frames 60");
             string trukk = player.Find("PrefabUnitTrukk1");
             MatchCollection walls = Regex.Matches(player.Run("show"), "\\n(PrefabUnitWall\\(Clone\\)-?\\d+)\\n");
-            // A drag from the trukk, on its way down the top lane, down the screen to the player's wall of lane 0 chooses
-            // its stop; the mek shop retired pays for the next boy, dropped into the trukk's lane behind it.
             string output = player.Run("drag " + trukk + " " + walls[0].Groups[1].Value + "; frames 30; tap " + shop + "; click RetireButton; "
                 + "show PanelResources; frames 90");
             output += player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
-            output += player.Run("drag " + Card(player, "card_o_ork") + " Lane4; frames 30; show; frames 300; show");
+            output += player.Run("drag " + Card(player, "card_o_ork") + " Lane2; frames 30; show; frames 300; show");
+            string up = "drag " + trukk + " " + walls[8].Groups[1].Value;
+            float[] drags = DragLengths(player.Run(up + "; frames 60; " + up));
 
             Assert.Contains("GoldAmount \"110\"", PlayerRun.Section(output, "show PanelResources"));
             Assert.Contains("\nPrefabUnitOrk(Clone)", PlayerRun.Section(output, "show\n"));
             string manned = PlayerRun.After(output, "show\n");
             Assert.DoesNotContain("\nPrefabUnitOrk(Clone)", manned);
             Assert.Contains("\n" + trukk + "\n", manned);
+            Assert.True(drags[1] > drags[0], "the trukk has not driven on: " + string.Join(", ", drags));
         }
     }
 
@@ -162,7 +175,7 @@ public class OrkArmyTests
                 + "show PanelResources; show PanelHUDText; click CommandsButton; show O_PanelTacticsMenuCommands; click O_CMD_Prophet; "
                 + "show PanelResources; show labelCriticalAmount; click CommandsButton; show O_PanelTacticsMenuCommands; "
                 + "click O_CMD_Waaagh; show PanelResources; show; frames 20; show PanelResources; "
-                + "click CommandsButton; click O_CMD_SquigYa; tap " + marine + "; show PanelResources; frames 90; show");
+                + "click CommandsButton; click O_CMD_SquigYa; tap " + marine + "; show PanelResources; frames 90; show; show PanelHUDElements");
 
             string[] windows = output.Split("> show O_PanelTacticsMenuCommands");
             Assert.Contains("O_CMD_Zzap\n    Image <command_o_zzap>\n    Time \"30s\"\n    Price \"8\"", windows[1]);
@@ -175,6 +188,9 @@ public class OrkArmyTests
             Assert.Contains("HUDText \"46 DMG\"", PlayerRun.Section(output, "show PanelHUDText"));
             string waaaghed = PlayerRun.Section(output, "show\n");
             Assert.Equal(2, Regex.Matches(waaaghed, "\\nPrefabUnitOrk\\(Clone\\)").Count);
+            // The boy starts at the player's end of its tower's lane: the enemy's walls of the towers' lanes are untouched.
+            float[] walls = Walls(output);
+            Assert.True(walls[1] == 1f && walls[9] == 1f, "an enemy's wall of a tower's lane is hit: " + string.Join(", ", walls));
             string squigged = PlayerRun.After(output, "show\n");
             Assert.DoesNotContain(marine, squigged);
             Assert.Contains("\nPrefabUnitSquig(Clone)", squigged);

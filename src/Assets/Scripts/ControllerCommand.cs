@@ -368,7 +368,7 @@ public class ControllerCommand: MonoBehaviour {
 
 		Vector3 startPos;
 
-		if(player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_RIGHT)
+		if(player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
 		{
 			startPos = lane.sections[0] + new Vector3(1.0f, 0.0f, 0.0f);
 		}
@@ -499,7 +499,7 @@ public class ControllerCommand: MonoBehaviour {
 				{
 	                Vector3 startPos;
 	                float orientation;
-					if(building.player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_RIGHT)
+					if(building.player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
 					{
 						startPos = building.lane.sections[0];
 						orientation = 1.0f;
@@ -634,7 +634,7 @@ public class ControllerCommand: MonoBehaviour {
         Vector3 startPos;
         float orientation;
 			
-			if(player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_RIGHT)
+			if(player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
 			{
 				startPos = lane.sections[0];
 				orientation = 1.0f;
