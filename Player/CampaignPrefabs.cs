@@ -57,7 +57,7 @@ public static partial class Prefabs
         GameObject go = Build.Button("SkillButton", null, null, "Select");
         go.AddComponent<SkillButton>();
         Build.Add<UISlicedSprite>("Icon", go);
-        Build.Add<UISprite>("TutorialHighlight", go).gameObject.SetActive(false);
+        Build.TutorialHighlight(go);
         return go;
     }
 

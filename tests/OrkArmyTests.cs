@@ -33,14 +33,6 @@ public class OrkArmyTests
         player.Run("tap " + building + "; click " + choice + "; click TacticsBackButton; frames " + frames);
     }
 
-    // The length of each drag from a unit in the output, as the game measures it: how far the unit is from where the
-    // drag ends.
-    private static float[] DragLengths(string output)
-    {
-        return output.Split("> drag ").Skip(1).Where(d => d.Contains("distSq:")).Select(d => Regex.Matches(d, "distSq:([\\d.]+)")
-            .Max(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture))).ToArray();
-    }
-
     // The upgrade card collected and dropped on the boy's card in the hand.
     private static void Combine(Session player, string picture)
     {
@@ -119,14 +111,15 @@ public class OrkArmyTests
             output += player.Run("click " + Card(player, "card_o_ork") + "; frames 30");
             output += player.Run("drag " + Card(player, "card_o_ork") + " Lane2; frames 30; show; frames 300; show");
             string up = "drag " + trukk + " " + walls[8].Groups[1].Value;
-            float[] drags = DragLengths(player.Run(up + "; frames 60; " + up));
+            string[] drags = player.Run(up + "; frames 60; " + up).Split("> drag ");
 
             Assert.Contains("GoldAmount \"110\"", PlayerRun.Section(output, "show PanelResources"));
             Assert.Contains("\nPrefabUnitOrk(Clone)", PlayerRun.Section(output, "show\n"));
             string manned = PlayerRun.After(output, "show\n");
             Assert.DoesNotContain("\nPrefabUnitOrk(Clone)", manned);
             Assert.Contains("\n" + trukk + "\n", manned);
-            Assert.True(drags[1] > drags[0], "the trukk has not driven on: " + string.Join(", ", drags));
+            float stopped = PlayerRun.Drag(drags[1]), sentOn = PlayerRun.Drag(drags[2]);
+            Assert.True(sentOn > stopped, "the trukk has not driven on: " + stopped + ", " + sentOn);
         }
     }
 

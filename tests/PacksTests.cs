@@ -47,15 +47,6 @@ public class PacksTests
         return int.Parse(Regex.Match(screen, label + " \"(\\d+)\"").Groups[1].Value);
     }
 
-    // The length of the player's drag from the unit, as the game measures it.
-    private static float Drag(string output)
-    {
-        float longest = 0f;
-        foreach (Match m in Regex.Matches(output, "UpdateAbilitiesCursor distSq:([\\d.]+)"))
-            longest = System.Math.Max(longest, float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture));
-        return longest;
-    }
-
     // Both skills learnt with the profile's two skill points; both commands on lane 1, the Terminator from the Rhino's
     // panel when ready (at 90 s), the Dreadnought from the Stormraven's 30 s later (at 120 s). The walks are read from
     // the game's own measure of a drag from the Dreadnought (a unit with an ability): to the Terminator, ahead; and to
@@ -95,8 +86,8 @@ public class PacksTests
             Assert.Equal(Amount(before, "CommandAmount") - 10, Amount(after, "CommandAmount"));
 
             string[] drags = walk.Split("> drag ");
-            Assert.True(Drag(drags[2]) > Drag(drags[1]), "the Terminator is not ahead: " + walk);
-            Assert.True(Drag(drags[3]) > Drag(drags[1]), "the Dreadnought has not walked: " + walk);
+            Assert.True(PlayerRun.Drag(drags[2]) > PlayerRun.Drag(drags[1]), "the Terminator is not ahead: " + walk);
+            Assert.True(PlayerRun.Drag(drags[3]) > PlayerRun.Drag(drags[1]), "the Dreadnought has not walked: " + walk);
             string[] shown = walk.Split("> show " + dread);
             Assert.Contains("PrefabAbilityAura", shown[1]);
             Assert.DoesNotContain("PrefabAbilityAura", shown[2]);

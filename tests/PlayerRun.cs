@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -50,6 +51,15 @@ public static class PlayerRun
                 Directory.Delete(data, true);
             return output;
         }
+    }
+
+    // The length of the player's drag from the unit, as the game measures it.
+    public static float Drag(string output)
+    {
+        float longest = 0f;
+        foreach (Match m in Regex.Matches(output, "UpdateAbilitiesCursor distSq:([\\d.]+)"))
+            longest = Math.Max(longest, float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture));
+        return longest;
     }
 
     // The part of the output after the last command that starts with the given text.

@@ -38,7 +38,7 @@ public static partial class Scenes
 
         ui.skirmishPanel = Build.Obj("SkirmishPanel", root);
         ui.labelRemainingEnemies = Build.Label("RemainingEnemies", ui.skirmishPanel);
-        Build.Add<UISprite>("TutorialHighlight", ui.skirmishPanel).gameObject.SetActive(false);
+        Build.TutorialHighlight(ui.skirmishPanel);
 
         ui.cutsceneFade = Build.Add<CutsceneFadeController>("CutsceneFade", root);
         ui.cutsceneFade.background = Build.Add<UIFilledSprite>("Background", ui.cutsceneFade.gameObject);
@@ -133,8 +133,7 @@ public static partial class Scenes
         results.m_timeData = Build.Label("Time", go);
         Build.MenuButton("CampaignBtn", go, go, "Campaign", "S_CAMPAIGN");
         results.m_restartButton = Build.MenuButton("RestartBtn", go, go, "Restart", "S_RESTART").gameObject;
-        GameObject skills = Build.MenuButton("SkillsBtn", go, go, "Skills", "S_SKILLS").gameObject;
-        Build.Add<UISprite>("TutorialHighlight", skills).gameObject.SetActive(false);
+        Build.TutorialHighlight(Build.MenuButton("SkillsBtn", go, go, "Skills", "S_SKILLS").gameObject);
         results.m_shareButton = Build.MenuButton("ShareBtn", go, go, "Share", "S_SHARE").gameObject;
         results.m_facebookButton = Build.MenuButton("FacebookBtn", go, go, "FacebookPost", "S_FACEBOOK").gameObject;
         results.m_twitterButton = Build.MenuButton("TwitterBtn", go, go, "TwitterPost", "S_TWITTER").gameObject;

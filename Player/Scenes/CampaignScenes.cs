@@ -82,8 +82,8 @@ public static partial class Scenes
         tree.battleSkillsButton = new UIButton[] { battleTab.gameObject.AddComponent<UIButton>() };
         tree.heroSkillsButton = new UIButton[] { heroTab.gameObject.AddComponent<UIButton>() };
         // The tabs and the Learn button carry the highlight that the skill tree's tutorial shows on them.
-        tree.battleSkillsTab = TutorialHighlight(battleTab.gameObject);
-        tree.heroSkillsTab = TutorialHighlight(heroTab.gameObject);
+        tree.battleSkillsTab = Build.TutorialHighlight(battleTab.gameObject);
+        tree.heroSkillsTab = Build.TutorialHighlight(heroTab.gameObject);
         tree.BattleSkillsCamera = Build.Obj("BattleSkillsCamera", go);
         tree.BattleSkillsPanel = Build.Obj("BattleSkillsPanel", tree.BattleSkillsCamera);
         tree.HeroSkillsCamera = Build.Obj("HeroSkillsCamera", go);
@@ -97,7 +97,7 @@ public static partial class Scenes
         GameObject window = tree.SkillDescriptionCamera;
         tree.skill_label_header = Build.Label("SkillHeader", window);
         tree.skill_label_description = Build.Label("SkillDescription", window);
-        tree.button_learn = TutorialHighlight(Build.MenuButton("LearnButton", window, go, "OnLearnClick", "S_LEARN").gameObject);
+        tree.button_learn = Build.TutorialHighlight(Build.MenuButton("LearnButton", window, go, "OnLearnClick", "S_LEARN").gameObject);
         tree.button_back = Build.MenuButton("BackButton", window, go, "OnBackClick", "S_BACK").gameObject;
         tree.m_hintPanel = Build.Obj("HintPanel", window);
         tree.m_hintPanelRight = Build.Obj("HintPanelRight", tree.m_hintPanel).transform;
@@ -116,13 +116,6 @@ public static partial class Scenes
 
         Tutorial(null, root, SkillTreeTutorialBoxes);
         Popups();
-    }
-
-    // The button, with a TutorialHighlight sprite under it that is off until a tutorial shows it.
-    private static GameObject TutorialHighlight(GameObject button)
-    {
-        Build.Add<UISprite>("TutorialHighlight", button).gameObject.SetActive(false);
-        return button;
     }
 
     // The root of a scene's interface, with its camera.
