@@ -83,6 +83,11 @@ public class ControllerSkills : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
+		if( Game.Instance == null )
+		{
+			return;
+		}
+
 		listener = new SkillsInputListener();
 		// Create Skill Buttons
 		CreateSkills();
@@ -333,7 +338,10 @@ public class ControllerSkills : MonoBehaviour
 			if( m_waitForSkillGeneration-- < 0 )
 			{
 				m_bFactionChanged = true;
-				m_interfaceController.OnChangeFaction();
+				if( m_interfaceController != null )
+				{
+					m_interfaceController.OnChangeFaction();
+				}
 			}
 		}
 	}
