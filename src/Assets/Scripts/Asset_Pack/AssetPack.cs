@@ -278,8 +278,7 @@ public class AssetPack : MonoBehaviour
         {
             if (lookingForLevel && !bundle.m_levelBundle)
             {
-                assetNameWithExt = string.Empty;
-                return null;
+                continue;
             }
             foreach (string file in bundle.m_fileTable)
             {
