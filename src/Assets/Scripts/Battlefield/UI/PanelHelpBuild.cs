@@ -31,7 +31,7 @@ public class PanelHelpBuild : MonoBehaviour {
 				GameObject newSprite = (GameObject)GameObject.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabSpriteFieldSlot);
 				sprites[laneIndex, sectionIndex] = newSprite.GetComponent<UISprite>();
 				
-				if(ControllerBattlefield.Instance.lanes[laneIndex].GetSectionObjects(sectionIndex).Count > 0)
+				if(ControllerBattlefield.Instance.lanes[laneIndex].GetSectionObjects(ControllerBattlefield.Instance.activePlayer.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT ? sectionIndex : 7 - sectionIndex).Count > 0)
 				{
 					sprites[laneIndex, sectionIndex].spriteName = "ban";
 				}
@@ -65,7 +65,7 @@ public class PanelHelpBuild : MonoBehaviour {
 			{
 				for(int sectionIndex = 1; sectionIndex < 4; sectionIndex++)
 				{
-					if(ControllerBattlefield.Instance.lanes[laneIndex].GetSectionObjects(sectionIndex).Count > 0)
+					if(ControllerBattlefield.Instance.lanes[laneIndex].GetSectionObjects(ControllerBattlefield.Instance.activePlayer.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT ? sectionIndex : 7 - sectionIndex).Count > 0)
 					{
 						sprites[laneIndex, sectionIndex].spriteName = "ban";
 					}
