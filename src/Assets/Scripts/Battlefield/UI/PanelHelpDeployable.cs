@@ -59,7 +59,7 @@ public class PanelHelpDeployable : MonoBehaviour
 			}
 			else
 			{
-				lane = ControllerBattlefield.Instance.lanes[4 - chevronIndex];
+				lane = ControllerBattlefield.Instance.lanes[chevronIndex];
 			}
 
 			if (unit == null || Unit.CanSpawn(unit, lane, Game.Instance.activePlayerProfile, ControllerBattlefield.Instance.selectedCard))
