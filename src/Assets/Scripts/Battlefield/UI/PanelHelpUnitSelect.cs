@@ -10,6 +10,7 @@ public class PanelHelpUnitSelect : MonoBehaviour
 
 	PlayerData player;
 	Dictionary<Unit, UISprite> sprites;
+	int unitCount = -1;
 	
 	// Use this for initialization
 	void Start() {
@@ -29,12 +30,13 @@ public class PanelHelpUnitSelect : MonoBehaviour
 		{
 			foreach(KeyValuePair<Unit, UISprite> kvp in sprites)
 			{
-				GameObject.Destroy(kvp.Value);
+				GameObject.Destroy(kvp.Value.gameObject);
 			}
 		}
 		sprites = new Dictionary<Unit, UISprite>();
 		
 		List<Unit> units = ControllerBattlefield.Instance.GetPlayerUnits(player);
+		unitCount = units.Count;
 		
 		for(int unitIndex = 0; unitIndex < units.Count; unitIndex++)
 		{
@@ -64,7 +66,7 @@ public class PanelHelpUnitSelect : MonoBehaviour
 	void Update() {
 		List<Unit> units = ControllerBattlefield.Instance.GetPlayerUnits(player);
 		
-		if(sprites == null || sprites.Count != units.Count)
+		if(sprites == null || unitCount != units.Count)
 		{
 			CreateUnitList();
 			return;
