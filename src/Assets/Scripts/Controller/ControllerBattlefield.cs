@@ -468,8 +468,8 @@ public class ControllerBattlefield : MonoBehaviour
 		
 		m_activePlayer = m_player1;
 		
-		m_levelName = Game.Instance.singlePlayerProfile.currentLevel.ID;
-		currentLevel = Game.Instance.singlePlayerProfile.faction.GetCurrentLevel();
+		m_levelName = m_player1.currentLevel.ID;
+		currentLevel = m_player1.faction.GetCurrentLevel();
 
 		string currentFaction = m_activePlayer.faction.FactionID;
 		Analytics.Instance.TrackEvent(Analytics.TrackingEventCategories_e.TEC_GAMEPLAY_BATTLE, 
@@ -501,7 +501,7 @@ public class ControllerBattlefield : MonoBehaviour
 		m_bProcessingConversation = false;
 		if (!String.IsNullOrEmpty(currentLevel.mStartConversation))
 		{
-			Conversation conv = Game.Instance.singlePlayerProfile.faction.GetConversation(currentLevel.mStartConversation);
+			Conversation conv = m_player1.faction.GetConversation(currentLevel.mStartConversation);
 			if (conv != null && m_conversationDialog != null)
 			{
 				m_conversationDialog.TriggerConversation(conv);
