@@ -287,11 +287,11 @@ public abstract class BuildingCardGenerator : Building
     {
         if (player.playerType == PlayerData.PLAYER_TYPE.PLAYER_AI)
         {
-            spawnedCard.OnRelease();
+            if (spawnedCard != null) spawnedCard.OnRelease();
         }
         else if (!IsLocallyOwned())
         {
-            Destroy(spawnedCard.gameObject);
+            if (spawnedCard != null) Destroy(spawnedCard.gameObject);
         }
 
         if (TutorialManager.S_Instance().AreAnyTutorialsOfTypeActive(new TutorialManager.TutorialType[] {
