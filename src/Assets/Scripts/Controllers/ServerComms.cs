@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -183,7 +184,7 @@ public class ServerComms : MonoBehaviour
     IEnumerator InternalUserAlreadyExists(String emailAddress, UserQueryFinished callback)
     {
 
-        String urlExtra = "multiplayer/MPRequestsV2.php?task=exists&emailAdd=" + emailAddress;
+        String urlExtra = "multiplayer/MPRequestsV2.php?task=exists&emailAdd=" + WWW.EscapeURL(emailAddress);
         WWW getRequest = new WWW(m_databaseServerAddress + urlExtra);
         yield return getRequest;
         if (getRequest.error != null || getRequest.text.StartsWith("\"Failed") || getRequest.text.StartsWith("Failed"))
@@ -219,7 +220,7 @@ public class ServerComms : MonoBehaviour
 
     IEnumerator InternalLogin(UserQueryFinished callback = null)
     {
-        String urlExtra = "multiplayer/MPRequestsV2.php?task=login2&emailAdd=" + m_loginEmail + "&passHash=" + m_passwordHash;
+        String urlExtra = "multiplayer/MPRequestsV2.php?task=login2&emailAdd=" + WWW.EscapeURL(m_loginEmail) + "&passHash=" + m_passwordHash;
         if (!Versions.finalBuild)
         {
             urlExtra += "&DEV=1"; // can set this in the login via engine
@@ -261,7 +262,7 @@ public class ServerComms : MonoBehaviour
 
     IEnumerator InternalRegister(String email, String passwordHash, String username, UserQueryFinished callback)
     {
-        String urlExtra = "multiplayer/MPRequestsV2.php?task=reg2&emailAdd=" + email + "&passHash=" + passwordHash + "&uname=" + username;
+        String urlExtra = "multiplayer/MPRequestsV2.php?task=reg2&emailAdd=" + WWW.EscapeURL(email) + "&passHash=" + passwordHash + "&uname=" + WWW.EscapeURL(username);
         if (!Versions.finalBuild)
         {
             urlExtra += "&DEV=1";
@@ -295,7 +296,7 @@ public class ServerComms : MonoBehaviour
         String[] varsArray = StripAndSplitJson(returnedResult.Substring(0, joinIndex));
 
         m_userID = uint.Parse(varsArray[0].Split(':')[1]);
-        float elo = float.Parse(varsArray[1].Split(':')[1]);
+        float elo = float.Parse(varsArray[1].Split(':')[1], CultureInfo.InvariantCulture);
         int DarkAngelsWins = int.Parse(varsArray[2].Split(':')[1]);
         int DarkAnglesLosses = int.Parse(varsArray[3].Split(':')[1]);
         int OrksWins = int.Parse(varsArray[4].Split(':')[1]);
@@ -368,7 +369,7 @@ public class ServerComms : MonoBehaviour
 
     IEnumerator InternalPasswordReset(String emailAddress, UserQueryFinished callback)
     {
-        String urlExtra = "multiplayer/MPRequestsV2.php?task=resetReq&emailAdd=" + emailAddress;
+        String urlExtra = "multiplayer/MPRequestsV2.php?task=resetReq&emailAdd=" + WWW.EscapeURL(emailAddress);
         WWW getRequest = new WWW(m_databaseServerAddress + urlExtra);
         yield return getRequest;
         if (getRequest.error != null || getRequest.text.StartsWith("Failed") || getRequest.text.StartsWith("Failed"))
@@ -418,11 +419,11 @@ public class ServerComms : MonoBehaviour
 
         int factionsVer = int.Parse(varsArray[0].Split(':')[1]);
         m_raidModeModulus = int.Parse(varsArray[1].Split(':')[1]);
-        float raidModeEloBoost = float.Parse(varsArray[2].Split(':')[1]); 
-        float raidModeEloChange = float.Parse(varsArray[3].Split(':')[1]); ;
+        float raidModeEloBoost = float.Parse(varsArray[2].Split(':')[1], CultureInfo.InvariantCulture); 
+        float raidModeEloChange = float.Parse(varsArray[3].Split(':')[1], CultureInfo.InvariantCulture); ;
         int textVer = int.Parse(varsArray[4].Split(':')[1]); 
-        float friendlyModeEloChange = float.Parse(varsArray[5].Split(':')[1]);
-        float initialEloScore = float.Parse(varsArray[6].Split(':')[1]); 
+        float friendlyModeEloChange = float.Parse(varsArray[5].Split(':')[1], CultureInfo.InvariantCulture);
+        float initialEloScore = float.Parse(varsArray[6].Split(':')[1], CultureInfo.InvariantCulture); 
         bool extendedReinforcements = int.Parse(varsArray[7].Split(':')[1]) > 0;
 
         FactionManager.Instance.XMLVersionRetrievendFromServer(factionsVer);
@@ -503,7 +504,7 @@ public class ServerComms : MonoBehaviour
         }
 
         name = WWW.EscapeURL(name);
-        String urlExtra = "multiplayer/MPRequestsV2.php?task=regFB&user_id=" + m_userID + "&id=" + id + "&name=" + name;
+        String urlExtra = "multiplayer/MPRequestsV2.php?task=regFB&user_id=" + m_userID + "&id=" + id + "&name=" + WWW.EscapeURL(name);
         WWW getRequest = new WWW(m_databaseServerAddress + urlExtra);
         yield return getRequest;
         if (getRequest.error != null)
@@ -588,7 +589,7 @@ public class ServerComms : MonoBehaviour
         CachedRaidData = String.Empty;
         // only one in 10 use this feature
         int lastChar = int.Parse(Network.player.ipAddress.Substring(Network.player.ipAddress.Length - 1, 1));
-        if (lastChar % m_raidModeModulus != lastChar) // modulus made dynamic by server
+        if (lastChar % m_raidModeModulus != 0) // modulus made dynamic by server
         {
             callback.Invoke(false, String.Empty);
             return;
@@ -608,7 +609,7 @@ public class ServerComms : MonoBehaviour
         }
 
         
-        String urlExtra = "multiplayer/MPRequestsV2.php?task=getRaidData&faction=" + factionID + "&rating=" + eloScore.ToString();
+        String urlExtra = "multiplayer/MPRequestsV2.php?task=getRaidData&faction=" + factionID + "&rating=" + eloScore.ToString(CultureInfo.InvariantCulture);
         WWW getRequest = new WWW(m_databaseServerAddress + urlExtra);
         yield return getRequest;
         if (getRequest.error != null)
@@ -650,7 +651,7 @@ public class ServerComms : MonoBehaviour
             yield return StartCoroutine(DoRoundChange(userRoundNum, m_currentRound));
         }
 
-        String urlExtra = "&user_id=" + m_userID + "&rating=" + newELO.ToString() + "&faction=" + factionID + "&win=" + win.ToString();
+        String urlExtra = "&user_id=" + m_userID + "&rating=" + newELO.ToString(CultureInfo.InvariantCulture) + "&faction=" + factionID + "&win=" + win.ToString();
         if (raid)
             urlExtra = "multiplayer/MPRequestsV2.php?task=completedRaidMatch" + urlExtra;
         else
@@ -700,11 +701,12 @@ public class ServerComms : MonoBehaviour
             String urlExtra = "multiplayer/MPRequestsV2.php?task=regRoundChange&user_id=" + m_userID + "&currentRound=" + serverRound;
             WWW getRequest = new WWW(m_databaseServerAddress + urlExtra);
             yield return getRequest;
-            if (getRequest.error != null)
+            while (getRequest.error != null)
             {
                 DebugOut.LogError("Error: " + getRequest.error + " while attempting to DoRoundChange");
                 yield return new WaitForSeconds(10.0f);
-                DoRoundChange(userCurrentRound, serverRound);
+                getRequest = new WWW(m_databaseServerAddress + urlExtra);
+                yield return getRequest;
                 // we will end up doing our round change and the server not knowing, however rounds are 7 days apart so we'll get a chance to mitigate this
             } 
         }        
