@@ -82,6 +82,17 @@ public class ServerTests
         }
     }
 
+    // A text answer that came cut short is saved before it is read: the next start keeps the game's own text.
+    [Fact]
+    public void ASavedTextCutShortLeavesTheGameItsOwn()
+    {
+        string profile = PlayerRun.NewDataFolder();
+        string path = Path.Combine(profile, "Strings.xml");
+        File.WriteAllText(path, File.ReadAllText(Path.Combine(PlayerRun.Root, "src", "Resources", "Strings.xml")).Substring(0, 200));
+        SimpleEncryption.EncryptFile(path);
+        Assert.Contains("Label \"Campaign\"", PlayerRun.Run("show InterfaceMainMenu", profile));
+    }
+
     [Fact]
     public void TheAssetPacksAreFetchedOnceAndOpenTheAssetGate()
     {

@@ -48,10 +48,17 @@ public class StringDB
         string savedFilename = Application.persistentDataPath + SAVED_FILE_NAME;
         if (File.Exists(savedFilename))
         {
-            string saved = SimpleEncryption.DecryptFile(savedFilename);
-            if (GetVersion(saved) > m_textVersion)
+            try
             {
-                Parse(saved);
+                string saved = SimpleEncryption.DecryptFile(savedFilename);
+                if (GetVersion(saved) > m_textVersion)
+                {
+                    Parse(saved);
+                }
+            }
+            catch (XmlException e)
+            {
+                DebugOut.LogError("StringDB: saved text " + savedFilename + " could not be read: " + e.Message);
             }
         }
     }
