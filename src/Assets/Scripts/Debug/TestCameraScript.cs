@@ -12,6 +12,8 @@ public class TestCameraScript : MonoBehaviour
     void Start()
     {
         originalTransform = this.transform;
+        newPos = this.transform.position;
+        newRot = this.transform.rotation.eulerAngles;
         cameraComponent = this.gameObject.GetComponent<Camera>();
     }
 	
@@ -39,8 +41,8 @@ public class TestCameraScript : MonoBehaviour
         {
             Time.timeScale = 1f;
 
-            this.transform.position = originalTransform.position;
-            this.transform.rotation = originalTransform.rotation;
+            this.transform.position = newPos;
+            this.transform.rotation = Quaternion.Euler(newRot);
             cameraComponent.fieldOfView = 30;
         }
     }
