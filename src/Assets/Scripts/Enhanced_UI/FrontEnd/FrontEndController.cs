@@ -132,7 +132,7 @@ public class FrontEndController : MonoBehaviour
 	{
 		popup.MakeActive( false );
 		m_popups.Remove( popup.name );
-		POPUP_ONSCREEN = m_popups.Count == 0;
+		POPUP_ONSCREEN = m_popups.Count != 0;
 	}
 	
 	public BasicPopup FindPopup( string popupID )
@@ -146,7 +146,10 @@ public class FrontEndController : MonoBehaviour
 	
 	public void ShowPopup( BasicPopup popup )
 	{
-		Analytics.Instance.TrackScreenView( "PopUp" + popup.name );
+		if( popup != null )
+		{
+			Analytics.Instance.TrackScreenView( "PopUp" + popup.name );
+		}
 
 		if( m_currentScreen != null )
 		{
