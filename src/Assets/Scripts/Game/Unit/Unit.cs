@@ -531,7 +531,7 @@ public partial class Unit : SpawnableObject
     protected void SpawnBullet(bool hit)
     {
         bool bFlankAttack = false;
-        if (Mathf.Abs(lane.ID - m_rangedOpponent.lane.ID) > 0)
+        if (m_rangedOpponent != null && Mathf.Abs(lane.ID - m_rangedOpponent.lane.ID) > 0)
         {
             bFlankAttack = true;
         }
@@ -742,6 +742,8 @@ public partial class Unit : SpawnableObject
         }
     }
 
+    private bool m_bRemainingLaneTaken = false;
+
     //Update function to update movement, animations etc
     private void UpdateParameters()
     {
@@ -849,8 +851,9 @@ public partial class Unit : SpawnableObject
                             }
                         }
                     }
-                    else if (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_RIGHT)
+                    else if (player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_RIGHT && !m_bRemainingLaneTaken)
                     {
+                        m_bRemainingLaneTaken = true;
                         ControllerBattlefield.Instance.OtherPlayer(player).AddRemainingLanes(-1);
                     }
 
