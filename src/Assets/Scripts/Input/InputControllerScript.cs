@@ -107,6 +107,7 @@ public class InputController : MonoBehaviour
     private bool m_bInputProcessed = false;
 
     private bool m_bDragging = false;
+    private bool m_bPressActive = false;
     private Vector3 m_prevMousePosition2D = Vector3.zero;
     private Vector3 m_prevMousePosition3D = Vector3.zero;
     private float m_currentClickTime = 0.0f;
@@ -151,12 +152,25 @@ public class InputController : MonoBehaviour
         if (UICamera.hoveredObject != null)
         {
             m_bDragging = false;
+
+            if (m_bPressActive && Input.GetMouseButtonUp(0))
+            {
+                m_bPressActive = false;
+
+                InputHandlers.InputData uiReleaseData = new InputHandlers.InputData();
+                uiReleaseData.selectedObject = m_prevSelectedObject;
+                uiReleaseData.screenPos = Input.mousePosition;
+
+                this.OnRelease(uiReleaseData);
+            }
             return;
         }
 
         /* Mouse Button Pressed event */
         if (Input.GetMouseButtonDown(0))
         {
+            m_bPressActive = true;
+
             InputHandlers.InputData data = new InputHandlers.InputData();
             data.screenPos = Input.mousePosition;
 
@@ -293,6 +307,7 @@ public class InputController : MonoBehaviour
         if (Input.GetMouseButtonUp(0))
         {
             m_bDragging = false;
+            m_bPressActive = false;
 
             InputHandlers.InputData data = new InputHandlers.InputData();
             data.selectedObject = m_prevSelectedObject;
