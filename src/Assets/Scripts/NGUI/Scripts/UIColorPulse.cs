@@ -74,11 +74,11 @@ public class UIColorPulse : MonoBehaviour
             }
             if (timer < cycleTime * 0.5f)
             {
-                widget.color = Color.Lerp(colour1, colour2, timer * invCycleTime);
+                widget.color = Color.Lerp(colour1, colour2, timer * invCycleTime * 2f);
             }
             else
             {
-                widget.color = Color.Lerp(colour2, colour1, timer * invCycleTime);
+                widget.color = Color.Lerp(colour2, colour1, (timer * invCycleTime - 0.5f) * 2f);
             }
         }
         else
