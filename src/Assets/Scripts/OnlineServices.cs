@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using System.Collections;
 
 public class OnlineServices : MonoBehaviour
 {
@@ -76,17 +77,32 @@ public class OnlineServices : MonoBehaviour
 		EarnedAchievementProgress(SocialProfile.AchievementID_e.A_GENERAL_ASTRONOMICAN);
 		
 		string imgName = StringDB.Get("S_GAME_TITLE") +".png";
-		Application.CaptureScreenshot(imgName);
 
 		string fullpath = Application.persistentDataPath + "/" + imgName;
 
 		if (File.Exists(fullpath))
 		{
-			m_twitter.PostScreenshot(string.Empty, fullpath);
-			
-			m_faceBook.PostScreenshot(string.Empty, File.ReadAllBytes(fullpath));
+			File.Delete(fullpath);
 		}
 
+		Application.CaptureScreenshot(imgName);
+
+		StartCoroutine(PostScreenshotWhenWritten(fullpath));
+
+	}
+
+	private IEnumerator PostScreenshotWhenWritten(string fullpath)
+	{
+		yield return new WaitForEndOfFrame();
+
+		while (!File.Exists(fullpath))
+		{
+			yield return null;
+		}
+
+		m_twitter.PostScreenshot(string.Empty, fullpath);
+		
+		m_faceBook.PostScreenshot(string.Empty, File.ReadAllBytes(fullpath));
 	}
 
 	public void EarnedAchievementProgress(SocialProfile.AchievementID_e achievementId, float progress = 100.0f)
