@@ -886,11 +886,11 @@ public class PlayerData
 		
 		if(ControllerBattlefield.Instance.currentLevel.type == Level.LevelType.LEVEL_SKIRMISH)
 		{
-			while(m_buildings.Count > 0)
+			for(int i = m_buildings.Count - 1; i >= 0; i--)
 			{
-				if(m_buildings[0] is BuildingPlot)
+				if(m_buildings[i] is BuildingPlot)
 				{
-					m_buildings[0].RemoveBuildingDirect();
+					m_buildings[i].RemoveBuildingDirect();
 				}
 			}
 		}
