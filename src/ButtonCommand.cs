@@ -409,7 +409,7 @@ public class ButtonCommand : MonoBehaviour
 
 		ControllerBattlefield.Instance.DeselectActiveCommand();
 		
-		if (commandRef.ID == "O_CMD_Ghazghkull") {
+		if (commandRef.ID == "O_CMD_Ghazghkull" || commandRef.ID == "DA_CMD_Librarian") {
 			player.AddGold(-commandRef.baseCost);
 		} else if (commandRef.ID == "DA_CMD_Dreadnought") {
 			player.AddCommand(-commandRef.baseCost);

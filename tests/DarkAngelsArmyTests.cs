@@ -2,7 +2,7 @@
 // skills (the battle is Day 2's Tutorial5, as in BattleTacticsTests): the Stormraven's and the Rhino's cards with
 // their upgrades and their marines' abilities, the drop pod's sergeant and plasma gun, the resolve skills, and the
 // five commands (For the Emperor, Librarian, stasis grenade, teleport, tower), each paid for with the command
-// points a drop pod in resolve mode earns.
+// points a drop pod in resolve mode earns (the Librarian with requisition).
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -37,6 +37,11 @@ public class DarkAngelsArmyTests
     private static int Points(string screen)
     {
         return int.Parse(Regex.Match(screen, "CommandAmount \"(\\d+)\"").Groups[1].Value);
+    }
+
+    private static int Gold(string screen)
+    {
+        return int.Parse(Regex.Match(screen, "GoldAmount \"(\\d+)\"").Groups[1].Value);
     }
 
     // A battle with a drop pod on PlotLeft0 (whose first card the player collects, when a marine is wanted) that
@@ -174,7 +179,8 @@ public class DarkAngelsArmyTests
                 + player.Find("PrefabUnitOrk") + "; frames 120; show");
 
             Assert.Contains("DA_CMD_Librarian\n      Image <command_da_librarian>\n      Time \"120s\"\n      Price \"15\"", window);
-            Assert.Equal(Points(window) - 15, Points(PlayerRun.Section(output, "show PanelResources")));
+            Assert.Equal(Points(window), Points(PlayerRun.Section(output, "show PanelResources")));
+            Assert.Equal(Gold(window) - 15, Gold(PlayerRun.Section(output, "show PanelResources")));
             Assert.Contains("\nPrefabInferno.prefab(Clone)", PlayerRun.After(inferno, "show"));
         }
     }
