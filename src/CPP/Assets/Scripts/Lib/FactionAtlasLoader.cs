@@ -269,7 +269,7 @@ public class FactionAtlasLoader : MonoBehaviour
                 master.m_atlasTexture = Resources.Load(resourcePath, typeof(Texture)) as Texture;
 
                 // Sometimes we have to use the factions derived faction 
-                if (master.m_atlasTexture == null)
+                if (master.m_atlasTexture == null && FactionManager.Instance != null)
                 {
                     for (int i = 0; i < FactionManager.Instance.GetFactionNo(); i++)
                     {
