@@ -107,7 +107,7 @@ public class PanelTacticsScriptO : MonoBehaviour
 
                         return true;
                     default:
-                        return false;
+                        break;
                 }
             }
             return false;
