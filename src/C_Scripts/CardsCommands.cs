@@ -36,7 +36,7 @@ public class CardDefinition
   public CardDefinition(CardDefinition template)
   {
     this.ID = template.ID;
-    this.name = template.ID;
+    this.name = template.name;
     this.bubbleGfx = template.bubbleGfx;
     this.upgradeIcon = template.upgradeIcon;
     this.cardGfx = template.cardGfx;
