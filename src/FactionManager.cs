@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class FactionManager : MonoBehaviour 
@@ -437,7 +438,7 @@ public class FactionManager : MonoBehaviour
 			string commandName 	= node.GetAttribute("commandName");
 			string spriteName 	= node.GetAttribute("spriteName");
 			string requiredSkill = node.GetAttribute("requiredSkill");
-			float baseTime = float.Parse(node.GetAttribute("baseTime"));
+			float baseTime = float.Parse(node.GetAttribute("baseTime"), CultureInfo.InvariantCulture);
 			int baseCost = int.Parse(node.GetAttribute("baseCost"));
 			
 			Command command = new Command(commandID, commandName, spriteName, requiredSkill, baseTime, baseCost);
@@ -475,7 +476,7 @@ public class FactionManager : MonoBehaviour
 				}
 				
 				XmlElement uiPositionNode = levelNode.SelectSingleNode("position") as XmlElement;
-				Vector2 uiPosition = new Vector2(float.Parse(uiPositionNode.GetAttribute("x")), float.Parse(uiPositionNode.GetAttribute("y")));
+				Vector2 uiPosition = new Vector2(float.Parse(uiPositionNode.GetAttribute("x"), CultureInfo.InvariantCulture), float.Parse(uiPositionNode.GetAttribute("y"), CultureInfo.InvariantCulture));
 
 				string missionDescription = string.Empty;
 				string missionStartConversation = string.Empty;
@@ -682,16 +683,16 @@ public class FactionManager : MonoBehaviour
 			int health = int.Parse(unitHealthNode.GetAttribute("val"));
 			
 			XmlElement unitSpeedNode = unitNode.SelectSingleNode("speed") as XmlElement;
-			float speed = float.Parse(unitSpeedNode.GetAttribute("val"));
+			float speed = float.Parse(unitSpeedNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			
 			XmlElement unitMeleeSkillNode = unitNode.SelectSingleNode("meleeSkill") as XmlElement;
-			float meleeSkill = float.Parse(unitMeleeSkillNode.GetAttribute("val"));
+			float meleeSkill = float.Parse(unitMeleeSkillNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			
 			XmlElement unitMoraleNode = unitNode.SelectSingleNode("morale") as XmlElement;
 			float morale = -1.0f;//negative value will default to max health
 			if ( unitMoraleNode != null )
 			{
-				morale = float.Parse(unitMoraleNode.GetAttribute("val"));
+				morale = float.Parse(unitMoraleNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			}
 
 			List<SpecialKillData> specialKillVictims = new List<SpecialKillData>();
@@ -709,10 +710,10 @@ public class FactionManager : MonoBehaviour
 			}
 			
 			XmlElement unitRangedSkillNode = unitNode.SelectSingleNode("rangedSkill") as XmlElement;
-			float rangedSkill = float.Parse(unitRangedSkillNode.GetAttribute("val"));
+			float rangedSkill = float.Parse(unitRangedSkillNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			
 			XmlElement unitArmorNode = unitNode.SelectSingleNode("armor") as XmlElement;
-			float armor = float.Parse(unitArmorNode.GetAttribute("val"));
+			float armor = float.Parse(unitArmorNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			
 			XmlElement unitDeathBonusNode = unitNode.SelectSingleNode("deathBonus") as XmlElement;
 			int deathBonus = 0;
@@ -743,7 +744,7 @@ public class FactionManager : MonoBehaviour
 					string coolDownStr = abilityNode.GetAttribute("coolDown");
 					if ( !string.IsNullOrEmpty( coolDownStr ) )
 					{
-						coolDown = float.Parse(coolDownStr);
+						coolDown = float.Parse(coolDownStr, CultureInfo.InvariantCulture);
 					}
 					
 					definiton.AddAbility( abilityID, abilityName, abilityInput, isContinuous, coolDown );
@@ -768,7 +769,7 @@ public class FactionManager : MonoBehaviour
 			XmlElement weaponRangeNode = weaponNode.SelectSingleNode("range") as XmlElement;
 			
 			//how far the weapon can attack
-			float weaponRange = float.Parse(weaponRangeNode.GetAttribute("val"));
+			float weaponRange = float.Parse(weaponRangeNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			
 			XmlElement weaponLaneRangeNode = weaponNode.SelectSingleNode("laneRange") as XmlElement;
 			
@@ -778,17 +779,17 @@ public class FactionManager : MonoBehaviour
 			XmlElement weaponDamageNode = weaponNode.SelectSingleNode("damage") as XmlElement;
 			
 			//the damage the weapon does to the hp
-			float weaponDamage = float.Parse(weaponDamageNode.GetAttribute("val"));
+			float weaponDamage = float.Parse(weaponDamageNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			
 			XmlElement weaponAttackRateNode = weaponNode.SelectSingleNode("attackRate") as XmlElement;
 			
 			//how fast the weapon fires
-			float weaponAttackRate = float.Parse(weaponAttackRateNode.GetAttribute("val"));
+			float weaponAttackRate = float.Parse(weaponAttackRateNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			
 			XmlElement weaponAPNode = weaponNode.SelectSingleNode("armorPenetration") as XmlElement;
 			
 			//how good the weapon is at penetrating the enemy armor
-			float weaponAP = float.Parse(weaponAPNode.GetAttribute("val"));
+			float weaponAP = float.Parse(weaponAPNode.GetAttribute("val"), CultureInfo.InvariantCulture);
 			
 			XmlElement weaponLFPNode = weaponNode.SelectSingleNode("limitedFirePath") as XmlElement;
 			
@@ -819,7 +820,7 @@ public class FactionManager : MonoBehaviour
 			string upgradeIcon		= cardNode.GetAttribute("upgradeIcon");
 			string cardImage		= cardNode.GetAttribute("cardGfx");
 			int price				= int.Parse(cardNode.GetAttribute("price"));
-			float time				= float.Parse(cardNode.GetAttribute("time"));
+			float time				= float.Parse(cardNode.GetAttribute("time"), CultureInfo.InvariantCulture);
 			
 			string actionType		= cardNode.GetAttribute("actionType");
 			
@@ -918,7 +919,7 @@ public class FactionManager : MonoBehaviour
 			string definitionID = definitionNode.GetAttribute("ID");
 			
 			float effort = 1.0f;
-			float.TryParse(definitionNode.GetAttribute("effort"), out effort);
+			if ( !float.TryParse(definitionNode.GetAttribute("effort"), NumberStyles.Float, CultureInfo.InvariantCulture, out effort) ) effort = 1.0f;
 			
 			List<string> skills = new List<string>();
 			
@@ -970,7 +971,7 @@ public class FactionManager : MonoBehaviour
 					
 					AIWaveDefinition.TimeFrame timeFrame = (AIWaveDefinition.TimeFrame)Enum.Parse(typeof(AIWaveDefinition.TimeFrame), waveNode.GetAttribute("timeFrame") );
 					
-					float time = float.Parse( waveNode.GetAttribute("time") );
+					float time = float.Parse( waveNode.GetAttribute("time"), CultureInfo.InvariantCulture );
 
 					string dependency = "none";
 					if ( timeFrame == AIWaveDefinition.TimeFrame.RELATIVE )
@@ -985,7 +986,7 @@ public class FactionManager : MonoBehaviour
 						string cardID = unitNode.GetAttribute("card");
 						bool intervalSpawn = bool.Parse( unitNode.GetAttribute("intervalSpawnTime") );
 						bool randomLane = bool.Parse( unitNode.GetAttribute("randomLane") );
-						float spawnTime = float.Parse( unitNode.GetAttribute("spawnTime") );
+						float spawnTime = float.Parse( unitNode.GetAttribute("spawnTime"), CultureInfo.InvariantCulture );
 
 						if ( intervalSpawn )
 						{
