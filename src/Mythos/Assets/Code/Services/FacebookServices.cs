@@ -171,13 +171,13 @@ public class FacebookServices : MonoBehaviour
 
 		if( autoPost )
 		{
-			FB.Feed( string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty );
+			FB.Feed( string.Empty, string.Empty, string.Empty, string.Empty, whatToPost, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty );
 		}
 		else
 		{
 			if( FB.IsLoggedIn )
 			{
-				FB.Feed( string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty );
+				FB.Feed( string.Empty, string.Empty, string.Empty, string.Empty, whatToPost, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty );
 			}
 			else
 			{
