@@ -92,7 +92,8 @@ public class NetClock : MonoBehaviour
 
 		IPAddress[] addresses = Dns.GetHostEntry(ntpServer).AddressList;
 		IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], 123);
-		Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);		
+		Socket socket = new Socket(ipEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);		
+		socket.ReceiveTimeout = 3000;
 		socket.Connect(ipEndPoint);
 		
 		socket.Send(ntpData);
