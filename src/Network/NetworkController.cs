@@ -498,7 +498,7 @@ public class NetworkController : MonoBehaviour
                     if (m_theirInfo.m_minVersion == 0 ||    // Unversioned build
                         Versions.BUILD_REVISION < m_theirInfo.m_minVersion || // Out of date client
                         m_theirInfo.m_version < Versions.LAST_COMPATABLE_BUILD_REVISION) // Out of date servers
-                        break;
+                        continue;
 
                     if (m_multiplayerState == MPState.MPS_RegisteredWithMasterAwaitingClient)
                     {
@@ -511,6 +511,7 @@ public class NetworkController : MonoBehaviour
                         m_GUIDIAmConnectingTo = host.guid;
                         startedConnection = true;
                         CurrentGameName = host.gameName;
+                        break;
                     }
                 }
             }
@@ -809,11 +810,12 @@ public class NetworkController : MonoBehaviour
     {
         if (nPlayer.guid == "0")
         {
+            ErrorFindingGameDelegate errorDelegate = m_errorFindingGameDelegate;
             LeaveMultiplayer();
             m_multiplayerState = MPState.MPS_ProxyFull;
 
-            if (m_errorFindingGameDelegate != null)
-                m_errorFindingGameDelegate();
+            if (errorDelegate != null)
+                errorDelegate();
 
             return;
         }
