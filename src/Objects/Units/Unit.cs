@@ -172,11 +172,14 @@ public partial class Unit : SpawnableObject
         {
           if (unitAbility.ID == cardUpgrade.Value.abilityID)
             unitAbility.bConsumed = false;
-          if (cardUpgrade.Value.ID == "CardRokkit")
-            this.InitRokkit();
-          else if (cardUpgrade.Value.ID == "CardUpgradeDeepStrike")
-            this.InitScionDeepStrike();
         }
+      }
+      foreach (KeyValuePair<int, CardDefinition> cardUpgrade in this.m_originalCardData.m_cardUpgrades)
+      {
+        if (cardUpgrade.Value.ID == "CardRokkit")
+          this.InitRokkit();
+        else if (cardUpgrade.Value.ID == "CardUpgradeDeepStrike")
+          this.InitScionDeepStrike();
       }
     }
     if (this.m_unitDefinition.ID == "Dreadnought")
