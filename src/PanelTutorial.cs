@@ -60,7 +60,7 @@ public class PanelTutorial : MonoBehaviour
 		if(m_bFreeSlotHighlight)
 		{
 			List<Building> availablePlots = ControllerBattlefield.Instance.AvailablePlots;
-			if(availablePlots != null)
+			if(availablePlots != null && m_battlefieldHighlightSprite != null)
 			{
 				foreach(AnimatedTextureExtendedUV a in m_battlefieldHighlightSprite)
 				{
