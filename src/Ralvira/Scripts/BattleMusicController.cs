@@ -369,7 +369,7 @@ public class BattleMusicController : MonoBehaviour {
 		// find the one shots and trigger these using PLAYSCHEDULED
 		foreach( BattleMusicContainer musicContainer in m_battleMusicContainers )
 		{
-			if( musicContainer.m_loop == false  )
+			if( musicContainer.m_loop == false && musicContainer.m_audioGameObject != null )
 			{
 				if( musicContainer.m_musicIntensity == _musicIntensity && musicContainer.m_isEnding == false )
 				{
@@ -387,7 +387,7 @@ public class BattleMusicController : MonoBehaviour {
 		// set all other state loops to stop on the lead bar using SETSCHEDULEDENDTIME
 		foreach( BattleMusicContainer musicContainer in m_battleMusicContainers )
 		{
-			if( musicContainer.m_loop == true  )
+			if( musicContainer.m_loop == true && musicContainer.m_audioGameObject != null )
 			{
 				if( musicContainer.m_musicIntensity == _musicIntensity)
 				{
@@ -413,7 +413,7 @@ public class BattleMusicController : MonoBehaviour {
 		{
 			foreach( BattleMusicContainer musicContainer in m_battleMusicContainers )
 			{
-				if( musicContainer.m_audioGameObject.audio != null )
+				if( musicContainer.m_audioGameObject != null && musicContainer.m_audioGameObject.audio != null )
 				{
 					musicContainer.m_audioGameObject.audio.Stop();
 				}
