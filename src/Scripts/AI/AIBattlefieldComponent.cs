@@ -260,7 +260,7 @@ public class AIBattlefieldComponent
 			}
 
 			// Slush if none was chosen
-			if (!bManagedToActivate && !bManagedToCombine && !bInsufficientResource && !AI.AvailableCardSlot())
+			if (!bManagedToActivateCommand && !bManagedToActivate && !bManagedToCombine && !bInsufficientResource && !AI.AvailableCardSlot())
 			{
 				if (AI.cards.Count > 0)
 				{
