@@ -97,7 +97,7 @@ public class Grenade : SlowMotionObject {
 					}
 				}
 
-				unit.Stun(5.0f);
+				unit.Stun(stunTime);
 			}
     	}
 		
