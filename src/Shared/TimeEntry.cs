@@ -22,7 +22,8 @@ public class TimeEntry {
 			levels.Add(new Level(template.levels[i]));
 		}
 
-		currentLevel = template.currentLevel;
+		int currentIndex = template.levels.IndexOf(template.currentLevel);
+		currentLevel = currentIndex >= 0 ? levels[currentIndex] : template.currentLevel;
 	}
 
 	public TimeEntry(string _ID, string _name, string _image, List<Level> _levels) {
