@@ -27,7 +27,7 @@ public class SkillButton : MonoBehaviour
 		{
 		case OrderedSkill.SkillState.SKILL_LOCKED:
 			icon = skillRef.spriteName+"_locked";
-			if((skillSprite.atlas.GetSprite(icon) == null))
+			if((skillSprite.atlas != null) && (skillSprite.atlas.GetSprite(icon) == null))
 			{
 				DebugOut.Log("Can't find skill sprite "+icon);
 			}
@@ -138,7 +138,7 @@ public class SkillButton : MonoBehaviour
 					tmp.transform.localScale = scale;
 					pos = tmp.transform.position;
 					pos.x -= size.x *0.5f + Mathf.Abs(ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x) + Mathf.Abs(tmp.transform.localScale.x) * 0.5f;
-					pos.y += ControllerSkills.Instance.interfaceController.PrefabConnector_link.transform.localScale.y * 0.5f + tmp.transform.localScale.y * 0.5f * i;
+					pos.y += ControllerSkills.Instance.interfaceController.PrefabConnector_link.transform.localScale.y * 0.5f + tmp.transform.localScale.y * (i - 0.5f);
 					tmp.transform.localPosition = pos;
 					
 					tmp = (GameObject) GameObject.Instantiate(ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayClosed);
@@ -148,7 +148,7 @@ public class SkillButton : MonoBehaviour
 					tmp.transform.localScale = scale;
 					pos = tmp.transform.position;
 					pos.x -= size.x *0.5f + Mathf.Abs(ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x) + Mathf.Abs(tmp.transform.localScale.x) * 0.5f;
-					pos.y -= ControllerSkills.Instance.interfaceController.PrefabConnector_link.transform.localScale.y * 0.5f + tmp.transform.localScale.y * 0.5f * i;
+					pos.y -= ControllerSkills.Instance.interfaceController.PrefabConnector_link.transform.localScale.y * 0.5f + tmp.transform.localScale.y * (i - 0.5f);
 					tmp.transform.localPosition = pos;
 				}
 				
@@ -205,7 +205,7 @@ public class SkillButton : MonoBehaviour
 					tmp.transform.localScale = scale;
 					pos = tmp.transform.position;
 					pos.x -= size.x *0.5f + Mathf.Abs(ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x) + Mathf.Abs(tmp.transform.localScale.x) * 0.5f;
-					pos.y += ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayOpen.transform.localScale.y * 0.5f + tmp.transform.localScale.y * 0.5f * i;
+					pos.y += ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayOpen.transform.localScale.y * 0.5f + tmp.transform.localScale.y * (i - 0.5f);
 					tmp.transform.localPosition = pos;
 					
 					
@@ -216,7 +216,7 @@ public class SkillButton : MonoBehaviour
 					tmp.transform.localScale = scale;
 					pos = tmp.transform.position;
 					pos.x -= size.x *0.5f + Mathf.Abs(ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x) + Mathf.Abs(tmp.transform.localScale.x) * 0.5f;
-					pos.y -= ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayOpen.transform.localScale.y * 0.5f + tmp.transform.localScale.y * 0.5f * i;
+					pos.y -= ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayOpen.transform.localScale.y * 0.5f + tmp.transform.localScale.y * (i - 0.5f);
 					tmp.transform.localPosition = pos;
 				}
 				
@@ -290,7 +290,7 @@ public class SkillButton : MonoBehaviour
 				tmp.transform.localScale = scale;
 				pos = tmp.transform.position;
 				pos.x += size.x *0.5f + ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x + tmp.transform.localScale.x * 0.5f;
-				pos.y += ControllerSkills.Instance.interfaceController.PrefabConnector_link.transform.localScale.y * 0.5f + tmp.transform.localScale.y * 0.5f * i;
+				pos.y += ControllerSkills.Instance.interfaceController.PrefabConnector_link.transform.localScale.y * 0.5f + tmp.transform.localScale.y * (i - 0.5f);
 				tmp.transform.localPosition = pos;
 				localPositions.Add(new Vector3(pos.x + size.x*0.5f + tmp.transform.localScale.x * 0.5f, pos.y, 0f));
 				
@@ -300,7 +300,7 @@ public class SkillButton : MonoBehaviour
 				tmp.transform.localScale = scale;
 				pos = tmp.transform.position;
 				pos.x += size.x *0.5f + ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x + tmp.transform.localScale.x * 0.5f;
-				pos.y -= ControllerSkills.Instance.interfaceController.PrefabConnector_link.transform.localScale.y * 0.5f + tmp.transform.localScale.y * 0.5f * i;
+				pos.y -= ControllerSkills.Instance.interfaceController.PrefabConnector_link.transform.localScale.y * 0.5f + tmp.transform.localScale.y * (i - 0.5f);
 				tmp.transform.localPosition = pos;
 				localPositions.Add(new Vector3(pos.x + size.x*0.5f + tmp.transform.localScale.x * 0.5f, pos.y, 0f));
 			}
@@ -344,7 +344,7 @@ public class SkillButton : MonoBehaviour
 			pos = tmp.transform.position;
 			pos.x += size.x *0.5f + ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x + tmp.transform.localScale.x * 0.5f;
 			tmp.transform.localPosition = pos;
-			localPositions.Add(new Vector3(pos.x + tmp.transform.localScale.x, pos.y, 0f));
+			localPositions.Add(new Vector3(pos.x + size.x*0.5f + tmp.transform.localScale.x * 0.5f, pos.y, 0f));
 			
 			int middleIter = skillNo / 2 - 1; 
 			
@@ -357,7 +357,7 @@ public class SkillButton : MonoBehaviour
 				tmp.transform.localScale = scale;
 				pos = tmp.transform.position;
 				pos.x += size.x *0.5f + ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x + tmp.transform.localScale.x * 0.5f;
-				pos.y += ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayOpen.transform.localScale.y * 0.5f + tmp.transform.localScale.y * 0.5f * i;
+				pos.y += ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayOpen.transform.localScale.y * 0.5f + tmp.transform.localScale.y * (i - 0.5f);
 				tmp.transform.localPosition = pos;
 				localPositions.Add(new Vector3(pos.x + size.x*0.5f + tmp.transform.localScale.x * 0.5f, pos.y, 0f));
 				
@@ -367,7 +367,7 @@ public class SkillButton : MonoBehaviour
 				tmp.transform.localScale = scale;
 				pos = tmp.transform.position;
 				pos.x += size.x *0.5f + ControllerSkills.Instance.interfaceController.PrefabConnector_toTree.transform.localScale.x + tmp.transform.localScale.x * 0.5f;
-				pos.y -= ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayOpen.transform.localScale.y * 0.5f + tmp.transform.localScale.y * 0.5f * i;
+				pos.y -= ControllerSkills.Instance.interfaceController.PrefabConnector_threeWayOpen.transform.localScale.y * 0.5f + tmp.transform.localScale.y * (i - 0.5f);
 				tmp.transform.localPosition = pos;
 				localPositions.Add(new Vector3(pos.x + size.x*0.5f + tmp.transform.localScale.x * 0.5f, pos.y, 0f));
 			}
