@@ -149,7 +149,7 @@ public class Skilltree : MonoBehaviour
 		List<OrderedSkill> singleParentSkills = new List<OrderedSkill>();
 		if(!buttonsById.ContainsKey(skill.ID) && skill.HasDLC())
 		{
-			if(!rootSkill.bMultiplayerSkill || allowMultiplayerSkills)
+			if(!skill.bMultiplayerSkill || allowMultiplayerSkills)
 			{
 				GameObject button = CreateButton(ref offset, skill);
 				buttonsById.Add(skill.ID, button);
