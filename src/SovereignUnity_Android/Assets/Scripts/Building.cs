@@ -730,7 +730,7 @@ public abstract class Building : SpawnableObject
 
         BuildingPlot tempPlot = newPlot.GetComponent<BuildingPlot>();
         tempPlot.lane = lane;
-        tempPlot.player = ControllerBattlefield.Instance.activePlayer;
+        tempPlot.player = player;
 
         RemoveBuildingInternal();
     }
