@@ -634,9 +634,9 @@ public partial class Unit : SpawnableObject
         if (this.m_unitDefinition.ID == "Wall" || unit.m_unitDefinition.ID == "Wall")
         {
             Unit unit2 = (this.m_unitDefinition.ID == "Wall") ? unit : this;
-            if (!this.m_bAttackingWall)
+            if (!unit2.m_bAttackingWall)
             {
-                this.m_bAttackingWall = true;
+                unit2.m_bAttackingWall = true;
                 unit2.unitAnimatorOverride["TacticalMarine_Attack"] = unit2.animationsData.unitAnimations.Entity_RangedAttack;
                 if (unit2.m_weaponAnimation != null)
                 {
@@ -661,7 +661,7 @@ public partial class Unit : SpawnableObject
 
     private void BreakArmourCheck()
     {
-        if (this.m_opponent != null)
+        if (this.m_opponent != null && this.m_opponent2 == null)
         {
             if (this.HasStatusEffect(StatusEffect.StatusEffectType.EFFECT_AGILITY_BOOST))
             {
