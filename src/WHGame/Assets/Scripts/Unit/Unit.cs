@@ -680,13 +680,18 @@ public partial class Unit : SpawnableObject
         {
             if (src != null)
             {
-                // check that the source of the morale buff is not already being tracked, if so just reset its duration
+                // check that the source of the morale buff is not already being tracked, if so reset its duration or replace it when the amount differs
                 foreach (TemporaryMoraleBuff exMoraleBuff in m_moraleBuffs)
                 {
                     if (exMoraleBuff.m_src == src.name)
                     {
-                        exMoraleBuff.ResetTimer();
-                        return;
+                        if (exMoraleBuff.m_amount == amount)
+                        {
+                            exMoraleBuff.ResetTimer();
+                            return;
+                        }
+                        m_moraleBuffs.Remove(exMoraleBuff);
+                        break;
                     }
                 }
             }
