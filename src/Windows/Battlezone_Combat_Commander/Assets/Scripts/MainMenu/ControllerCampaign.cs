@@ -46,7 +46,10 @@ public class ControllerCampaign : MonoBehaviour
             return;
 
         if (m_instance != null)
+        {
             Destroy(this.gameObject);
+            return;
+        }
 
         // Find the interface controller
         GameObject temp = GameObject.Find("CampaignInterface");
@@ -133,7 +136,8 @@ public class ControllerCampaign : MonoBehaviour
         if (listener != null)
             listener.Detach();
 
-        m_instance = null;
+        if (m_instance == this)
+            m_instance = null;
     }
 
     public void LoadLevel()
