@@ -205,9 +205,9 @@ public class FactionSelectScreen : BasicScreen
 		
 		float totalTerritories = numDAVictories + numOrkVictories + numImperialVictories;
 		
-		m_darkAngelsPercent = numDAVictories / totalTerritories * 100;
-		m_orkPercent = numOrkVictories / totalTerritories * 100;
-		m_imperialGuardPercent = numImperialVictories / totalTerritories * 100;
+		m_darkAngelsPercent = totalTerritories > 0 ? numDAVictories / totalTerritories * 100 : 0;
+		m_orkPercent = totalTerritories > 0 ? numOrkVictories / totalTerritories * 100 : 0;
+		m_imperialGuardPercent = totalTerritories > 0 ? numImperialVictories / totalTerritories * 100 : 0;
 		
 		int DAInt = (int)Mathf.RoundToInt(m_darkAngelsPercent);
 		int OInt = (int)Mathf.RoundToInt(m_orkPercent);
