@@ -1008,7 +1008,11 @@ public abstract class SpawnableObject : MonoBehaviour
 		int index = 0;
 		while(index < emitters.Count)
 		{
-			if(!emitters[index].IsAlive())
+			if(emitters[index] == null)
+			{
+				emitters.RemoveAt(index);
+			}
+			else if(!emitters[index].IsAlive())
 			{
 				GameObject go = emitters[index].gameObject;
 				emitters.RemoveAt(index);
