@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -15,8 +16,8 @@ public class FMODEnvelopePoint : MonoBehaviour
 
         string[] lines = point.Split(',');
         
-        X = float.Parse(lines[0].Replace(",", string.Empty));
-        Y = float.Parse(lines[1].Replace(",", string.Empty));
+        X = float.Parse(lines[0].Replace(",", string.Empty), CultureInfo.InvariantCulture);
+        Y = float.Parse(lines[1].Replace(",", string.Empty), CultureInfo.InvariantCulture);
         Int32 type = Int32.Parse(lines[3].Replace(",", string.Empty));
 
         switch (type)

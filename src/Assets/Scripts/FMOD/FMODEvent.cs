@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -12,7 +13,7 @@ public class FMODEvent : MonoBehaviour{
 
         Name = node.SelectSingleNode("name").InnerText;
 
-        float val = float.Parse(node.SelectSingleNode("volume_db").InnerText);
+        float val = float.Parse(node.SelectSingleNode("volume_db").InnerText, CultureInfo.InvariantCulture);
 
         if (val <= -60)
         {
