@@ -174,7 +174,15 @@ public class FactionManager : MonoBehaviour
 	{
 		XmlDocument xmlDoc = new XmlDocument();
 		xmlDoc.XmlResolver = null;
-		xmlDoc.LoadXml(BOMRemovedString);
+		try
+		{
+			xmlDoc.LoadXml(BOMRemovedString);
+		}
+		catch (XmlException e)
+		{
+			DebugOut.LogError(e.Message);
+			return -1;
+		}
 		XmlElement root = xmlDoc.DocumentElement;
 		XmlElement version = root.SelectSingleNode("version") as XmlElement;
 		int ver = -1;
