@@ -234,7 +234,7 @@ public class PanelTacticsScriptDA : MonoBehaviour {
                     case TutorialManager.BasicBuildingStages.BBS_HIGHLIGHT_TACTICS_RETIRE:
                         return true;
                     default:
-                        return false;
+                        break;
                 }
             }
             return false;

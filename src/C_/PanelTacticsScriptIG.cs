@@ -152,7 +152,7 @@ public class PanelTacticsScriptIG : MonoBehaviour {
 
                         return true;
                     default:
-                        return false;
+                        break;
                 }
             }
             return false;
