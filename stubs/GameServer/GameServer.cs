@@ -15,10 +15,10 @@ using System.Xml;
 public class GameServer
 {
     // The server's settings, in the order ServerComms.HandleRetrievedSettingsData reads them around the two
-    // versions: the raid mode modulus (10: any player may get raid data), then the four values it hands to
+    // versions: the raid mode modulus (one player in x gets raid data; 1: any player), then the four values it hands to
     // NetworkController.SetSettinsFromServer (Elo search range, game search time out in seconds, heartbeat
     // repeat time and time out in seconds) and whether matchmaking is on.
-    private const int RAID_MODULUS = 10;
+    private const int RAID_MODULUS = 1;
     private const float ELO_SEARCH_RANGE = 20.0f;
     private const float GAME_SEARCH_TIMEOUT = 30.0f;
     private const float HEARTBEAT_REPEAT_TIME = 3.0f;
