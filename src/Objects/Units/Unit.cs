@@ -31,16 +31,16 @@ public partial class Unit : SpawnableObject
         switch (factionId)
         {
           case "Orks":
-            element = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.interfaceController.PrefabSmallUnitHealthBarOrk, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
+            element = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabSmallUnitHealthBarOrk, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
             break;
           case "ImpG":
-            element = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.interfaceController.PrefabSmallUnitHealthBarImpG, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
+            element = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabSmallUnitHealthBarImpG, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
             break;
           case "DarkAngels":
-            element = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.interfaceController.PrefabSmallUnitHealthBarDA, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
+            element = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabSmallUnitHealthBarDA, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
             break;
           default:
-            element = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.interfaceController.PrefabSmallUnitHealthBarDA, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
+            element = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabSmallUnitHealthBarDA, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
             break;
         }
       }
@@ -49,16 +49,16 @@ public partial class Unit : SpawnableObject
         switch (factionId)
         {
           case "Orks":
-            element = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.interfaceController.PrefabLargeUnitHealthBarOrk, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
+            element = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabLargeUnitHealthBarOrk, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
             break;
           case "ImpG":
-            element = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.interfaceController.PrefabLargeUnitHealthBarImpG, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
+            element = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabLargeUnitHealthBarImpG, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
             break;
           case "DarkAngels":
-            element = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.interfaceController.PrefabLargeUnitHealthBarDA, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
+            element = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabLargeUnitHealthBarDA, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
             break;
           default:
-            element = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.interfaceController.PrefabLargeUnitHealthBar, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
+            element = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabLargeUnitHealthBar, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 0.0f, 90f)));
             break;
         }
       }
@@ -95,10 +95,10 @@ public partial class Unit : SpawnableObject
         }
       }
       this.m_healthBar = element.GetComponent<UISlider>();
-      if ((UnityEngine.Object) this.m_healthBar != (UnityEngine.Object) null)
+      if (this.m_healthBar != null)
       {
         UIFilledSprite fillSprite = this.m_healthBar.GetComponentInChildren<UIFilledSprite>();
-        if ((UnityEngine.Object) fillSprite != (UnityEngine.Object) null && (ControllerBattlefield.Instance.activePlayer == this.player))
+        if (fillSprite != null && (ControllerBattlefield.Instance.activePlayer == this.player))
         {
           Color color = fillSprite.color;
           color.r = 0.0f;
@@ -138,7 +138,7 @@ public partial class Unit : SpawnableObject
     if ((this.m_unitDefinition.ID.Contains("Ork") || this.m_unitDefinition.ID == "Nob") && this.player.GetSkillState("O_SKILL_Resilience"))
       this.AddStatusEffect(new StatusEffectData(StatusEffect.StatusEffectType.EFFECT_RESILIENCE, -1f, false));
     this.m_dialogueComponent = this.GetComponent<SOVDialogueComponent>();
-    if (!((UnityEngine.Object) this.m_dialogueComponent == (UnityEngine.Object) null))
+    if (!(this.m_dialogueComponent == null))
       return;
     AudioController.Warn("This Unit does not have a DialogueComponent (will not play speech!): " + this.gameObject.name);
   }
@@ -191,7 +191,7 @@ public partial class Unit : SpawnableObject
       this.UnitGenericIntro();
     else if (this.m_unitDefinition.ID == "RavenwingBike")
       this.InitRavenwingIntroAnim();
-    this.m_abilitiesAura = (GameObject) null;
+    this.m_abilitiesAura = null;
     this.UpdateAbilitiesAura();
     if (this.m_unitDefinition.ID == "Trukk")
     {
@@ -236,9 +236,9 @@ public partial class Unit : SpawnableObject
     bool bSafeToDrop = this.IsSafeToDrop();
     this.transform.position = this.transform.position - new Vector3(0.0f, 10f, 0.0f);
     Transform child = this.transform.Find("BoysWivChoppa/Root/Hips/Spine/Spine1/Spine2/Spine3");
-    if ((UnityEngine.Object) child != (UnityEngine.Object) null)
+    if (child != null)
     {
-      this.m_rokkit = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.BattlefieldPrefabsOrks(this.player).PrefabRokkitRef.m_asset, this.transform.position, Quaternion.identity);
+      this.m_rokkit = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.BattlefieldPrefabsOrks(this.player).PrefabRokkitRef.m_asset, this.transform.position, Quaternion.identity);
       this.m_rokkit.transform.parent = this.gameObject.transform;
       this.m_rokkit.transform.localPosition = ((GameObject) ControllerBattlefield.Instance.BattlefieldPrefabsOrks(this.player).PrefabRokkitRef.m_asset).transform.position;
       this.m_rokkit.transform.localRotation = ((GameObject) ControllerBattlefield.Instance.BattlefieldPrefabsOrks(this.player).PrefabRokkitRef.m_asset).transform.rotation;
@@ -273,19 +273,19 @@ public partial class Unit : SpawnableObject
     {
       int index = UnityEngine.Random.Range(0, this.animationsData.introAnimationsSuccess.Count);
       this.unitAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introAnimationsSuccess[index];
-      if ((UnityEngine.Object) this.m_weaponAnimation != (UnityEngine.Object) null)
+      if (this.m_weaponAnimation != null)
         this.weaponAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introWeaponAnimationsSuccess[index];
     }
     else if (this.lane.ID > 2)
     {
       this.unitAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introAnimationsSuccess[0];
-      if ((UnityEngine.Object) this.m_weaponAnimation != (UnityEngine.Object) null)
+      if (this.m_weaponAnimation != null)
         this.weaponAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introWeaponAnimationsSuccess[0];
     }
     else
     {
       this.unitAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introAnimationsSuccess[1];
-      if ((UnityEngine.Object) this.m_weaponAnimation != (UnityEngine.Object) null)
+      if (this.m_weaponAnimation != null)
         this.weaponAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introWeaponAnimationsSuccess[1];
     }
     this.UnitGenericIntro();
@@ -307,7 +307,7 @@ public partial class Unit : SpawnableObject
       foreach (GameObject gameObject in sectionObjects)
       {
         Unit otherUnit = gameObject.GetComponentInChildren<Unit>();
-        if ((UnityEngine.Object) otherUnit != (UnityEngine.Object) null && !(otherUnit.m_unitDefinition.ID == "Wall") && (this != (UnityEngine.Object) otherUnit))
+        if (otherUnit != null && !(otherUnit.m_unitDefinition.ID == "Wall") && (this != otherUnit))
           bOnlyWalls = false;
       }
       return bOnlyWalls;
@@ -323,7 +323,7 @@ public partial class Unit : SpawnableObject
     this.SetImmune(Unit.Immune_e.IMMUNE_ALL);
     bool bSafeToDrop = this.IsSafeToDrop();
     this.transform.position = this.transform.position - new Vector3(0.0f, 10f, 0.0f);
-    if ((UnityEngine.Object) this.m_weaponAnimation != (UnityEngine.Object) null)
+    if (this.m_weaponAnimation != null)
       this.m_weaponAnimation.transform.localPosition = new Vector3(0.0f, -10f, 0.0f);
     float successChance = 1f;
     if (this.player.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
@@ -340,14 +340,14 @@ public partial class Unit : SpawnableObject
     {
       int index = UnityEngine.Random.Range(0, this.animationsData.introAnimationsSuccess.Count);
       this.unitAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introAnimationsSuccess[index];
-      if ((UnityEngine.Object) this.m_weaponAnimation != (UnityEngine.Object) null)
+      if (this.m_weaponAnimation != null)
         this.weaponAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introWeaponAnimationsSuccess[index];
     }
     else
     {
       int index = UnityEngine.Random.Range(0, this.animationsData.introAnimationsFail.Count);
       this.unitAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introAnimationsFail[index];
-      if ((UnityEngine.Object) this.m_weaponAnimation != (UnityEngine.Object) null)
+      if (this.m_weaponAnimation != null)
         this.weaponAnimatorOverride["TacticalMarine_Intro"] = this.animationsData.introWeaponAnimationsFail[index];
     }
     UnityEngine.Random.seed = (int) Time.realtimeSinceStartup;
@@ -359,7 +359,7 @@ public partial class Unit : SpawnableObject
   {
     this.SetImmune(Unit.Immune_e.IMMUNE_ALL);
     this.transform.position = this.transform.position - new Vector3(0.0f, 10f, 0.0f);
-    if ((UnityEngine.Object) this.m_weaponAnimation != (UnityEngine.Object) null)
+    if (this.m_weaponAnimation != null)
       this.m_weaponAnimation.transform.localPosition = new Vector3(0.0f, -10f, 0.0f);
     this.m_bIntro = true;
     this.m_anim_bIntro = true;
@@ -397,32 +397,32 @@ public partial class Unit : SpawnableObject
       return;
     if (this.bHasAbilities && this.IsLocallyOwned())
     {
-      if (!((UnityEngine.Object) this.m_abilitiesAura == (UnityEngine.Object) null))
+      if (!(this.m_abilitiesAura == null))
         return;
       if (this.player.faction.FactionID == "DarkAngels")
       {
-        this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.BattlefieldPrefabsDarkAngels(this.player).PrefabAbilityAuraRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 0.0f, 0.0f));
+        this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.BattlefieldPrefabsDarkAngels(this.player).PrefabAbilityAuraRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 0.0f, 0.0f));
       }
       else if (this.player.faction.FactionID == "ImpG")
       {
         if (this.m_unitDefinition.ID == "LemanRuss")
-          this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.BattlefieldPrefabsImpG(this.player).PrefabAbilityAuraRussRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 90f, 0.0f));
+          this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.BattlefieldPrefabsImpG(this.player).PrefabAbilityAuraRussRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 90f, 0.0f));
         else
-          this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.BattlefieldPrefabsImpG(this.player).PrefabAbilityAuraRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 0.0f, 0.0f));
+          this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.BattlefieldPrefabsImpG(this.player).PrefabAbilityAuraRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 0.0f, 0.0f));
       }
       else if (this.m_unitDefinition.ID == "Trukk")
-        this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.BattlefieldPrefabsOrks(this.player).PrefabAbilityAuraTrukkRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 90f, 0.0f));
+        this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.BattlefieldPrefabsOrks(this.player).PrefabAbilityAuraTrukkRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 90f, 0.0f));
       else
-        this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) ControllerBattlefield.Instance.BattlefieldPrefabsOrks(this.player).PrefabAbilityAuraRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 0.0f, 0.0f));
+        this.m_abilitiesAura = (GameObject) UnityEngine.Object.Instantiate(ControllerBattlefield.Instance.BattlefieldPrefabsOrks(this.player).PrefabAbilityAuraRef.m_asset, Vector3.zero, Quaternion.Euler(270f, 0.0f, 0.0f));
       this.m_abilitiesAura.transform.parent = this.gameObject.transform;
       this.m_abilitiesAura.transform.localPosition = new Vector3(0.0f, 0.01f, 0.0f);
     }
     else
     {
-      if (!((UnityEngine.Object) this.m_abilitiesAura != (UnityEngine.Object) null))
+      if (!(this.m_abilitiesAura != null))
         return;
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.m_abilitiesAura);
-      this.m_abilitiesAura = (GameObject) null;
+      UnityEngine.Object.Destroy(this.m_abilitiesAura);
+      this.m_abilitiesAura = null;
     }
   }
 
@@ -502,7 +502,7 @@ public partial class Unit : SpawnableObject
     {
       if ((double) Vector3.Distance(this.transform.position, unitList[0].transform.position) < 4.0)
       {
-        if (this.player != unitList[0].player && unitList[0].InCombat() && (UnityEngine.Object) unitList[0].m_opponent != (UnityEngine.Object) null && unitList[0].m_opponent.m_unitDefinition.ID == "Wall")
+        if (this.player != unitList[0].player && unitList[0].InCombat() && unitList[0].m_opponent != null && unitList[0].m_opponent.m_unitDefinition.ID == "Wall")
           unitList[0].m_opponent.EndCombat();
         if (unitList[0].m_unitDefinition.unitSize == UnitDefinition.UnitSize.UNIT_SMALL)
         {
@@ -539,7 +539,7 @@ public partial class Unit : SpawnableObject
 
   private void OnDestroy()
   {
-    if ((UnityEngine.Object) ControllerBattlefield.Instance.selectedObject == (UnityEngine.Object) this.gameObject)
+    if (ControllerBattlefield.Instance.selectedObject == this.gameObject)
       ControllerBattlefield.Instance.CloseAbilitiesInterfaceWithoutActivating();
     if (this.inputListener == null)
       return;

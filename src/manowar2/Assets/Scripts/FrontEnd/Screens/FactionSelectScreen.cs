@@ -209,9 +209,9 @@ public class FactionSelectScreen : BasicScreen
 		m_orkPercent = totalTerritories > 0 ? numOrkVictories / totalTerritories * 100 : 0;
 		m_imperialGuardPercent = totalTerritories > 0 ? numImperialVictories / totalTerritories * 100 : 0;
 		
-		int DAInt = (int)Mathf.RoundToInt(m_darkAngelsPercent);
-		int OInt = (int)Mathf.RoundToInt(m_orkPercent);
-		int IInt = (int)Mathf.RoundToInt( m_imperialGuardPercent );
+		int DAInt = Mathf.RoundToInt(m_darkAngelsPercent);
+		int OInt = Mathf.RoundToInt(m_orkPercent);
+		int IInt = Mathf.RoundToInt( m_imperialGuardPercent );
 		
 		m_factionPercentages["DarkAngels"] = DAInt.ToString();
 		m_factionPercentages["Orks"] = OInt.ToString();
