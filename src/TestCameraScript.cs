@@ -5,15 +5,15 @@ public class TestCameraScript : MonoBehaviour
     private Camera cameraComponent;
     private Transform originalTransform;
 
-    private Vector3 newPos;
-    private Vector3 newRot;
+    private Vector3 originalPos;
+    private Vector3 originalRot;
 
     // Use this for initialization
     void Start()
     {
         originalTransform = this.transform;
-        newPos = this.transform.position;
-        newRot = this.transform.rotation.eulerAngles;
+        originalPos = this.transform.position;
+        originalRot = this.transform.rotation.eulerAngles;
         cameraComponent = this.gameObject.GetComponent<Camera>();
     }
 	
@@ -41,8 +41,8 @@ public class TestCameraScript : MonoBehaviour
         {
             Time.timeScale = 1f;
 
-            this.transform.position = newPos;
-            this.transform.rotation = Quaternion.Euler(newRot);
+            this.transform.position = originalPos;
+            this.transform.rotation = Quaternion.Euler(originalRot);
             cameraComponent.fieldOfView = 30;
         }
     }
