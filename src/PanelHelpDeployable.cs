@@ -51,16 +51,7 @@ public class PanelHelpDeployable : MonoBehaviour
 
 		for(int chevronIndex = 0; chevronIndex < sprites.Length; chevronIndex++)
 		{
-			LaneScript lane = null;
-
-			if (Game.Instance.activePlayerProfile.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT)
-			{
-				lane = ControllerBattlefield.Instance.lanes[chevronIndex];
-			}
-			else
-			{
-				lane = ControllerBattlefield.Instance.lanes[chevronIndex];
-			}
+			LaneScript lane = ControllerBattlefield.Instance.lanes[chevronIndex];
 
 			if (unit == null || Unit.CanSpawn(unit, lane, Game.Instance.activePlayerProfile, ControllerBattlefield.Instance.selectedCard))
 			{
