@@ -31,7 +31,7 @@ public class PanelHelpBuild : MonoBehaviour {
 				GameObject newSprite = (GameObject)GameObject.Instantiate(ControllerBattlefield.Instance.interfaceController.PrefabSpriteFieldSlot);
 				sprites[laneIndex, sectionIndex] = newSprite.GetComponent<UISprite>();
 				
-				if(ControllerBattlefield.Instance.lanes[laneIndex].GetSectionObjects(ControllerBattlefield.Instance.activePlayer.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT ? sectionIndex : 7 - sectionIndex).Count > 0)
+				if(ControllerBattlefield.Instance.lanes[laneIndex].GetSectionObjects(FieldSection(sectionIndex)).Count > 0)
 				{
 					sprites[laneIndex, sectionIndex].spriteName = "ban";
 				}
@@ -45,6 +45,12 @@ public class PanelHelpBuild : MonoBehaviour {
 				sprites[laneIndex, sectionIndex].transform.localPosition = vec;
 			}
 		}
+	}
+
+	// The lane section a slot stands over: the player's own end is section 0 on the left, 7 on the right.
+	private int FieldSection(int sectionIndex)
+	{
+		return ControllerBattlefield.Instance.activePlayer.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT ? sectionIndex : 7 - sectionIndex;
 	}
 
 	void Update () {
@@ -65,7 +71,7 @@ public class PanelHelpBuild : MonoBehaviour {
 			{
 				for(int sectionIndex = 1; sectionIndex < 4; sectionIndex++)
 				{
-					if(ControllerBattlefield.Instance.lanes[laneIndex].GetSectionObjects(ControllerBattlefield.Instance.activePlayer.battlefieldSide == PlayerData.BATTLEFIELD_SIDE.SIDE_LEFT ? sectionIndex : 7 - sectionIndex).Count > 0)
+					if(ControllerBattlefield.Instance.lanes[laneIndex].GetSectionObjects(FieldSection(sectionIndex)).Count > 0)
 					{
 						sprites[laneIndex, sectionIndex].spriteName = "ban";
 					}
