@@ -16,6 +16,17 @@ public abstract class SpawnableObject : MonoBehaviour
 		ASSERT
 	}
 	
+	//the methods a remote client may name in RemoteNetworkFunction: those that the network calls here name
+	private static readonly string[] NETWORK_FUNCTIONS = new string[] {
+		"ActuallyShiftSubLane", "AddGold", "BeamAttackInternal", "CollectCard", "CompleteSubLaneShift", "DecreaseHealth",
+		"DominateInternal", "EndCombat", "EndForTheEmperor", "FireCannonInternal", "FireOnMyTargetInternal",
+		"FlamethrowerSpinInternal", "ForTheEmperorinternal", "GetBackInTheFightInternal", "IncreaseHealthInternal",
+		"InfernoInternal", "InstantShiftSubLane", "JetpackToInternal", "KillImmediatelyInternal", "KillUnitInternal",
+		"LookOutSirInternal", "RangedAttack", "RemoveStatusEffect", "RequestChangeStateInternal", "SelectCardInternal",
+		"SetFleeingInternal", "SpawnCard", "StartAuraAbilityInternal", "StartTeleportInternal", "StateChange",
+		"StopActiveAbilityInternal", "StopTrukkInternal", "Stun", "TerminateStasisGrenade", "ThrowGrenadeInternal"
+	};
+	
 	private enum effectEnv_e
 	{
 		MUD,
@@ -371,6 +382,9 @@ public abstract class SpawnableObject : MonoBehaviour
 			return;
 		
 		NetworkAction action = (NetworkAction)networkAction;
+		if(action != NetworkAction.ASSERT && Array.IndexOf(NETWORK_FUNCTIONS, functionName) < 0)
+			return;
+		
 		object parameter = null;
 		
 		if(inParam != null)
