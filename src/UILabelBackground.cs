@@ -38,29 +38,29 @@ public class UILabelBackground : MonoBehaviour
 			{
 				newSize.y = localSize.y;	
 			}
-			
-			
-			newSize += padding*2;
-			
-			
-			if( maxSize.x > 0 && newSize.x > maxSize.x )
-			{
-				newSize.x = maxSize.x;	
-			}
-			else if( minSize.x > 0 && newSize.x < minSize.x )
-			{
-				newSize.x = minSize.x;	
-			}
-			
-			
-			if( maxSize.y > 0 && newSize.y > maxSize.y )
-			{
-				newSize.y = maxSize.y;	
-			}
-			else if( minSize.y > 0 && newSize.y < minSize.y )
-			{
-				newSize.y = minSize.y;	
-			}
+		}
+		
+		
+		newSize += padding*2;
+		
+		
+		if( maxSize.x > 0 && newSize.x > maxSize.x )
+		{
+			newSize.x = maxSize.x;	
+		}
+		else if( minSize.x > 0 && newSize.x < minSize.x )
+		{
+			newSize.x = minSize.x;	
+		}
+		
+		
+		if( maxSize.y > 0 && newSize.y > maxSize.y )
+		{
+			newSize.y = maxSize.y;	
+		}
+		else if( minSize.y > 0 && newSize.y < minSize.y )
+		{
+			newSize.y = minSize.y;	
 		}
 		
 		
