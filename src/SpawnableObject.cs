@@ -16,7 +16,7 @@ public abstract class SpawnableObject : MonoBehaviour
 		ASSERT
 	}
 	
-	//the methods a remote client may name in RemoteNetworkFunction: those that the network calls here name
+	//the only methods a remote client may name in RemoteNetworkFunction: the names passed to NetworkFunction and NetworkCriticalPathStrict/Dumb; add a new one here
 	private static readonly string[] NETWORK_FUNCTIONS = new string[] {
 		"ActuallyShiftSubLane", "AddGold", "BeamAttackInternal", "CollectCard", "CompleteSubLaneShift", "DecreaseHealth",
 		"DominateInternal", "EndCombat", "EndForTheEmperor", "FireCannonInternal", "FireOnMyTargetInternal",
